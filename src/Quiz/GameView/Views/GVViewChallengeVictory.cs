@@ -1,0 +1,9 @@
+namespace Quiz.GameView.Views
+{
+	/// <summary>
+	/// Victory screen; all its behaviour comes from GVViewChallengeEndAbstract.
+	/// </summary>
+	public class GVViewChallengeVictory : GVViewChallengeEndAbstract
+	{
+	}
+}
