@@ -208,10 +208,6 @@ namespace Quiz.GameLogic.Push
 
 namespace Quiz.GameLogic.States
 {
-    public delegate void GameInizializedHandler();
-    public delegate void OpponentSelectedHandler(Player opponent);
-    public delegate void PlaylistSelectedHandler(Playlist playlist);
-
     /// <summary>
     /// Every command returns void. Callers learn results only through events or state, never
     /// through a return value.

@@ -2,8 +2,6 @@ using SOLLETRO.Network;
 using System.Collections.Generic;
 using SOLLETRO.Utils;
 using UnityEngine;
-using Quiz.GameLogic.Definitions;
-using Quiz.GameLogic.GameRooms;
 
 namespace Quiz.GameLogic.Accounts {
 	/// <summary>

@@ -1,6 +1,3 @@
-using Quiz.GameLogic.Accounts;
-using Quiz.GameLogic.GamePlay;
-using UnityEngine;
 using SOLLETRO;
 
 namespace Quiz.GameLogic.Achievements

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Quiz.GameLogic.Accounts;
-using Quiz.GameLogic.Playlists;
 using SOLLETRO;
 using SOLLETRO.Utils;
 

@@ -1,7 +1,5 @@
-using UnityEngine;
 using System;
 using SOLLETRO;
-using Quiz.GameLogic.Playlists;
 using Quiz.GameLogic.Accounts;
 using Quiz.GameLogic.Achievements;
 
@@ -145,7 +143,7 @@ namespace Quiz.GameLogic.Challenges
                 {
                     if (m_currentChallenge.m_fromFactory)
                     {
-                        GLChallengesNetwork.instance.SaveChallenge(m_currentChallenge, false, delegate(System.Collections.Generic.List<Achievements.Achievement> achievements)
+                        GLChallengesNetwork.instance.SaveChallenge(m_currentChallenge, false, delegate(System.Collections.Generic.List<Achievement> achievements)
                         {
                             GLAchievements.instance.UnlockAchievements(achievements);
                         });
@@ -156,7 +154,7 @@ namespace Quiz.GameLogic.Challenges
                         // buffer is cleared right after the call, not in the callback.
                         GLChallengesNetwork.instance.FinishRound(m_bufferedRound, m_currentChallenge, m_currentChallenge.m_ended, false,
                                                              GLProfileManager.instance.Profile.m_id, m_currentChallenge.m_tauntMessage,
-                                                             delegate(System.Collections.Generic.List<Challenge> challenges, System.Collections.Generic.List<long> deletedChallenges, System.Collections.Generic.List<Achievements.Achievement> achievements, System.Collections.Generic.Dictionary<string, object> stats)
+                                                             delegate(System.Collections.Generic.List<Challenge> challenges, System.Collections.Generic.List<long> deletedChallenges, System.Collections.Generic.List<Achievement> achievements, System.Collections.Generic.Dictionary<string, object> stats)
                                                              {
                                                                  GLAchievements.instance.UnlockAchievements(achievements);
                                                                  System.Collections.Generic.Dictionary<string, string> stringStats = System.Linq.Enumerable.ToDictionary(stats, k => k.Key, k => k.Value != null ? k.Value.ToString() : null);
@@ -245,7 +243,7 @@ namespace Quiz.GameLogic.Challenges
             // affectChallenge is false.
             if(m_currentChallenge.IsMultiPlayer() && !m_currentChallenge.m_fromFactory)
             {
-                GLChallengesNetwork.instance.FinishRound(round, m_currentChallenge, challengeEnded, true, GLProfileManager.instance.Profile.m_id);
+                GLChallengesNetwork.instance.FinishRound(round, m_currentChallenge, challengeEnded, true, GLProfileManager.instance.Profile.m_id, null, null);
             }
         }
 

@@ -6,13 +6,11 @@ using System.IO;
 using SOLLETRO.Utils;
 using SOLLETRO.Security;
 using SOLLETRO.Localization;
-using Quiz.GameLogic.Network;
 using Lib.Utils.Timer;
 using Quiz.GameLogic.Data;
 using System.Security.Cryptography;
 using Quiz.GameLogic.Accounts;
 using Quiz.GameLogic.Achievements;
-using Quiz.GameLogic.Music;
 
 namespace Quiz.GameLogic.Challenges
 {

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using SOLLETRO;
 using SOLLETRO.Localization;
-using SOLLETRO.Audio;
-using SOLLETRO.Events;
 
 namespace Quiz.GameLogic.Social
 {

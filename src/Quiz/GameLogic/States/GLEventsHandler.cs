@@ -1,17 +1,11 @@
-using UnityEngine;
 using System;
 using System.Collections.Generic;
 using SOLLETRO;
 using SOLLETRO.Network;
-using SOLLETRO.SoundEngine;
-using SOLLETRO.Tween;
-using Tween = SOLLETRO.Tween.Tween;
-using Quiz.GameLogic;
 using Quiz.GameLogic.Social;
 using Quiz.GameLogic.Accounts;
 using Quiz.GameLogic.Challenges;
 using Quiz.GameLogic.Achievements;
-using Network = SOLLETRO.Network.Network;
 
 namespace Quiz.GameLogic.States
 {

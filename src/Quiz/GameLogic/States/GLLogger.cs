@@ -1,5 +1,4 @@
 using SOLLETRO;
-using SOLLETRO.Network;
 using Quiz.GameLogic.Accounts;
 using Quiz.GameLogic.Achievements;
 using Quiz.GameLogic.Challenges;

@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 
 using SOLLETRO;
-using SOLLETRO.Network;
 using SOLLETRO.Utils;
 
 using Quiz.GameLogic.Accounts;
@@ -429,7 +428,7 @@ namespace Quiz.GameLogic.States
 						OnPlaylistSelected(playlist);
 					}
 				}
-				catch (FileNotFoundException ex)
+				catch (PlaylistNotFoundException ex)
 				{
 					GameManager.instance.LogWarning(ex.Message, this);
 					GLChallengeHandler.instance.AbortChallenge();

@@ -1,10 +1,6 @@
 using UnityEngine;
 using SOLLETRO;
-using Quiz.Modules.Challenges.Overview;
 using SOLLETRO.Utils;
-using Quiz.Modules.Challenges;
-using Quiz.GameView.POC;
-using SOLLETRO.EventSystem;
 using Lib.Utils.Timer;
 using SOLLETRO.Localization;
 using System;
@@ -109,7 +105,7 @@ namespace Quiz.GameView.Challenges
 					int playerIndex = value.m_currentRoundIndex,
 						opponentIndex = value.m_currentRoundIndex;
 					
-					if (value.m_currentNumber.Equals(PlayerNumber.player1))
+					if (value.m_currentNumber.Equals(1))
 					{
 						if(!value.IsMyTurn())
 							playerIndex++;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SOLLETRO;
 using SOLLETRO.Utils;
-using Quiz.Modules.Playlists;
 using SOLLETRO.Localization;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SOLLETRO;
-using Quiz.Modules.Playlists;
 using SOLLETRO.Utils;
 using SOLLETRO.Localization;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SOLLETRO;
-using SOLLETRO.Assets;
 using SOLLETRO.Utils;
 using Quiz.GameView.States;
 

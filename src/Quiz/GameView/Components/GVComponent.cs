@@ -1,6 +1,5 @@
 using UnityEngine;
 using SOLLETRO;
-using SOLLETRO.Assets;
 using SOLLETRO.Utils;
 
 namespace Quiz.GameView.Components

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using SOLLETRO;
 
-using Quiz.Constants;
 
 namespace Quiz.GameView.States
 {

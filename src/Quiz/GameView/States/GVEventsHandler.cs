@@ -9,6 +9,8 @@ using Quiz.GameView.Common;
 using Quiz.GameView.Themes;
 using Quiz.GameView.Components;
 using Quiz.GameView.Challenges;
+using GVViewKeys = Quiz.GameView.Views.View;
+using GVPopupKeys = Quiz.GameView.Views.Popups;
 
 namespace Quiz.GameView.States
 {
@@ -222,7 +224,7 @@ namespace Quiz.GameView.States
         case GVViewKeys.MENU_LOGGED_IN:
           (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
           (this.m_popupMessage as GVPopupMessage).WaitingAction = "quit";
-          (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.QUIT_CONFIRM, GVPopupMessage.STYLE_SUCCESS);
+          (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.QUIT_CONFIRM, MessType.SUCCESS);
           GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
           break;
         case GVViewKeys.INFORMATION:
@@ -250,18 +252,18 @@ namespace Quiz.GameView.States
         case GVViewKeys.CHALLENGE_TURN_START:
             GLCommands.LeaveChallenge();
           break;
-        case GVViewKeys.CHALLENGE_PLAYLIST_SELECTION:
+        case GVViewKeys.PLAYLIST_SELECTION:
           // In versus mode, back returns to friend selection and drops the header, which is
           // expected to exist at this point. A solo challenge is aborted instead.
-          if(GVStatesManager.instance.CurrentChallenge.m_gameMode == Challenge.GameModes.VERSUS){
+          if(GVStatesManager.instance.CurrentChallenge.m_gameMode == ChallengeMode.MULTIPLAYER){
             GVComponentsManager.instance.HideComponent(this.m_currentVSHeader.m_key);
             this.m_currentVSHeader = null;
-            GVViewsManager.instance.SwitchToView(GVViewKeys.CHALLENGE_FRIEND_SELECTION);
+            GVViewsManager.instance.SwitchToView(GVViewKeys.FRIEND_SELECTION);
           }
           else
             GLCommands.AbortChallenge();
           break;
-        case GVViewKeys.CHALLENGE_FRIEND_SELECTION:
+        case GVViewKeys.FRIEND_SELECTION:
           GLCommands.AbortChallenge();
           break;
       }
@@ -276,21 +278,21 @@ namespace Quiz.GameView.States
 
       this.m_viewMenuLoggedOut.LoginAction += new LoginActionHandler(this.GLCommands.Login);
       this.m_viewMenuLoggedOut.SoloAction += delegate() {
-        this.GLCommands.InitializeAGame(Challenge.GameModes.SOLO);
+        this.GLCommands.InitializeAGame(ChallengeMode.SOLO);
       };
       this.m_viewMenuLoggedOut.FacebookLogin += new ActionPerformedHandler(this.GLCommands.FacebookLogin);
       this.m_viewMenuLoggedOut.ForgotAction += delegate(){
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FORGOT_PASSWORD , GVPopupMessage.STYLE_SUCCESS);
+        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FORGOT_PASSWORD , MessType.SUCCESS);
         (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INPUT;
         (this.m_popupMessage as GVPopupMessage).WaitingAction = "forgot";
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
       this.m_viewMenuLoggedIn.SoloAction += delegate() {
-        this.GLCommands.InitializeAGame(Challenge.GameModes.SOLO);
+        this.GLCommands.InitializeAGame(ChallengeMode.SOLO);
       };
       this.m_viewMenuLoggedIn.ChallengeAction += delegate() {
-        this.GLCommands.InitializeAGame(Challenge.GameModes.VERSUS);
+        this.GLCommands.InitializeAGame(ChallengeMode.MULTIPLAYER);
       };
       this.m_viewMenuLoggedIn.RefreshChallengesAction += new ActionPerformedHandler(this.GLCommands.RefreshChallenges);
       // Only ended challenges, or challenges where it is the player's turn, can be opened from the
@@ -338,16 +340,16 @@ namespace Quiz.GameView.States
         string locKey = !GVStatesManager.instance.IsLoggedIn ?
             LocalizedKeys.PLAYLIST_LOCKED_DISCO :
             LocalizedKeys.PLAYLIST_LOCKED;
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INFORMATION;
-        (this.m_popupMessage as GVPopupMessage).SetMessage(locKey, GVPopupMessage.STYLE_ERROR);
+        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
+        (this.m_popupMessage as GVPopupMessage).SetMessage(locKey, MessType.ERROR);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
         
 
       this.m_viewFriendSelection.BackAction += new ActionPerformedHandler(this.GLCommands.AbortChallenge);
       this.m_viewFriendSelection.SearchError += delegate (string errorLocalizedKey) {
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INFORMATION;
-        (this.m_popupMessage as GVPopupMessage).SetMessage(errorLocalizedKey, GVPopupMessage.STYLE_ERROR);
+        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
+        (this.m_popupMessage as GVPopupMessage).SetMessage(errorLocalizedKey, MessType.ERROR);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
       this.m_viewFriendSelection.FriendSelectedAction += delegate(long friendId) {
@@ -360,7 +362,7 @@ namespace Quiz.GameView.States
       this.m_viewFriendSelection.FriendRemovedAction += delegate(long friendId){
         (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
         (this.m_popupMessage as GVPopupMessage).WaitingAction = "remove_friend";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FRIEND_REMOVE_CONFIRM, GVPopupMessage.STYLE_SUCCESS);
+        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FRIEND_REMOVE_CONFIRM, MessType.SUCCESS);
         (this.m_popupMessage as GVPopupMessage).AddArg("id", friendId.ToString());
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
@@ -390,7 +392,7 @@ namespace Quiz.GameView.States
         if(GVStatesManager.instance.CurrentChallenge != null && GVStatesManager.instance.CurrentChallenge.IsMultiPlayer()){
           GVComponentsManager.instance.HideComponent(this.m_currentVSHeader.m_key);
           this.m_currentVSHeader = null;
-          GVViewsManager.instance.SwitchToView(GVViewKeys.CHALLENGE_FRIEND_SELECTION);
+          GVViewsManager.instance.SwitchToView(GVViewKeys.FRIEND_SELECTION);
         }
         else
           GLCommands.AbortChallenge();
@@ -409,7 +411,7 @@ namespace Quiz.GameView.States
       this.m_viewChallengeTurnStart.ConcedeAction += delegate(){
         (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
         (this.m_popupMessage as GVPopupMessage).WaitingAction = "concede";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.CONCEDE_CONFIRM, GVPopupMessage.STYLE_SUCCESS);
+        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.CONCEDE_CONFIRM, MessType.SUCCESS);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
       this.m_viewChallengeTurnStart.LeaveAction += delegate(){
@@ -419,8 +421,8 @@ namespace Quiz.GameView.States
         this.GLCommands.InstallPlaylist(code);
       };
       this.m_viewChallengeTurnStart.InfoAction += delegate(string code){
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INFORMATION;
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.PLAYLIST_LOCKED, GVPopupMessage.STYLE_ERROR);
+        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
+        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.PLAYLIST_LOCKED, MessType.ERROR);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -516,7 +518,7 @@ namespace Quiz.GameView.States
       this.m_viewAccountEdit.EraseAction += delegate(object sender, System.EventArgs e){
         (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
         (this.m_popupMessage as GVPopupMessage).WaitingAction = "erase_account";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.ERASE_ACCOUNT, GVPopupMessage.STYLE_SUCCESS);
+        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.ERASE_ACCOUNT, MessType.SUCCESS);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -549,7 +551,7 @@ namespace Quiz.GameView.States
       (this.m_popupTutorial as GVPopupTutorial).StepChanged += delegate(object sender, StepChangedEventArgs e){
         // Reaching step 3 of the tutorial starts a versus game.
         if(e.Step == 3){
-          this.GLCommands.InitializeAGame(Challenge.GameModes.VERSUS);
+          this.GLCommands.InitializeAGame(ChallengeMode.MULTIPLAYER);
         }
       };
 
@@ -582,13 +584,13 @@ namespace Quiz.GameView.States
       };
 
       GLEvents.AccountsFound +=  delegate(List<Player> list, bool facebookFriends) {
-        this.m_viewFriendSelection.Mode = facebookFriends ? GVViewFriendSelection.MODE_FACEBOOK : GVViewFriendSelection.MODE_SEARCH;
+        this.m_viewFriendSelection.Mode = facebookFriends ? GVViewFriendSelection.MODE_ADD_FB : GVViewFriendSelection.MODE_ADD;
         this.m_viewFriendSelection.ProfilesFound = list;
       };
 
       // Facebook mode is kept when a friend is added from it. Other modes switch to add mode.
       GLEvents.FriendAdded += delegate(Player profile) {
-        if(this.m_viewFriendSelection.Mode != GVViewFriendSelection.MODE_FACEBOOK) {
+        if(this.m_viewFriendSelection.Mode != GVViewFriendSelection.MODE_ADD_FB) {
           this.m_viewFriendSelection.Mode = GVViewFriendSelection.MODE_ADD;
         }
       };
@@ -615,8 +617,8 @@ namespace Quiz.GameView.States
       };
 
       GLEvents.PasswordRecovered += delegate() {
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FORGOT_PASSWORD_CONFIRM , GVPopupMessage.STYLE_SUCCESS);
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INFORMATION;
+        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FORGOT_PASSWORD_CONFIRM , MessType.SUCCESS);
+        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -634,7 +636,7 @@ namespace Quiz.GameView.States
 		    GVPopupsManager.instance.ShowPopup(GVPopupKeys.DOWNLOAD);
 		    this.m_popupDownload.Progress = 0f;
 		    if(playlist.IsHard)
-		      this.m_audio.PlayTaunt(MiscSounds.XP_TAUNT);
+		      this.m_audio.PlayTaunt(GVAudio.TAUNT_HARD);
 		  };
 		  GLEvents.PlaylistDownloadTicked += delegate(float progress){
 		    this.m_popupDownload.Progress = progress;
@@ -654,17 +656,17 @@ namespace Quiz.GameView.States
       };
 		  GLEvents.ChallengeInitialized +=delegate(Challenge challenge) {
         // The standard theme is applied at once for solo games, and after 0.5 s for versus games.
-        float themeDelay = challenge.m_gameMode.Equals(Challenge.GameModes.SOLO) ? 0f : 0.5f;
+        float themeDelay = challenge.m_gameMode.Equals(ChallengeMode.SOLO) ? 0f : 0.5f;
 		    GVStatesManager.instance.CurrentChallenge = challenge;
 		    TimerUtil.instance.CreateDelay(themeDelay, delegate(){
 		      GVThemeManager.instance.CurrentTheme = "STD";
 		    });
-        this.m_audio.PlayTaunt(challenge.m_gameMode.Equals(Challenge.GameModes.SOLO)? MiscSounds.SOLO_TAUNT : MiscSounds.VERSUS_TAUNT);
+        this.m_audio.PlayTaunt(challenge.m_gameMode.Equals(ChallengeMode.SOLO)? GVAudio.TAUNT_SOLO : GVAudio.TAUNT_MULTI);
 		    switch(challenge.m_gameMode){
-		      case Challenge.GameModes.VERSUS:
-            GVViewsManager.instance.SwitchToView(GVViewKeys.CHALLENGE_FRIEND_SELECTION);
+		      case ChallengeMode.MULTIPLAYER:
+            GVViewsManager.instance.SwitchToView(GVViewKeys.FRIEND_SELECTION);
 		        break;
-		      case Challenge.GameModes.SOLO:
+		      case ChallengeMode.SOLO:
             ShowPlaylistSelection();
 		        break;
 		    }
@@ -698,7 +700,7 @@ namespace Quiz.GameView.States
         GVThemeManager.instance.CurrentTheme = challenge.m_playlist.m_theme;
         GVStatesManager.instance.CurrentChallenge = challenge;
 
-        this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(GVComponentKeys.VERSUS_MULTI) as GVVersusHeaderMulti;
+        this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(ComponentId.VERSUS_HEADER_MULTI) as GVVersusHeaderMulti;
         (this.m_currentVSHeader as GVVersusHeaderMulti).End(challenge.IsADraw(), challenge.DidIWin());
 
         GVViewsManager.instance.SwitchToView(challenge.IsADraw() ? GVViewKeys.CHALLENGE_DRAW : (challenge.DidIWin() ? GVViewKeys.CHALLENGE_VICTORY : GVViewKeys.CHALLENGE_LOSE));
@@ -731,7 +733,7 @@ namespace Quiz.GameView.States
           if(numCreated.Equals(5)){
             (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
             (this.m_popupMessage as GVPopupMessage).WaitingAction = "rate_app";
-            (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.RATE_APP, GVPopupMessage.STYLE_SUCCESS);
+            (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.RATE_APP, MessType.SUCCESS);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
           }
         }
@@ -754,11 +756,11 @@ namespace Quiz.GameView.States
         }
 
         TimerUtil.instance.CreateDelay(0.75f, delegate() {
-          this.m_audio.PlayTaunt(MiscSounds.ROUND_START);
+          this.m_audio.PlayTaunt(GVAudio.TAUNT_START);
         });
 
         TimerUtil.instance.CreateDelay(0.95f, delegate() {
-          this.m_audio.PlaySoundDesign(ChallengeAmbiance.STITCH);
+          this.m_audio.PlaySoundDesign(GVAudio.SOUNDDESIGN_321Bing);
         });
 
         TimerUtil.instance.CreateDelay(0.65f, delegate() {
@@ -815,26 +817,26 @@ namespace Quiz.GameView.States
           string popupKey = null;
           int tauntId = -1;
           switch(question.m_type){
-            case Question.MiniChallengeTypes.TAPTAP:
+            case MiniChallengeType.TAPTAP:
               popupKey = GVPopupKeys.MINIGAME_TAP;
-              tauntId = MiscSounds.TAPTAP_TAUNT;
+              tauntId = GVAudio.TAUNT_TAP;
               this.m_currentMiniChallenge = this.m_popupChallengeTap;
               break;
-            case Question.MiniChallengeTypes.YELL:
+            case MiniChallengeType.YELL:
               // This literal has to match the popup object name "MINIGAME_SHOUT" used in
               // VGetReferences.
               popupKey = "MINIGAME_SHOUT";
-              tauntId = MiscSounds.SHOUT_TAUNT;
+              tauntId = GVAudio.TAUNT_YELL;
               this.m_currentMiniChallenge = this.m_popupChallengeYell;
               break;
-            case Question.MiniChallengeTypes.SHAKE:
+            case MiniChallengeType.SHAKE:
               popupKey = GVPopupKeys.MINIGAME_SHAKE;
-              tauntId = MiscSounds.SHAKE_TAUNT;
+              tauntId = GVAudio.TAUNT_SHAKE;
               this.m_currentMiniChallenge = this.m_popupChallengeShake;
               break;
-            case Question.MiniChallengeTypes.SWIPE:
+            case MiniChallengeType.SWIPE:
               popupKey = GVPopupKeys.MINIGAME_SWIPE;
-              tauntId = MiscSounds.SWIPE_TAUNT;
+              tauntId = GVAudio.TAUNT_SWIPE;
               this.m_currentMiniChallenge = this.m_popupChallengeSwipe;
               break;
           }
@@ -886,15 +888,15 @@ namespace Quiz.GameView.States
 
         switch(errorCode)
         {
-          case WelritiaClient.Message.FromClient.ErrorCodes.OUTDATED_VERSION:
+          case ErrorCode.BAD_VERSION:
             (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
             (this.m_popupMessage as GVPopupMessage).WaitingAction = "update";
-            (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.UPDATE, GVPopupMessage.STYLE_SUCCESS);
+            (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.UPDATE, MessType.SUCCESS);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
             break;
           default:
-            (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INFORMATION;
-            (this.m_popupMessage as GVPopupMessage).SetMessage(errorCode, GVPopupMessage.STYLE_ERROR);
+            (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
+            (this.m_popupMessage as GVPopupMessage).SetMessage(errorCode, MessType.ERROR);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
             break;
         }
@@ -987,8 +989,8 @@ namespace Quiz.GameView.States
 		private void ShowPlaylistSelection()
 		{
 		  string vsheader = GVStatesManager.instance.CurrentChallenge.IsMultiPlayer() ? 
-		    GVComponentKeys.VERSUS_MULTI : 
-		    GVComponentKeys.VERSUS_SOLO;
+		    ComponentId.VERSUS_HEADER_MULTI : 
+		    ComponentId.VERSUS_HEADER_SOLO;
 
 		  if(this.m_currentVSHeader == null){
 		    this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(vsheader) as GVVersusHeaderAbstract;
@@ -999,7 +1001,7 @@ namespace Quiz.GameView.States
 
 		  this.m_currentVSHeader.PlaylistSelection = true;
 		  this.m_currentVSHeader.Refresh();
-		  GVViewsManager.instance.SwitchToView(GVViewKeys.CHALLENGE_PLAYLIST_SELECTION);
+		  GVViewsManager.instance.SwitchToView(GVViewKeys.PLAYLIST_SELECTION);
 		}
 		
 		/// <summary>
@@ -1009,7 +1011,7 @@ namespace Quiz.GameView.States
 		private void ShowTurnStart()
 		{
       if(this.m_currentVSHeader == null){
-        this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(GVComponentKeys.VERSUS_MULTI) as GVVersusHeaderMulti;
+        this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(ComponentId.VERSUS_HEADER_MULTI) as GVVersusHeaderMulti;
         this.m_currentVSHeader.Refresh();
       }
       this.m_currentVSHeader.PlaylistSelection = false;
@@ -1043,8 +1045,8 @@ namespace Quiz.GameView.States
 
     private void ShowErrorMessage(string errorLocalizedKey)
     {
-      (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INFORMATION;
-      (this.m_popupMessage as GVPopupMessage).SetMessage(errorLocalizedKey, GVPopupMessage.STYLE_ERROR);
+      (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
+      (this.m_popupMessage as GVPopupMessage).SetMessage(errorLocalizedKey, MessType.ERROR);
       GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
     }
 
@@ -1107,7 +1109,7 @@ namespace Quiz.GameView.States
         return;
 
       this.m_popupAchievements.Achievements = this.m_awaitingAchievements;
-      this.m_audio.PlayTaunt(MiscSounds.ACHIEV_TAUNT);
+      this.m_audio.PlayTaunt(GVAudio.TAUNT_ACHIEVEMENT);
       this.m_audio.PlayPeplum();
       GVPopupsManager.instance.ShowPopup(GVPopupKeys.ACHIEVEMENTS);
       // After 4 s this hides whatever popup is active at that moment, not necessarily the
@@ -1212,7 +1214,7 @@ namespace Quiz.GameView.States
       switch(action)
       {
         case "concede":
-          this.m_audio.PlayTaunt(MiscSounds.CONCEDE_TAUNT);
+          this.m_audio.PlayTaunt(GVAudio.TAUNT_CONCEDE);
           GLCommands.ConcedeChallenge();
           break;
         case "uninstall":

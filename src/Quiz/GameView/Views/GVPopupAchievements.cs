@@ -1,6 +1,5 @@
 using UnityEngine;
 using SOLLETRO;
-using SOLLETRO.Assets;
 using SOLLETRO.Utils;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using SOLLETRO.Utils;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 namespace Quiz.GameView.Views

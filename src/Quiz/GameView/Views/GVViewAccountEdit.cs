@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 
 using Quiz.GameView.States;
-using Quiz.GameView.Animations;
 using Quiz.GameView.Common;
 
 using SOLLETRO;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using Quiz.GameView.States;
-using Quiz.GameView.Animations;
 using Quiz.GameView.Common;
 
 using SOLLETRO.Utils;

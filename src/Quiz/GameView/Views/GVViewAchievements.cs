@@ -9,7 +9,6 @@ using SOLLETRO.Localization;
 
 using Quiz.GameView.States;
 using Quiz.GameView.Challenges;
-using Quiz.GameView.Popups;
 
 namespace Quiz.GameView.Views
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Quiz.GameView.States;
 using Quiz.GameView.Challenges;
 using SOLLETRO.Utils;
-using DG.Tweening;
 using Quiz.GameView.Audio;
 using Quiz.GameView.Themes;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
-using DG.Tweening;
 
 using Quiz.GameView.Challenges;
-using Quiz.GameView.Menu;
 using Quiz.GameView.States;
 using SOLLETRO.Utils;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SOLLETRO;
 using SOLLETRO.Utils;
 using Quiz.GameView.Challenges;
 using Quiz.GameView.States;

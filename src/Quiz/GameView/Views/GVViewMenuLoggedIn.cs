@@ -2,7 +2,6 @@ using SOLLETRO;
 using SOLLETRO.Localization;
 using SOLLETRO.Tween;
 using SOLLETRO.Utils;
-using HutongGames.PlayMaker;
 using Quiz.GameView.Challenges;
 using Quiz.GameView.States;
 using System;

@@ -1,6 +1,5 @@
 using SOLLETRO.Localization;
 using SOLLETRO.Utils;
-using Quiz.Assets.Internal.NativeDialogs;
 using Quiz.GameView.Common;
 using Quiz.GameView.States;
 using System.Collections.Generic;

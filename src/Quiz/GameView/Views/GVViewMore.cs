@@ -4,7 +4,6 @@ using Quiz.GameView.States;
 
 namespace Quiz.GameView.Views
 {
-    using Quiz.Assets.Internal.SharingServices.WhatsApp;
 
     public class GVViewMore : GVView
     {

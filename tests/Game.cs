@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+using UnityEngine;
+
+using Quiz.GameLogic.States;
+using QuizExample;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Quiz.Tests
+{
+    /// <summary>
+    /// One run of the program as the example starts it: the scene, its events in order, and
+    /// commands typed as the example reads them. Saved data go to a folder of the test's own.
+    /// </summary>
+    public class Game
+    {
+        public readonly List<KeyValuePair<string, object[]>> m_events = new List<KeyValuePair<string, object[]>>();
+
+        public GameObject m_scene;
+
+        private int m_cursor;
+
+        public static string NewDataPath()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "quiz-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        public Game(string dataPath)
+        {
+            Environment.SetEnvironmentVariable("QUIZ_DATA_PATH", dataPath);
+            EngineLoop.Reset();
+            m_scene = Scene.Create();
+            Scene.Listen(m_scene, (name, args) => m_events.Add(new KeyValuePair<string, object[]>(name, args)));
+            Step(1);
+        }
+
+        public void Run(string line)
+        {
+            Program.Run(m_scene.GetComponent<GLCommandsHandler>(), line);
+        }
+
+        public void Step(int frames, float delta = 0.05f)
+        {
+            for (int i = 0; i < frames; i++)
+                EngineLoop.Step(delta);
+        }
+
+        /// <summary>
+        /// Runs frames until the event is raised after the last one waited for, and gives its
+        /// arguments; fails after the given game seconds.
+        /// </summary>
+        public object[] WaitFor(string name, float seconds = 10f)
+        {
+            for (float time = 0f; time <= seconds; time += 0.05f)
+            {
+                for (; m_cursor < m_events.Count; m_cursor++)
+                {
+                    if (m_events[m_cursor].Key == name)
+                        return m_events[m_cursor++].Value;
+                }
+                EngineLoop.Step(0.05f);
+                Thread.Sleep(2);
+            }
+            throw new Xunit.Sdk.XunitException("No " + name + " within " + seconds + "s; events: " + string.Join(", ", m_events.ConvertAll(e => e.Key)));
+        }
+
+        public bool Raised(string name)
+        {
+            return m_events.Exists(e => e.Key == name);
+        }
+    }
+}
