@@ -1,5 +1,5 @@
 // Stand-in for the game server: the playlist packs, read from Data/Playlists/<CODE>/ (metadata.txt,
-// playlist.txt holding the Playlist JSON, Tracks/<id>), listed by get_playlists, located by
+// playlist.txt holding the Playlist JSON, Tracks/<id>.mp3), listed by get_playlists, located by
 // load_playlist and served zipped (holding the <CODE>/ folder) at GET /playlists/<CODE>.zip.
 using System.Collections.Generic;
 using System.IO;

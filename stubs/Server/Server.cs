@@ -274,8 +274,6 @@ namespace QuizServer
 
         private static void Answer(HttpListenerContext context, int status, string contentType, byte[] content)
         {
-            // No kept-alive connection: one left open would outlive a restart of the listener.
-            context.Response.KeepAlive = false;
             context.Response.StatusCode = status;
             context.Response.ContentType = contentType;
             context.Response.ContentLength64 = content.Length;
