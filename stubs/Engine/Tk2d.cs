@@ -115,7 +115,7 @@ public class tk2dUITextInput : MonoBehaviour
 
     public tk2dTextMesh emptyDisplayLabel;
 
-    public string Text { get; set; }
+    public string Text { get; set; } = string.Empty;
 
     public string emptyDisplayText { get; set; }
 

@@ -225,9 +225,13 @@ namespace SOLLETRO.Network
             }
 
             int errorCode = ErrorCodeOf(response);
-            if (errorCode == ErrorCode.RESOURCE_UNAUTHORIZED && request.m_action != NetworkAction.REFRESH_TOKEN)
+            if (errorCode == ErrorCode.RESOURCE_UNAUTHORIZED)
             {
-                VRefreshToken(request);
+                // A refused refresh token is left to the refresh itself, which signs in again.
+                if (request.m_action == NetworkAction.REFRESH_TOKEN)
+                    request.m_errorCallback(response);
+                else
+                    VRefreshToken(request);
                 return;
             }
 
