@@ -7,6 +7,7 @@ using UnityEngine;
 
 using Quiz.GameLogic.States;
 using QuizExample;
+using QuizServer;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -23,6 +24,23 @@ namespace Quiz.Tests
         public GameObject m_scene;
 
         private int m_cursor;
+
+        static Game()
+        {
+            // Two cores: without spare pool threads the server's and the client's requests stall.
+            ThreadPool.SetMinThreads(32, 32);
+        }
+
+        /// <summary>
+        /// Starts the server stand-in on a free port and points QUIZ_SERVER at it.
+        /// </summary>
+        public static Server StartServer()
+        {
+            Server server = new Server();
+            server.Start(Server.FreePort());
+            Environment.SetEnvironmentVariable("QUIZ_SERVER", "http://127.0.0.1:" + server.Port);
+            return server;
+        }
 
         public static string NewDataPath()
         {
@@ -65,7 +83,7 @@ namespace Quiz.Tests
                         return m_events[m_cursor++].Value;
                 }
                 EngineLoop.Step(0.05f);
-                Thread.Sleep(2);
+                Thread.Sleep(5);
             }
             throw new Xunit.Sdk.XunitException("No " + name + " within " + seconds + "s; events: " + string.Join(", ", m_events.ConvertAll(e => e.Key)));
         }
