@@ -120,6 +120,10 @@ namespace QuizExample
             {
                 if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum)
                     text += " " + (value ?? "null");
+                else if (value is UnityEngine.Object)
+                    text += " " + ((UnityEngine.Object)value).name;
+                else if (value is AuthenticatedEventArgs)
+                    text += Describe(new object[] { ((AuthenticatedEventArgs)value).Player, ((AuthenticatedEventArgs)value).IsNew });
                 else
                     text += " " + JSONCoder.Serialize(value, string.Empty, null);
             }

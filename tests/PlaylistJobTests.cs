@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading;
+
+using Xunit;
+
+using SOLLETRO.Security;
+using SOLLETRO.Utils;
+using Quiz.GameLogic.States;
+using QuizServer;
+
+namespace Quiz.Tests
+{
+    /// <summary>
+    /// The server's playlist packs (EL1, RK1, and JZ1 locked behind an achievement): listed,
+    /// downloaded, cancelled, removed, updated, and needed by a challenge.
+    /// </summary>
+    public class PlaylistJobTests
+    {
+        private static void Until(Game game, Func<bool> condition)
+        {
+            for (int i = 0; !condition(); i++)
+            {
+                Assert.True(i < 400, "Timed out; events: " + string.Join(", ", game.m_events.Select(e => e.Key)));
+                game.Step(1);
+                Thread.Sleep(5);
+            }
+        }
+
+        /// <summary>
+        /// Runs the command, then frames until a PlaylistsChanged raised after it lists BI1 and
+        /// the server's three packs (every event carries the manager's one list).
+        /// </summary>
+        private static List<Playlist> Listed(Game game, string command)
+        {
+            int before = game.m_events.Count;
+            game.Run(command);
+            List<Playlist> playlists = null;
+            Until(game, () => (playlists = game.m_events.Skip(before).Where(e => e.Key == "PlaylistsChanged").Select(e => (List<Playlist>)e.Value[0]).LastOrDefault()) != null && playlists.Count == 4);
+            return playlists;
+        }
+
+        private static string Folder(string data, string code)
+        {
+            return Path.Combine(data, "Playlists", code);
+        }
+
+        [Fact]
+        public void RefreshListsBI1ThenTheServerPacksWithTheLockedOneLast()
+        {
+            Server server = Game.StartServer();
+            Game game = new Game(Game.NewDataPath());
+            List<Playlist> playlists = Listed(game, "RefreshPlaylists false");
+            Assert.Equal(new[] { "BI1", "EL1", "RK1", "JZ1" }, playlists.Select(p => p.m_code));
+            Assert.Equal(new[] { true, false, false, false }, playlists.Select(p => p.m_downloaded));
+            Assert.Equal(new[] { false, false, false, true }, playlists.Select(p => p.m_locked));
+            server.Stop();
+        }
+
+        [Fact]
+        public void AnInstalledPackIsEncryptedListedAndPlayedFromItsFiles()
+        {
+            Server server = Game.StartServer();
+            string data = Game.NewDataPath();
+            Game game = new Game(data);
+            Listed(game, "RefreshPlaylists false");
+            List<Playlist> playlists = Listed(game, "InstallPlaylist RK1");
+            Assert.Equal("RK1", ((Playlist)game.WaitFor("PlaylistDownloadStarted")[0]).m_code);
+            Assert.Equal(PlaylistDownloadState.DOWNLOADING, game.WaitFor("PlaylistDownloadStateChanged")[0]);
+            Assert.Equal(0f, game.WaitFor("PlaylistDownloadTicked")[0]);
+            Assert.Equal(PlaylistDownloadState.EXTRACTING, game.WaitFor("PlaylistDownloadStateChanged")[0]);
+            Assert.Equal(1f, game.m_events.Last(e => e.Key == "PlaylistDownloadTicked").Value[0]);
+            game.WaitFor("PlaylistDownloadEnded");
+            Assert.Equal(new[] { "BI1", "RK1", "EL1", "JZ1" }, playlists.Select(p => p.m_code));
+            Assert.True(playlists[1].m_downloaded);
+
+            string folder = Folder(data, "RK1");
+            Playlist saved = (Playlist)JSONCoder.Deserialize(Encrypter.Decrypt(File.ReadAllText(Path.Combine(folder, "playlist.txt"))), new Playlist());
+            Assert.Equal(Convert.ToHexString(MD5.HashData(File.ReadAllBytes(Path.Combine(folder, "metadata.txt")))), saved.m_dataChecksum);
+
+            game.Run("InitializeAGame 0");
+            game.Run("SelectPlaylist RK1");
+            game.Run("LoadChallenge");
+            Round round = (Round)game.WaitFor("RoundLoaded")[0];
+            Assert.False(game.Raised("ClipNotFoundError"));
+            Assert.StartsWith(folder, round.m_questions[0].m_track.m_path);
+            game.Run("StartRound");
+            game.Run("AnswerQuestion " + ((Question)game.WaitFor("QuestionChanged")[0]).m_answer);
+            Assert.True((bool)game.WaitFor("QuestionAnswered")[1]);
+            server.Stop();
+        }
+
+        [Fact]
+        public void CancelDownloadStopsTheDownloadUnderWay()
+        {
+            Server server = Game.StartServer();
+            string data = Game.NewDataPath();
+            Game game = new Game(data);
+            Listed(game, "RefreshPlaylists false");
+            game.Run("InstallPlaylist EL1");
+            game.WaitFor("PlaylistDownloadStarted");
+            // In the frame the download starts, before the manager polls it.
+            game.Run("CancelDownload");
+            game.WaitFor("PlaylistDownloadCancelled");
+            game.Step(40);
+            Assert.False(game.Raised("PlaylistDownloadEnded"));
+            Assert.False(Directory.Exists(Folder(data, "EL1")));
+            server.Stop();
+        }
+
+        [Fact]
+        public void RemovePlaylistDeletesThePackButNotBI1()
+        {
+            Server server = Game.StartServer();
+            string data = Game.NewDataPath();
+            Game game = new Game(data);
+            Listed(game, "RefreshPlaylists false");
+            Listed(game, "InstallPlaylist RK1");
+            game.Run("RemovePlaylist BI1");
+            List<Playlist> playlists = Listed(game, "RemovePlaylist RK1");
+            Assert.False(Directory.Exists(Folder(data, "RK1")));
+            Assert.Equal(new[] { "BI1", "EL1", "RK1", "JZ1" }, playlists.Select(p => p.m_code));
+            Assert.False(playlists[2].m_downloaded);
+            server.Stop();
+        }
+
+        [Fact]
+        public void ANewerVersionMakesThePackObsoleteAndAlteredMetadataLeavesItOut()
+        {
+            Server server = Game.StartServer();
+            string data = Game.NewDataPath();
+            Game game = new Game(data);
+            Listed(game, "RefreshPlaylists false");
+            Listed(game, "InstallPlaylist RK1");
+            server.RaisePackVersion("RK1");
+            // The catalogue is cached for five seconds.
+            game.Step(120);
+            Playlist installed = Listed(game, "RefreshPlaylists false").Single(p => p.m_code == "RK1");
+            Assert.True(installed.m_downloaded && installed.m_obsolete);
+
+            File.AppendAllText(Path.Combine(Folder(data, "RK1"), "metadata.txt"), "Someone;Something;RK1099;1999;rock;g;e\n");
+            Playlist listed = Listed(game, "RefreshPlaylists false").Single(p => p.m_code == "RK1");
+            Assert.False(listed.m_downloaded);
+            server.Stop();
+        }
+
+        [Fact]
+        public void AChallengeOnAPackNotInstalledNeedsItAndLoadsOnceItIs()
+        {
+            Server server = Game.StartServer();
+            string a = Game.NewDataPath(), b = Game.NewDataPath();
+            SignIn(b, "SaveAccount pat pat@quiz.test secret True");
+
+            // Kim plays his first turn on RK1 against Pat, the only other player.
+            Game game = SignIn(a, "SaveAccount kim kim@quiz.test secret True");
+            Listed(game, "RefreshPlaylists false");
+            Listed(game, "InstallPlaylist RK1");
+            UnityEngine.Random.InitState(1);
+            game.Run("InitializeAGame 1");
+            game.Run("SelectARandomGuy");
+            game.WaitFor("OpponentSelected");
+            game.Run("SelectPlaylist RK1");
+            Challenge challenge = (Challenge)game.WaitFor("ChallengeReady")[0];
+            game.Run("LoadChallenge");
+            game.WaitFor("RoundLoaded");
+            game.Run("StartRound");
+            for (int number = 1; number <= 5; number++)
+            {
+                game.Run("AnswerQuestion " + ((Question)game.WaitFor("QuestionChanged")[0]).m_answer);
+                game.WaitFor("QuestionAnswered", 30f);
+            }
+            game.WaitFor("RoundEnded");
+            game.Run("LeaveChallenge");
+            Until(game, () => challenge.m_id > 0);
+
+            game = SignIn(b, "Login pat secret");
+            Listed(game, "RefreshPlaylists false");
+            game.Run("EnterChallenge " + challenge.m_id);
+            Assert.True(((Challenge)game.WaitFor("ChallengeReady")[0]).m_playlistNeeded);
+            game.Run("LoadChallenge");
+            Listed(game, "InstallPlaylist RK1");
+            Assert.False(game.Raised("RoundLoaded"));
+            game.Run("LoadChallenge");
+            game.WaitFor("RoundLoaded");
+            Assert.False(game.Raised("ClipNotFoundError"));
+            server.Stop();
+        }
+
+        /// <summary>
+        /// A launch with the player signed in by the command (SaveAccount or Login).
+        /// </summary>
+        private static Game SignIn(string data, string command)
+        {
+            Game game = new Game(data);
+            game.Run(command);
+            game.WaitFor("Authenticated");
+            game.WaitFor("ChallengesListChanged");
+            return game;
+        }
+    }
+}

@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+using UnityEngine;
+using Xunit;
+
+using Quiz.GameLogic.Challenges;
+using Quiz.GameLogic.States;
+using QuizServer;
+
+namespace Quiz.Tests
+{
+    /// <summary>
+    /// Leaderboards, achievements, sharing, metrics and what survives a restart, typed as into the
+    /// example against the server stand-in. Two accounts take turns in one launch (Logout, Login),
+    /// answering at once.
+    /// </summary>
+    public class ProgressJobTests : IDisposable
+    {
+        private readonly Server m_server = Game.StartServer();
+
+        public void Dispose()
+        {
+            m_server.Stop();
+            Environment.SetEnvironmentVariable("QUIZ_SERVER", null);
+        }
+
+        [Fact]
+        public void GetLeaderboardGivesRowsSortedByScoreAndMyRankWithMyLogin()
+        {
+            Game game = SignUp(Game.NewDataPath(), "bob", "alice");
+            NewChallenge(game);
+            int score = PlayRound(game, true).GetRoundScoreOf(1);
+            Leave(game, "save_challenge");
+
+            foreach (string board in Enum.GetNames(typeof(Leaderboard)).Append("BI1"))
+            {
+                game.Run("GetLeaderboard " + board);
+                object[] ranks = game.WaitFor("RanksReceived");
+                List<Rank> top = (List<Rank>)ranks[0];
+                Assert.Equal(2, top.Count);
+                Assert.Equal(top.OrderByDescending(r => r.m_score), top);
+                Assert.Equal("alice", ((Rank)ranks[1]).m_login);
+                if (board == "AT_SCORE" || board == "PE_SCORE" || board == "BI1")
+                    Assert.Equal(new[] { "alice", "bob" }, top.Select(r => r.m_login));
+                if (board == "AT_SCORE")
+                    Assert.Equal(score, top[0].m_score);
+            }
+        }
+
+        [Fact]
+        public void AchievementsShowProgressAndUnlockOnceWithAFinishedChallenge()
+        {
+            Game game = SignUp(Game.NewDataPath(), "bob", "alice");
+            List<Achievement> catalogue = (List<Achievement>)game.m_events.Last(e => e.Key == "AchievementsListChanged").Value[0];
+            Assert.Equal(11, catalogue.Count);
+            Assert.All(catalogue, a => Assert.False(a.m_unlocked));
+            Achievement avatar = catalogue.Single(a => a.m_id == 2);
+            Assert.Equal("3 victories ", avatar.m_how);
+            Assert.Equal("Avatar: " + Avatar.GetAvatarByLevel(1).m_name, avatar.m_what);
+            Achievement playlist = catalogue.Single(a => a.m_id == 10);
+            Assert.Equal("1 challenge played ", playlist.m_how);
+            Assert.Equal("Playlist: " + GLPlaylistsManager.instance.GetPlaylistByCode("JZ1").m_name, playlist.m_what);
+
+            // Alice loses every round to bob, who ends the challenge.
+            NewChallenge(game);
+            PlayRound(game, false);
+            Leave(game, "save_challenge");
+            for (int turn = 2; turn <= 6; turn++)
+            {
+                EnterMyTurn(game, turn % 2 == 0 ? "bob" : "alice");
+                PlayRound(game, turn % 2 == 0);
+                if (turn < 6)
+                    Leave(game, "finish_round");
+            }
+            Assert.True(game.Raised("ChallengeEnded"));
+            Assert.True(Jz1(game).m_locked);
+            int before = game.m_events.Count;
+            Leave(game, "finish_round");
+            List<Achievement> unlocked = (List<Achievement>)game.WaitFor("AchievementsUnlocked")[0];
+            Assert.Equal(new[] { 1, 10 }, unlocked.Select(a => a.m_id).OrderBy(id => id));
+            Assert.False(Jz1(game).m_locked);
+            game.Run("RefreshChallenges");
+            game.WaitFor("ChallengesListChanged");
+            game.Step(10);
+            Assert.Single(game.m_events.Skip(before), e => e.Key == "AchievementsUnlocked");
+            Player bob = (Player)game.m_events.Last(e => e.Key == "ProfileChanged").Value[0];
+            Assert.Equal("avatar-0", bob.m_avatar.m_sprite);
+            catalogue = (List<Achievement>)game.m_events.Last(e => e.Key == "AchievementsListChanged").Value[0];
+            Assert.Equal(1f / 3f, catalogue.Single(a => a.m_id == 2).m_progress, 3);
+        }
+
+        [Fact]
+        public void FBShareAndTwitterShareSendTheLocalizedDrawVictoryOrDefeatText()
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Environment.SetEnvironmentVariable("FB_USER_ID", "fb-alice");
+            Environment.SetEnvironmentVariable("FB_ACCESS_TOKEN", "fb-token");
+            Game game = SignUp(Game.NewDataPath(), "bob", "alice");
+            Console.SetOut(output);
+            try
+            {
+                // Facebook is signed in first, once.
+                NewChallenge(game);
+                game.Run("FBShare");
+                Assert.Contains(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
+                Assert.Contains("linkName=\"A draw on the music quiz!\" linkDescription=\"bob and I both scored 0 on the playlist ", output.ToString());
+
+                int score = PlayRound(game, true).GetRoundScoreOf(1);
+                game.Run("FBShare");
+                game.Run("TwitterShare");
+                Assert.Contains("linkName=\"I won on the music quiz!\" linkDescription=\"I beat bob " + score + " to 0 on the playlist ", output.ToString());
+                Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=I+beat+bob+" + score + "+to+0+on+", output.ToString());
+                Assert.Single(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
+                Leave(game, "save_challenge");
+
+                EnterMyTurn(game, "bob");
+                PlayRound(game, false);
+                game.Run("FBShare");
+                game.Run("TwitterShare");
+                Assert.Contains("linkName=\"I lost on the music quiz...\" linkDescription=\"alice beat me " + score + " to 0 on the playlist ", output.ToString());
+                Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=alice+beat+me+" + score + "+to+0+on+", output.ToString());
+            }
+            finally
+            {
+                Console.SetOut(console);
+                game.Run("Logout");
+                Environment.SetEnvironmentVariable("FB_USER_ID", null);
+                Environment.SetEnvironmentVariable("FB_ACCESS_TOKEN", null);
+            }
+        }
+
+        [Fact]
+        public void LogViewAndAndroidActiveBluetoothAreWrittenOut()
+        {
+            TextWriter console = Console.Out, errors = Console.Error;
+            StringWriter output = new StringWriter();
+            Game game = new Game(Game.NewDataPath());
+            Console.SetOut(output);
+            Console.SetError(output);
+            try
+            {
+                game.Run("LogView HOME");
+                game.Run("AndroidActiveBluetooth");
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Console.SetError(errors);
+            }
+            Assert.Contains("METRICS: view HOME.", output.ToString());
+            Assert.Contains("AndroidJava ch.calraria.dtqnativeplugin.MyMainActivity.mContext.activeBluetooth()", output.ToString());
+        }
+
+        [Fact]
+        public void PauseAndExitSaveWhatTheNextLaunchRestoresAndSends()
+        {
+            string data = Game.NewDataPath();
+            string[] files = { DataFile.CHALLENGES, DataFile.PLAYER, DataFile.CHALLENGES_BUFFER, DataFile.ACCOUNTS_BUFFER };
+            Game game = SignUp(data, "bob", "alice");
+            NewChallenge(game);
+            PlayRound(game, true);
+
+            // The server goes down: the new challenge's save waits in the buffer.
+            m_server.Stop();
+            game.Run("LeaveChallenge");
+            game.WaitFor("NetworkError");
+            game.Run("pause");
+            Assert.All(files, f => Assert.True(File.Exists(Path.Combine(data, f))));
+            Assert.Contains("save_challenge", File.ReadAllText(Path.Combine(data, DataFile.CHALLENGES_BUFFER)));
+            Assert.Contains("\"alice\"", File.ReadAllText(Path.Combine(data, DataFile.PLAYER)));
+            Assert.Contains("\"bob\"", File.ReadAllText(Path.Combine(data, DataFile.CHALLENGES)));
+            foreach (string file in files)
+                File.Delete(Path.Combine(data, file));
+            game.Run("resume");
+            game.Run("Exit");
+            Assert.True(Application.quitRequested);
+            Assert.All(files, f => Assert.True(File.Exists(Path.Combine(data, f))));
+
+            // Next launch, server back: alice signs in, her saved challenge is listed, and the
+            // queued save reaches the server, where bob finds his turn.
+            m_server.Start(m_server.Port);
+            Game next = new Game(data);
+            Assert.Equal("alice", ((Player)next.WaitFor("ProfileChanged")[0]).m_login);
+            next.WaitFor("Authenticated");
+            List<Challenge> challenges = (List<Challenge>)next.WaitFor("ChallengesListChanged")[0];
+            Assert.Contains(challenges, c => c.m_id == -1 && c.Opponent.m_login == "bob");
+            Challenge mine = EnterMyTurn(next, "bob");
+            Assert.Equal("alice", mine.Opponent.m_login);
+        }
+
+        /// <summary>
+        /// A first launch, the accounts created one after the other; the last stays signed in.
+        /// </summary>
+        private static Game SignUp(string data, params string[] logins)
+        {
+            Game game = new Game(data);
+            game.WaitFor("Unauthenticated");
+            foreach (string login in logins)
+            {
+                if (login != logins[0])
+                {
+                    game.Run("Logout");
+                    game.WaitFor("Unauthenticated");
+                }
+                game.Run("SaveAccount " + login + " " + login + "@example.org pw true");
+                game.WaitFor("Authenticated");
+                game.WaitFor("ChallengesListChanged");
+            }
+            return game;
+        }
+
+        /// <summary>
+        /// Signs the player in and enters the challenge whose turn is his.
+        /// </summary>
+        private static Challenge EnterMyTurn(Game game, string login)
+        {
+            game.Run("Logout");
+            game.WaitFor("Unauthenticated");
+            game.Run("Login " + login + " pw");
+            game.WaitFor("Authenticated");
+            Challenge mine = ((List<Challenge>)game.WaitFor("ChallengesListChanged")[0]).First(c => c.IsMyTurn());
+            game.Run("EnterChallenge " + mine.m_id);
+            game.WaitFor("ChallengeReady");
+            return mine;
+        }
+
+        private static void NewChallenge(Game game)
+        {
+            game.Run("InitializeAGame 1");
+            game.Run("SelectARandomGuy");
+            game.WaitFor("OpponentSelected");
+            game.Run("SelectPlaylist BI1");
+            game.WaitFor("ChallengeReady");
+        }
+
+        private static Playlist Jz1(Game game)
+        {
+            return ((List<Playlist>)game.m_events.Last(e => e.Key == "PlaylistsChanged").Value[0]).Single(p => p.m_code == "JZ1");
+        }
+
+        /// <summary>
+        /// Loads and plays the current round, each question answered at once, right or wrong.
+        /// </summary>
+        private static Round PlayRound(Game game, bool right)
+        {
+            game.Run("LoadChallenge");
+            game.WaitFor("RoundLoaded");
+            game.Run("StartRound");
+            for (int number = 1; number <= 5; number++)
+            {
+                Question question = (Question)game.WaitFor("QuestionChanged")[0];
+                game.Run("AnswerQuestion " + (right ? question.m_answer : question.m_option2));
+                game.WaitFor("QuestionAnswered", 30f);
+            }
+            return (Round)game.WaitFor("RoundEnded")[0];
+        }
+
+        /// <summary>
+        /// Leaves the challenge and runs frames until the server has answered its action.
+        /// </summary>
+        private static object[] Leave(Game game, string action)
+        {
+            bool answered = false;
+            ResponseHandler handler = response => answered |= response.m_what == action;
+            GLChallengesNetwork.instance.ResponseReceived += handler;
+            game.Run("LeaveChallenge");
+            object[] left = game.WaitFor("ChallengeLeft");
+            for (int i = 0; i < 200 && !answered; i++)
+            {
+                game.Step(1);
+                Thread.Sleep(10);
+            }
+            GLChallengesNetwork.instance.ResponseReceived -= handler;
+            Assert.True(answered, "No answer to " + action);
+            return left;
+        }
+    }
+}

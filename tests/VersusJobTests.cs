@@ -1,0 +1,337 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+using UnityEngine;
+using Xunit;
+
+using Quiz.GameLogic.Accounts;
+using Quiz.GameLogic.Challenges;
+using QuizServer;
+
+namespace Quiz.Tests
+{
+    /// <summary>
+    /// Versus challenges between accounts on the server stand-in, each player in his own launch
+    /// of the program, one after the other.
+    /// </summary>
+    public class VersusJobTests
+    {
+        [Fact]
+        public void AVersusIsCreatedSavedAndPlayedByTurnsToItsEnd()
+        {
+            Server server = Game.StartServer();
+            string a = Game.NewDataPath(), b = Game.NewDataPath();
+            SignUp(Game.NewDataPath(), "carol");
+            SignUp(b, "bob");
+            long bobId = Id();
+            Game game = SignUp(a, "alice");
+            game.Run("AddFriend " + bobId);
+            game.WaitFor("FriendAdded");
+            game.Run("InitializeAGame 1");
+            game.Run("SelectFriend 999");
+            game.WaitFor("ChallengeAborted");
+
+            Random.InitState(2);
+            Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
+            Assert.Equal(bobId, challenge.m_player2.m_id);
+            Leave(game, "save_challenge");
+            long id = challenge.m_id;
+            Assert.True(id > 0);
+            game.Run("InitializeAGame 1");
+            game.Run("SelectFriend " + bobId);
+            game.WaitFor("ChallengeAborted");
+
+            // Bob's turn, highlighted: it changed after his previous sign-in.
+            game = SignIn(b, "bob");
+            Challenge received = Challenges(game).Single();
+            Assert.Equal(id, received.m_id);
+            Assert.True(received.IsMyTurn() && received.m_highlighted);
+            // The random opponent is Carol: Alice has an unfinished challenge against him.
+            Challenge random = NewVersus(game, "SelectARandomGuy", 5);
+            Assert.Equal("carol", random.m_player2.m_login);
+            Leave(game, "save_challenge");
+            game.Run("RefreshChallenges");
+            game.WaitFor("ChallengesListChanged");
+            Assert.Equal(new[] { id, random.m_id }, Challenges(game).Select(c => c.m_id));
+
+            Turn(game, id, 2);
+            for (int round = 2; round <= 3; round++)
+            {
+                Turn(SignIn(a, "alice"), id, 5);
+                game = SignIn(b, "bob");
+                Turn(game, id, 2);
+            }
+            Challenge ended = (Challenge)Last(game, "ChallengeEnded")[0];
+            Assert.Equal(1500, ended.GetChallengeScoreOf(1));
+            Assert.Equal(600, ended.GetChallengeScoreOf(2));
+            Player bob = (Player)Last(game, "ProfileChanged")[0];
+            Assert.Equal((1, 600), (bob.m_defeats, bob.m_highscore));
+
+            game = SignIn(a, "alice");
+            Assert.True(Challenges(game).Single().m_ended);
+            Player alice = (Player)Last(game, "ProfileChanged")[0];
+            Assert.Equal((1, 1500), (alice.m_victories, alice.m_highscore));
+            game.Run("EnterChallenge " + id);
+            Assert.Equal(id, ((Challenge)game.WaitFor("ChallengeEntered")[0]).m_id);
+            server.Stop();
+        }
+
+        [Fact]
+        public void PokeTauntConcedeAndRevenge()
+        {
+            Server server = Game.StartServer();
+            string a = Game.NewDataPath(), b = Game.NewDataPath();
+            SignUp(b, "bob");
+            long bobId = Id();
+            Game game = SignUp(a, "alice");
+            long aliceId = Id();
+            game.Run("AddFriend " + bobId);
+            game.WaitFor("FriendAdded");
+            Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
+            // Sent with the leave; then the opponent is poked once, the second poke is not sent.
+            RunUntilAnswered(game, "Taunt Beat that", "save_challenge");
+            RunUntilAnswered(game, "Poke " + challenge.m_id, "poke");
+            game.Run("Poke " + challenge.m_id);
+            RunUntilAnswered(game, "RefreshChallenges", "refresh_data");
+
+            game = SignIn(b, "bob");
+            Challenge received = Challenges(game).Single();
+            Assert.Equal("Beat that", received.m_tauntMessage);
+            Assert.True(received.m_poked);
+            Assert.Equal(challenge.m_version + 1, received.m_version);
+            // Nothing pending: the taunt goes alone, then he leaves.
+            game.Run("EnterChallenge " + received.m_id);
+            game.WaitFor("ChallengeReady");
+            RunUntilAnswered(game, "Taunt Never", "send_taunt");
+            game.WaitFor("ChallengeLeft");
+            game.Run("EnterChallenge " + received.m_id);
+            game.WaitFor("ChallengeReady");
+            game.Run("ConcedeChallenge");
+            game.WaitFor("ChallengeLeft");
+            game.WaitFor("ChallengesListChanged");
+            Assert.True(Challenges(game).Single().m_ended);
+            game.Run("Revenge " + received.m_id);
+            Assert.Equal(aliceId, ((Player)game.WaitFor("OpponentSelected")[0]).m_id);
+            game.Run("SelectPlaylist BI1");
+            Assert.Equal(aliceId, ((Challenge)game.WaitFor("ChallengeReady")[0]).m_player2.m_id);
+
+            game = SignIn(a, "alice");
+            received = Challenges(game).Single();
+            Assert.True(received.m_ended);
+            Assert.Equal("Never", received.m_tauntMessage);
+            Assert.Equal(1, ((Player)Last(game, "ProfileChanged")[0]).m_victories);
+            server.Stop();
+        }
+
+        /// The seeds make the first question of the challenge a mini-game of that type.
+        [Theory]
+        [InlineData(58, "taptap", 4.2f)]
+        [InlineData(35, "yell", 12.0412f)]
+        [InlineData(125, "shake", 1.5f)]
+        [InlineData(102, "swipe", 15f)]
+        public void AMiniGameQuestionScoresItsInput(int seed, string type, float expected)
+        {
+            Server server = Game.StartServer();
+            SignUp(Game.NewDataPath(), "bob");
+            Game game = SignUp(Game.NewDataPath(), "alice");
+            game.Run("InitializeAGame 1");
+            game.Run("SelectARandomGuy");
+            game.WaitFor("OpponentSelected");
+            Random.InitState(seed);
+            game.Run("SelectPlaylist BI1");
+            game.Run("LoadChallenge");
+            Round round = (Round)game.WaitFor("RoundLoaded")[0];
+            game.Run("StartRound");
+            Question question = (Question)game.WaitFor("QuestionChanged")[0];
+            Assert.Equal(type, question.m_type);
+            switch (type)
+            {
+            case "taptap":
+                // 1.4 a tap.
+                for (int i = 0; i < 3; i++)
+                    game.Run("MiniTap");
+                break;
+            case "yell":
+                // Above 0.2: twice the decibels over 0.4, between 1 and 12; 0.1 gives nothing.
+                game.Run("MiniYell 0.1");
+                game.Run("MiniYell 0.8");
+                break;
+            case "shake":
+                // A window of 0.1 s that saw shakes gives 1.5.
+                game.Run("MiniShake");
+                game.Step(3);
+                game.Run("MiniShake");
+                break;
+            case "swipe":
+                // 20 a metre.
+                game.Run("MiniSwipe 0.5");
+                game.Run("MiniSwipe 0.25");
+                break;
+            }
+            object[] changed = Last(game, "MiniScoreChanged");
+            Assert.Equal(type, changed[0]);
+            Assert.Equal(expected, (float)changed[1], 3);
+            game.Step(520);
+            object[] answered = game.WaitFor("QuestionAnswered");
+            Assert.Equal(true, answered[0]);
+            Assert.Equal(Mathf.CeilToInt(expected), answered[2]);
+            Assert.Equal(Mathf.CeilToInt(expected), round.GetRoundScoreOf(1));
+            server.Stop();
+        }
+
+        [Fact]
+        public void APauseBuffersTheRoundAResumeCancelsItAndAKilledProgramSendsItAtTheNextSignIn()
+        {
+            Server server = Game.StartServer();
+            string a = Game.NewDataPath(), b = Game.NewDataPath();
+            SignUp(b, "bob");
+            long bobId = Id();
+            Game game = SignUp(a, "alice");
+            game.Run("AddFriend " + bobId);
+            game.WaitFor("FriendAdded");
+            Random.InitState(2);
+            Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
+            Leave(game, "save_challenge");
+
+            game = SignIn(b, "bob");
+            game.Run("EnterChallenge " + challenge.m_id);
+            game.WaitFor("ChallengeReady");
+            game.Run("LoadChallenge");
+            game.WaitFor("RoundLoaded");
+            game.Run("StartRound");
+            game.Run("AnswerQuestion " + ((Question)game.WaitFor("QuestionChanged")[0]).m_answer);
+            game.WaitFor("QuestionChanged");
+            game.Run("pause");
+            Assert.Equal("finish_round", GLChallengesNetwork.instance.BufferQueue.Single().m_action);
+            // Locked: 30 s pass and the question does not run out.
+            game.Step(600);
+            Assert.Single(game.m_events, e => e.Key == "QuestionAnswered");
+            game.Run("resume");
+            Assert.Empty(GLChallengesNetwork.instance.BufferQueue);
+            // The question running at the pause ends as timed out.
+            Assert.Equal(0, game.WaitFor("QuestionAnswered")[2]);
+            game.WaitFor("QuestionChanged");
+            game.Run("pause");
+
+            // Killed while paused: the next launch signs him in and sends the round.
+            game = new Game(b);
+            RunUntilAnswered(game, null, "finish_round");
+            game = SignIn(a, "alice");
+            challenge = Challenges(game).Single();
+            Assert.Equal(1, challenge.m_currentRoundIndex);
+            Assert.Equal(100, challenge.m_player2Score);
+            Assert.True(challenge.IsMyTurn());
+            server.Stop();
+        }
+
+        private static Game SignUp(string data, string login)
+        {
+            Game game = new Game(data);
+            game.Run("SaveAccount " + login + " " + login + "@quiz.test secret True");
+            game.WaitFor("Authenticated");
+            game.WaitFor("ChallengesListChanged");
+            return game;
+        }
+
+        private static long Id()
+        {
+            return GLProfileManager.instance.Profile.m_id;
+        }
+
+        /// <summary>
+        /// A new launch of a player who signed in before.
+        /// </summary>
+        private static Game SignIn(string data, string login)
+        {
+            Game game = new Game(data);
+            game.Run("Login " + login + " secret");
+            game.WaitFor("Authenticated");
+            game.WaitFor("ChallengesListChanged");
+            return game;
+        }
+
+        /// <summary>
+        /// The list as the last ChallengesListChanged gave it.
+        /// </summary>
+        private static List<Challenge> Challenges(Game game)
+        {
+            return new List<Challenge>((List<Challenge>)Last(game, "ChallengesListChanged")[0]);
+        }
+
+        /// <summary>
+        /// A versus on BI1 against the opponent the command selects, its first turn played.
+        /// </summary>
+        private static Challenge NewVersus(Game game, string opponent, int right)
+        {
+            game.Run("InitializeAGame 1");
+            game.Run(opponent);
+            game.WaitFor("OpponentSelected");
+            game.Run("SelectPlaylist BI1");
+            Challenge challenge = (Challenge)game.WaitFor("ChallengeReady")[0];
+            game.Run("LoadChallenge");
+            Play(game, right);
+            return challenge;
+        }
+
+        /// <summary>
+        /// Enters the challenge, plays this player's turn and leaves.
+        /// </summary>
+        private static void Turn(Game game, long id, int right)
+        {
+            game.Run("EnterChallenge " + id);
+            game.WaitFor("ChallengeReady");
+            game.Run("LoadChallenge");
+            Play(game, right);
+            Leave(game, "finish_round");
+        }
+
+        /// <summary>
+        /// Plays the loaded round answering at once (100 each): the first questions right, the
+        /// others wrong.
+        /// </summary>
+        private static Round Play(Game game, int right)
+        {
+            game.WaitFor("RoundLoaded");
+            game.Run("StartRound");
+            for (int number = 1; number <= 5; number++)
+            {
+                Question question = (Question)game.WaitFor("QuestionChanged")[0];
+                Assert.False(question.IsAMiniChallenge());
+                game.Run("AnswerQuestion " + (number <= right ? question.m_answer : question.m_option1));
+                game.WaitFor("QuestionAnswered");
+            }
+            return (Round)game.WaitFor("RoundEnded")[0];
+        }
+
+        private static void Leave(Game game, string action)
+        {
+            RunUntilAnswered(game, "LeaveChallenge", action);
+            game.WaitFor("ChallengeLeft");
+        }
+
+        /// <summary>
+        /// Runs the command (if any) and frames until the server has answered the action.
+        /// </summary>
+        private static void RunUntilAnswered(Game game, string command, string action)
+        {
+            bool answered = false;
+            ResponseHandler handler = response => answered |= response.m_what == action;
+            GLChallengesNetwork.instance.ResponseReceived += handler;
+            if (command != null)
+                game.Run(command);
+            for (int i = 0; i < 400 && !answered; i++)
+            {
+                game.Step(1);
+                Thread.Sleep(5);
+            }
+            GLChallengesNetwork.instance.ResponseReceived -= handler;
+            Assert.True(answered, "No answer to " + action);
+        }
+
+        private static object[] Last(Game game, string name)
+        {
+            return game.m_events.Last(e => e.Key == name).Value;
+        }
+    }
+}
