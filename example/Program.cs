@@ -96,7 +96,15 @@ namespace QuizExample
                 {
                     continue;
                 }
-                method.Invoke(commands, values);
+                try
+                {
+                    method.Invoke(commands, values);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // As Unity does: the exception is logged and the game goes on.
+                    UnityEngine.Debug.LogError(e.InnerException);
+                }
                 return;
             }
             Console.WriteLine("Unknown command: " + line);

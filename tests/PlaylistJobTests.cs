@@ -9,7 +9,6 @@ using Xunit;
 
 using SOLLETRO.Security;
 using SOLLETRO.Utils;
-using Quiz.GameLogic.States;
 using QuizServer;
 
 namespace Quiz.Tests
@@ -158,7 +157,6 @@ namespace Quiz.Tests
             Game game = SignIn(a, "SaveAccount kim kim@quiz.test secret True");
             Listed(game, "RefreshPlaylists false");
             Listed(game, "InstallPlaylist RK1");
-            UnityEngine.Random.InitState(1);
             game.Run("InitializeAGame 1");
             game.Run("SelectARandomGuy");
             game.WaitFor("OpponentSelected");
@@ -170,6 +168,7 @@ namespace Quiz.Tests
             for (int number = 1; number <= 5; number++)
             {
                 game.Run("AnswerQuestion " + ((Question)game.WaitFor("QuestionChanged")[0]).m_answer);
+                // A mini-game ignores the answer and ends by itself.
                 game.WaitFor("QuestionAnswered", 30f);
             }
             game.WaitFor("RoundEnded");

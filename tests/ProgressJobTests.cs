@@ -96,38 +96,37 @@ namespace Quiz.Tests
         [Fact]
         public void FBShareAndTwitterShareSendTheLocalizedDrawVictoryOrDefeatText()
         {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
             Environment.SetEnvironmentVariable("FB_USER_ID", "fb-alice");
             Environment.SetEnvironmentVariable("FB_ACCESS_TOKEN", "fb-token");
             Game game = SignUp(Game.NewDataPath(), "bob", "alice");
-            Console.SetOut(output);
             try
             {
-                // Facebook is signed in first, once.
-                NewChallenge(game);
-                game.Run("FBShare");
-                Assert.Contains(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
-                Assert.Contains("linkName=\"A draw on the music quiz!\" linkDescription=\"bob and I both scored 0 on the playlist ", output.ToString());
+                using (Written written = new Written())
+                {
+                    // Facebook is signed in first, once.
+                    NewChallenge(game);
+                    game.Run("FBShare");
+                    Assert.Contains(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
+                    Assert.Contains("linkName=\"A draw on the music quiz!\" linkDescription=\"bob and I both scored 0 on the playlist ", written.ToString());
 
-                int score = PlayRound(game, true).GetRoundScoreOf(1);
-                game.Run("FBShare");
-                game.Run("TwitterShare");
-                Assert.Contains("linkName=\"I won on the music quiz!\" linkDescription=\"I beat bob " + score + " to 0 on the playlist ", output.ToString());
-                Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=I+beat+bob+" + score + "+to+0+on+", output.ToString());
-                Assert.Single(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
-                Leave(game, "save_challenge");
+                    int score = PlayRound(game, true).GetRoundScoreOf(1);
+                    game.Run("FBShare");
+                    game.Run("TwitterShare");
+                    Assert.Contains("linkName=\"I won on the music quiz!\" linkDescription=\"I beat bob " + score + " to 0 on the playlist ", written.ToString());
+                    Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=I+beat+bob+" + score + "+to+0+on+", written.ToString());
+                    Assert.Single(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
+                    Leave(game, "save_challenge");
 
-                EnterMyTurn(game, "bob");
-                PlayRound(game, false);
-                game.Run("FBShare");
-                game.Run("TwitterShare");
-                Assert.Contains("linkName=\"I lost on the music quiz...\" linkDescription=\"alice beat me " + score + " to 0 on the playlist ", output.ToString());
-                Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=alice+beat+me+" + score + "+to+0+on+", output.ToString());
+                    EnterMyTurn(game, "bob");
+                    PlayRound(game, false);
+                    game.Run("FBShare");
+                    game.Run("TwitterShare");
+                    Assert.Contains("linkName=\"I lost on the music quiz...\" linkDescription=\"alice beat me " + score + " to 0 on the playlist ", written.ToString());
+                    Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=alice+beat+me+" + score + "+to+0+on+", written.ToString());
+                }
             }
             finally
             {
-                Console.SetOut(console);
                 game.Run("Logout");
                 Environment.SetEnvironmentVariable("FB_USER_ID", null);
                 Environment.SetEnvironmentVariable("FB_ACCESS_TOKEN", null);
@@ -137,23 +136,14 @@ namespace Quiz.Tests
         [Fact]
         public void LogViewAndAndroidActiveBluetoothAreWrittenOut()
         {
-            TextWriter console = Console.Out, errors = Console.Error;
-            StringWriter output = new StringWriter();
             Game game = new Game(Game.NewDataPath());
-            Console.SetOut(output);
-            Console.SetError(output);
-            try
+            using (Written written = new Written())
             {
                 game.Run("LogView HOME");
                 game.Run("AndroidActiveBluetooth");
+                Assert.Contains("METRICS: view HOME.", written.ToString());
+                Assert.Contains("AndroidJava ch.calraria.dtqnativeplugin.MyMainActivity.mContext.activeBluetooth()", written.ToString());
             }
-            finally
-            {
-                Console.SetOut(console);
-                Console.SetError(errors);
-            }
-            Assert.Contains("METRICS: view HOME.", output.ToString());
-            Assert.Contains("AndroidJava ch.calraria.dtqnativeplugin.MyMainActivity.mContext.activeBluetooth()", output.ToString());
         }
 
         [Fact]
@@ -278,6 +268,35 @@ namespace Quiz.Tests
             GLChallengesNetwork.instance.ResponseReceived -= handler;
             Assert.True(answered, "No answer to " + action);
             return left;
+        }
+
+        /// <summary>
+        /// The console and the log, captured while it lives; the server's thread writes there too.
+        /// </summary>
+        private sealed class Written : IDisposable
+        {
+            private readonly TextWriter m_out = Console.Out, m_error = Console.Error;
+            private readonly StringWriter m_text = new StringWriter();
+            private readonly TextWriter m_writer;
+
+            public Written()
+            {
+                m_writer = TextWriter.Synchronized(m_text);
+                Console.SetOut(m_writer);
+                Console.SetError(m_writer);
+            }
+
+            public override string ToString()
+            {
+                lock (m_writer)
+                    return m_text.ToString();
+            }
+
+            public void Dispose()
+            {
+                Console.SetOut(m_out);
+                Console.SetError(m_error);
+            }
         }
     }
 }

@@ -414,8 +414,8 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
+                // As Unity does: the exception is logged and the other behaviours go on.
                 Debug.LogError(e.InnerException);
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
         }
 
