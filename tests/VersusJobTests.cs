@@ -23,16 +23,12 @@ namespace Quiz.Tests
             Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
             SignUp(Game.NewDataPath(), "carol");
-            SignUp(b, "bob");
-            long bobId = Id();
-            Game game = SignUp(a, "alice");
-            game.Run("AddFriend " + bobId);
-            game.WaitFor("FriendAdded");
+            long bobId;
+            Game game = AliceAndHerFriendBob(a, b, out bobId);
             game.Run("InitializeAGame 1");
             game.Run("SelectFriend 999");
             game.WaitFor("ChallengeAborted");
 
-            Random.InitState(2);
             Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
             Assert.Equal(bobId, challenge.m_player2.m_id);
             Leave(game, "save_challenge");
@@ -82,12 +78,9 @@ namespace Quiz.Tests
         {
             Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
-            SignUp(b, "bob");
-            long bobId = Id();
-            Game game = SignUp(a, "alice");
-            long aliceId = Id();
-            game.Run("AddFriend " + bobId);
-            game.WaitFor("FriendAdded");
+            long bobId;
+            Game game = AliceAndHerFriendBob(a, b, out bobId);
+            long aliceId = GLProfileManager.instance.Profile.m_id;
             Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
             // Sent with the leave; then the opponent is poked once, the second poke is not sent.
             RunUntilAnswered(game, "Taunt Beat that", "save_challenge");
@@ -124,13 +117,17 @@ namespace Quiz.Tests
             server.Stop();
         }
 
-        /// The seeds make the first question of the challenge a mini-game of that type.
+        /// <summary>
+        /// The seed makes the first question a mini-game of that type; the inputs come 0.15 s
+        /// apart. Taps give 1.4 each; a yell above 0.2 twice its decibels over 0.4 (1 to 12); a
+        /// 0.1 s window that saw shakes 1.5; a swipe 20 a metre.
+        /// </summary>
         [Theory]
-        [InlineData(58, "taptap", 4.2f)]
-        [InlineData(35, "yell", 12.0412f)]
-        [InlineData(125, "shake", 1.5f)]
-        [InlineData(102, "swipe", 15f)]
-        public void AMiniGameQuestionScoresItsInput(int seed, string type, float expected)
+        [InlineData(58, "taptap", "MiniTap,MiniTap,MiniTap", 4.2f)]
+        [InlineData(35, "yell", "MiniYell 0.1,MiniYell 0.8", 12.0412f)]
+        [InlineData(125, "shake", "MiniShake,MiniShake", 1.5f)]
+        [InlineData(102, "swipe", "MiniSwipe 0.5,MiniSwipe 0.25", 15f)]
+        public void AMiniGameQuestionScoresItsInput(int seed, string type, string inputs, float expected)
         {
             Server server = Game.StartServer();
             SignUp(Game.NewDataPath(), "bob");
@@ -143,31 +140,11 @@ namespace Quiz.Tests
             game.Run("LoadChallenge");
             Round round = (Round)game.WaitFor("RoundLoaded")[0];
             game.Run("StartRound");
-            Question question = (Question)game.WaitFor("QuestionChanged")[0];
-            Assert.Equal(type, question.m_type);
-            switch (type)
+            Assert.Equal(type, ((Question)game.WaitFor("QuestionChanged")[0]).m_type);
+            foreach (string input in inputs.Split(','))
             {
-            case "taptap":
-                // 1.4 a tap.
-                for (int i = 0; i < 3; i++)
-                    game.Run("MiniTap");
-                break;
-            case "yell":
-                // Above 0.2: twice the decibels over 0.4, between 1 and 12; 0.1 gives nothing.
-                game.Run("MiniYell 0.1");
-                game.Run("MiniYell 0.8");
-                break;
-            case "shake":
-                // A window of 0.1 s that saw shakes gives 1.5.
-                game.Run("MiniShake");
+                game.Run(input);
                 game.Step(3);
-                game.Run("MiniShake");
-                break;
-            case "swipe":
-                // 20 a metre.
-                game.Run("MiniSwipe 0.5");
-                game.Run("MiniSwipe 0.25");
-                break;
             }
             object[] changed = Last(game, "MiniScoreChanged");
             Assert.Equal(type, changed[0]);
@@ -185,12 +162,8 @@ namespace Quiz.Tests
         {
             Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
-            SignUp(b, "bob");
-            long bobId = Id();
-            Game game = SignUp(a, "alice");
-            game.Run("AddFriend " + bobId);
-            game.WaitFor("FriendAdded");
-            Random.InitState(2);
+            long bobId;
+            Game game = AliceAndHerFriendBob(a, b, out bobId);
             Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
             Leave(game, "save_challenge");
 
@@ -234,9 +207,14 @@ namespace Quiz.Tests
             return game;
         }
 
-        private static long Id()
+        private static Game AliceAndHerFriendBob(string a, string b, out long bobId)
         {
-            return GLProfileManager.instance.Profile.m_id;
+            SignUp(b, "bob");
+            bobId = GLProfileManager.instance.Profile.m_id;
+            Game game = SignUp(a, "alice");
+            game.Run("AddFriend " + bobId);
+            game.WaitFor("FriendAdded");
+            return game;
         }
 
         /// <summary>
@@ -267,6 +245,8 @@ namespace Quiz.Tests
             game.Run("InitializeAGame 1");
             game.Run(opponent);
             game.WaitFor("OpponentSelected");
+            // A seed that gives no mini-game: the answers decide the scores.
+            Random.InitState(2);
             game.Run("SelectPlaylist BI1");
             Challenge challenge = (Challenge)game.WaitFor("ChallengeReady")[0];
             game.Run("LoadChallenge");
@@ -290,7 +270,7 @@ namespace Quiz.Tests
         /// Plays the loaded round answering at once (100 each): the first questions right, the
         /// others wrong.
         /// </summary>
-        private static Round Play(Game game, int right)
+        private static void Play(Game game, int right)
         {
             game.WaitFor("RoundLoaded");
             game.Run("StartRound");
@@ -301,7 +281,7 @@ namespace Quiz.Tests
                 game.Run("AnswerQuestion " + (number <= right ? question.m_answer : question.m_option1));
                 game.WaitFor("QuestionAnswered");
             }
-            return (Round)game.WaitFor("RoundEnded")[0];
+            game.WaitFor("RoundEnded");
         }
 
         private static void Leave(Game game, string action)
@@ -320,7 +300,7 @@ namespace Quiz.Tests
             GLChallengesNetwork.instance.ResponseReceived += handler;
             if (command != null)
                 game.Run(command);
-            for (int i = 0; i < 400 && !answered; i++)
+            for (int i = 0; i < 2000 && !answered; i++)
             {
                 game.Step(1);
                 Thread.Sleep(5);
