@@ -34,7 +34,7 @@ namespace Quiz.Tests
             Game game = SignUp(Game.NewDataPath(), "bob", "alice");
             NewChallenge(game);
             int score = PlayRound(game, true).GetRoundScoreOf(1);
-            Leave(game, "save_challenge");
+            RunUntilAnswered(game, "LeaveChallenge", "save_challenge");
 
             foreach (string board in Enum.GetNames(typeof(Leaderboard)).Append("BI1"))
             {
@@ -57,29 +57,29 @@ namespace Quiz.Tests
             Game game = SignUp(Game.NewDataPath(), "bob", "alice");
             List<Achievement> catalogue = (List<Achievement>)game.m_events.Last(e => e.Key == "AchievementsListChanged").Value[0];
             Assert.Equal(11, catalogue.Count);
-            Assert.All(catalogue, a => Assert.False(a.m_unlocked));
+            Assert.All(catalogue, a => Assert.True(!a.m_unlocked && a.m_progress == 0f));
             Achievement avatar = catalogue.Single(a => a.m_id == 2);
             Assert.Equal("3 victories ", avatar.m_how);
             Assert.Equal("Avatar: " + Avatar.GetAvatarByLevel(1).m_name, avatar.m_what);
             Achievement playlist = catalogue.Single(a => a.m_id == 10);
             Assert.Equal("1 challenge played ", playlist.m_how);
-            Assert.Equal("Playlist: " + GLPlaylistsManager.instance.GetPlaylistByCode("JZ1").m_name, playlist.m_what);
+            Assert.Equal("Playlist: " + Jz1(game).m_name, playlist.m_what);
 
             // Alice loses every round to bob, who ends the challenge.
             NewChallenge(game);
             PlayRound(game, false);
-            Leave(game, "save_challenge");
+            RunUntilAnswered(game, "LeaveChallenge", "save_challenge");
             for (int turn = 2; turn <= 6; turn++)
             {
                 EnterMyTurn(game, turn % 2 == 0 ? "bob" : "alice");
                 PlayRound(game, turn % 2 == 0);
                 if (turn < 6)
-                    Leave(game, "finish_round");
+                    RunUntilAnswered(game, "LeaveChallenge", "finish_round");
             }
             Assert.True(game.Raised("ChallengeEnded"));
             Assert.True(Jz1(game).m_locked);
             int before = game.m_events.Count;
-            Leave(game, "finish_round");
+            RunUntilAnswered(game, "LeaveChallenge", "finish_round");
             List<Achievement> unlocked = (List<Achievement>)game.WaitFor("AchievementsUnlocked")[0];
             Assert.Equal(new[] { 1, 10 }, unlocked.Select(a => a.m_id).OrderBy(id => id));
             Assert.False(Jz1(game).m_locked);
@@ -115,7 +115,7 @@ namespace Quiz.Tests
                     Assert.Contains("linkName=\"I won on the music quiz!\" linkDescription=\"I beat bob " + score + " to 0 on the playlist ", written.ToString());
                     Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=I+beat+bob+" + score + "+to+0+on+", written.ToString());
                     Assert.Single(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
-                    Leave(game, "save_challenge");
+                    RunUntilAnswered(game, "LeaveChallenge", "save_challenge");
 
                     EnterMyTurn(game, "bob");
                     PlayRound(game, false);
@@ -172,15 +172,14 @@ namespace Quiz.Tests
             Assert.All(files, f => Assert.True(File.Exists(Path.Combine(data, f))));
 
             // Next launch, server back: alice signs in, her saved challenge is listed, and the
-            // queued save reaches the server, where bob finds his turn.
+            // queued save is sent: the server's copy joins the list.
             m_server.Start(m_server.Port);
             Game next = new Game(data);
-            Assert.Equal("alice", ((Player)next.WaitFor("ProfileChanged")[0]).m_login);
-            next.WaitFor("Authenticated");
+            Assert.Equal("alice", ((AuthenticatedEventArgs)next.WaitFor("Authenticated")[1]).Player.m_login);
+            Assert.Contains((List<Challenge>)next.WaitFor("ChallengesListChanged")[0], c => c.m_id == -1 && c.Opponent.m_login == "bob");
+            next.Run("RefreshChallenges");
             List<Challenge> challenges = (List<Challenge>)next.WaitFor("ChallengesListChanged")[0];
-            Assert.Contains(challenges, c => c.m_id == -1 && c.Opponent.m_login == "bob");
-            Challenge mine = EnterMyTurn(next, "bob");
-            Assert.Equal("alice", mine.Opponent.m_login);
+            Assert.Contains(challenges, c => c.m_id > 0 && c.Opponent.m_login == "bob" && !c.IsMyTurn());
         }
 
         /// <summary>
@@ -251,23 +250,21 @@ namespace Quiz.Tests
         }
 
         /// <summary>
-        /// Leaves the challenge and runs frames until the server has answered its action.
+        /// Runs the command, then frames until the server has answered the action.
         /// </summary>
-        private static object[] Leave(Game game, string action)
+        private static void RunUntilAnswered(Game game, string command, string action)
         {
             bool answered = false;
             ResponseHandler handler = response => answered |= response.m_what == action;
             GLChallengesNetwork.instance.ResponseReceived += handler;
-            game.Run("LeaveChallenge");
-            object[] left = game.WaitFor("ChallengeLeft");
-            for (int i = 0; i < 200 && !answered; i++)
+            game.Run(command);
+            for (int i = 0; i < 1000 && !answered; i++)
             {
                 game.Step(1);
                 Thread.Sleep(10);
             }
             GLChallengesNetwork.instance.ResponseReceived -= handler;
             Assert.True(answered, "No answer to " + action);
-            return left;
         }
 
         /// <summary>

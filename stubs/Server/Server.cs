@@ -183,8 +183,8 @@ namespace QuizServer
                     catch (Exception e)
                     {
                         Console.WriteLine(e);
-                        context.Response.StatusCode = 500;
-                        context.Response.Close();
+                        // Stop may have closed the listener mid-request, disposing the response.
+                        context.Response.Abort();
                     }
                 }
             }
