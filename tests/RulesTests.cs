@@ -116,5 +116,15 @@ namespace Quiz.Tests
             Assert.Equal(0, question.m_answer1.m_score);
             Assert.True(question.HasBeenAnsweredBy(1));
         }
+
+        [Fact]
+        public void AnUnknownPlaylistAbortsTheChallenge()
+        {
+            Game game = new Game(Game.NewDataPath());
+            game.Run("InitializeAGame 0");
+            game.Run("SelectPlaylist XYZ");
+            game.WaitFor("ChallengeAborted");
+            Assert.False(game.Raised("PlaylistSelected"));
+        }
     }
 }

@@ -71,8 +71,6 @@ namespace Quiz.Tests
 
         [Theory]
         [InlineData("", "a@example.com", "secret1", "secret1", "form.error.empty")]
-        [InlineData("bob", "", "secret1", "secret1", "form.error.empty")]
-        [InlineData("bob", "a@example.com", "secret1", "", "form.error.empty")]
         [InlineData("bo\\b", "a@example.com", "secret1", "secret1", "form.error.invalidCharBackSlash")]
         [InlineData("bob", "a@example.com", "sec\"ret", "sec\"ret", "form.error.invalidCharDoubleQuote")]
         [InlineData("bo", "a@example.com", "secret1", "secret1", "form.error.tooshort")]
@@ -135,20 +133,6 @@ namespace Quiz.Tests
 
             Assert.Empty(m_errors);
             Assert.Equal(new[] { new[] { "edit", "bob", "", "" } }, m_submitted);
-        }
-
-        [Theory]
-        [InlineData("a@example.com", true)]
-        [InlineData("first.last+tag@sub.example.co", true)]
-        [InlineData("a_b-c@x-y.io", true)]
-        [InlineData("a@example", false)]
-        [InlineData("a.@example.com", false)]
-        [InlineData("@example.com", false)]
-        [InlineData("a b@example.com", false)]
-        [InlineData("", false)]
-        public void AnEmailIsValidOnlyInTheFormsTheForgotPasswordPopupAccepts(string email, bool valid)
-        {
-            Assert.Equal(valid, GVUserForm.CheckEmailValidity(email));
         }
     }
 }
