@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 using UnityEngine;
 
+using Quiz.GameLogic.Challenges;
 using Quiz.GameLogic.States;
 using QuizExample;
 using QuizServer;
@@ -86,6 +88,46 @@ namespace Quiz.Tests
                 Thread.Sleep(5);
             }
             throw new Xunit.Sdk.XunitException("No " + name + " within " + seconds + "s; events: " + string.Join(", ", m_events.ConvertAll(e => e.Key)));
+        }
+
+        /// <summary>
+        /// A launch with the player signed in by the command (SaveAccount or Login).
+        /// </summary>
+        public static Game SignIn(string data, string command)
+        {
+            Game game = new Game(data);
+            game.Run(command);
+            game.WaitFor("Authenticated");
+            game.WaitFor("ChallengesListChanged");
+            return game;
+        }
+
+        /// <summary>
+        /// Runs the command (if any), then frames until the challenges server has answered the
+        /// action, which raises no game event of its own.
+        /// </summary>
+        public void RunUntilAnswered(string command, string action)
+        {
+            bool answered = false;
+            ResponseHandler handler = response => answered |= response.m_what == action;
+            GLChallengesNetwork.instance.ResponseReceived += handler;
+            if (command != null)
+                Run(command);
+            for (int i = 0; i < 1000 && !answered; i++)
+            {
+                Step(1);
+                Thread.Sleep(10);
+            }
+            GLChallengesNetwork.instance.ResponseReceived -= handler;
+            Xunit.Assert.True(answered, "No answer to " + action);
+        }
+
+        /// <summary>
+        /// The arguments of the last such event raised.
+        /// </summary>
+        public object[] Last(string name)
+        {
+            return m_events.Last(e => e.Key == name).Value;
         }
 
         public bool Raised(string name)

@@ -71,7 +71,7 @@ namespace Quiz.Tests
             Assert.Equal(PlaylistDownloadState.DOWNLOADING, game.WaitFor("PlaylistDownloadStateChanged")[0]);
             Assert.Equal(0f, game.WaitFor("PlaylistDownloadTicked")[0]);
             Assert.Equal(PlaylistDownloadState.EXTRACTING, game.WaitFor("PlaylistDownloadStateChanged")[0]);
-            Assert.Equal(1f, game.m_events.Last(e => e.Key == "PlaylistDownloadTicked").Value[0]);
+            Assert.Equal(1f, game.Last("PlaylistDownloadTicked")[0]);
             game.WaitFor("PlaylistDownloadEnded");
             Assert.Equal(new[] { "BI1", "RK1", "EL1", "JZ1" }, playlists.Select(p => p.m_code));
             Assert.True(playlists[1].m_downloaded);
@@ -151,10 +151,10 @@ namespace Quiz.Tests
         {
             Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
-            SignIn(b, "SaveAccount pat pat@quiz.test secret True");
+            Game.SignIn(b, "SaveAccount pat pat@quiz.test secret True");
 
             // Kim plays his first turn on RK1 against Pat, the only other player.
-            Game game = SignIn(a, "SaveAccount kim kim@quiz.test secret True");
+            Game game = Game.SignIn(a, "SaveAccount kim kim@quiz.test secret True");
             Listed(game, "RefreshPlaylists false");
             Listed(game, "InstallPlaylist RK1");
             game.Run("InitializeAGame 1");
@@ -175,7 +175,7 @@ namespace Quiz.Tests
             game.Run("LeaveChallenge");
             Until(game, () => challenge.m_id > 0);
 
-            game = SignIn(b, "Login pat secret");
+            game = Game.SignIn(b, "Login pat secret");
             Listed(game, "RefreshPlaylists false");
             game.Run("EnterChallenge " + challenge.m_id);
             Assert.True(((Challenge)game.WaitFor("ChallengeReady")[0]).m_playlistNeeded);
@@ -186,18 +186,6 @@ namespace Quiz.Tests
             game.WaitFor("RoundLoaded");
             Assert.False(game.Raised("ClipNotFoundError"));
             server.Stop();
-        }
-
-        /// <summary>
-        /// A launch with the player signed in by the command (SaveAccount or Login).
-        /// </summary>
-        private static Game SignIn(string data, string command)
-        {
-            Game game = new Game(data);
-            game.Run(command);
-            game.WaitFor("Authenticated");
-            game.WaitFor("ChallengesListChanged");
-            return game;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 
 using UnityEngine;
 using Xunit;
@@ -34,7 +33,7 @@ namespace Quiz.Tests
             Game game = SignUp(Game.NewDataPath(), "bob", "alice");
             NewChallenge(game);
             int score = PlayRound(game, true).GetRoundScoreOf(1);
-            RunUntilAnswered(game, "LeaveChallenge", "save_challenge");
+            game.RunUntilAnswered("LeaveChallenge", "save_challenge");
 
             foreach (string board in Enum.GetNames(typeof(Leaderboard)).Append("BI1"))
             {
@@ -55,7 +54,7 @@ namespace Quiz.Tests
         public void AchievementsShowProgressAndUnlockOnceWithAFinishedChallenge()
         {
             Game game = SignUp(Game.NewDataPath(), "bob", "alice");
-            List<Achievement> catalogue = (List<Achievement>)game.m_events.Last(e => e.Key == "AchievementsListChanged").Value[0];
+            List<Achievement> catalogue = (List<Achievement>)game.Last("AchievementsListChanged")[0];
             Assert.Equal(11, catalogue.Count);
             Assert.All(catalogue, a => Assert.True(!a.m_unlocked && a.m_progress == 0f));
             Achievement avatar = catalogue.Single(a => a.m_id == 2);
@@ -68,18 +67,18 @@ namespace Quiz.Tests
             // Alice loses every round to bob, who ends the challenge.
             NewChallenge(game);
             PlayRound(game, false);
-            RunUntilAnswered(game, "LeaveChallenge", "save_challenge");
+            game.RunUntilAnswered("LeaveChallenge", "save_challenge");
             for (int turn = 2; turn <= 6; turn++)
             {
                 EnterMyTurn(game, turn % 2 == 0 ? "bob" : "alice");
                 PlayRound(game, turn % 2 == 0);
                 if (turn < 6)
-                    RunUntilAnswered(game, "LeaveChallenge", "finish_round");
+                    game.RunUntilAnswered("LeaveChallenge", "finish_round");
             }
             Assert.True(game.Raised("ChallengeEnded"));
             Assert.True(Jz1(game).m_locked);
             int before = game.m_events.Count;
-            RunUntilAnswered(game, "LeaveChallenge", "finish_round");
+            game.RunUntilAnswered("LeaveChallenge", "finish_round");
             List<Achievement> unlocked = (List<Achievement>)game.WaitFor("AchievementsUnlocked")[0];
             Assert.Equal(new[] { 1, 10 }, unlocked.Select(a => a.m_id).OrderBy(id => id));
             Assert.False(Jz1(game).m_locked);
@@ -87,9 +86,9 @@ namespace Quiz.Tests
             game.WaitFor("ChallengesListChanged");
             game.Step(10);
             Assert.Single(game.m_events.Skip(before), e => e.Key == "AchievementsUnlocked");
-            Player bob = (Player)game.m_events.Last(e => e.Key == "ProfileChanged").Value[0];
+            Player bob = (Player)game.Last("ProfileChanged")[0];
             Assert.Equal("avatar-0", bob.m_avatar.m_sprite);
-            catalogue = (List<Achievement>)game.m_events.Last(e => e.Key == "AchievementsListChanged").Value[0];
+            catalogue = (List<Achievement>)game.Last("AchievementsListChanged")[0];
             Assert.Equal(1f / 3f, catalogue.Single(a => a.m_id == 2).m_progress, 3);
         }
 
@@ -115,7 +114,7 @@ namespace Quiz.Tests
                     Assert.Contains("linkName=\"I won on the music quiz!\" linkDescription=\"I beat bob " + score + " to 0 on the playlist ", written.ToString());
                     Assert.Contains("OpenURL http://twitter.com/intent/tweet?text=I+beat+bob+" + score + "+to+0+on+", written.ToString());
                     Assert.Single(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
-                    RunUntilAnswered(game, "LeaveChallenge", "save_challenge");
+                    game.RunUntilAnswered("LeaveChallenge", "save_challenge");
 
                     EnterMyTurn(game, "bob");
                     PlayRound(game, false);
@@ -229,7 +228,7 @@ namespace Quiz.Tests
 
         private static Playlist Jz1(Game game)
         {
-            return ((List<Playlist>)game.m_events.Last(e => e.Key == "PlaylistsChanged").Value[0]).Single(p => p.m_code == "JZ1");
+            return ((List<Playlist>)game.Last("PlaylistsChanged")[0]).Single(p => p.m_code == "JZ1");
         }
 
         /// <summary>
@@ -247,24 +246,6 @@ namespace Quiz.Tests
                 game.WaitFor("QuestionAnswered", 30f);
             }
             return (Round)game.WaitFor("RoundEnded")[0];
-        }
-
-        /// <summary>
-        /// Runs the command, then frames until the server has answered the action.
-        /// </summary>
-        private static void RunUntilAnswered(Game game, string command, string action)
-        {
-            bool answered = false;
-            ResponseHandler handler = response => answered |= response.m_what == action;
-            GLChallengesNetwork.instance.ResponseReceived += handler;
-            game.Run(command);
-            for (int i = 0; i < 1000 && !answered; i++)
-            {
-                game.Step(1);
-                Thread.Sleep(10);
-            }
-            GLChallengesNetwork.instance.ResponseReceived -= handler;
-            Assert.True(answered, "No answer to " + action);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Quiz.Tests
 
             Game second = new Game(data);
             second.WaitFor("GameInitialized");
-            List<Playlist> playlists = (List<Playlist>)second.m_events.Last(e => e.Key == "PlaylistsChanged").Value[0];
+            List<Playlist> playlists = (List<Playlist>)second.Last("PlaylistsChanged")[0];
             Assert.Contains(playlists, p => p.m_code == "BI1");
         }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 
 using UnityEngine;
 using Xunit;
@@ -58,15 +57,15 @@ namespace Quiz.Tests
                 game = SignIn(b, "bob");
                 Turn(game, id, 2);
             }
-            Challenge ended = (Challenge)Last(game, "ChallengeEnded")[0];
+            Challenge ended = (Challenge)game.Last("ChallengeEnded")[0];
             Assert.Equal(1500, ended.GetChallengeScoreOf(1));
             Assert.Equal(600, ended.GetChallengeScoreOf(2));
-            Player bob = (Player)Last(game, "ProfileChanged")[0];
+            Player bob = (Player)game.Last("ProfileChanged")[0];
             Assert.Equal((1, 600), (bob.m_defeats, bob.m_highscore));
 
             game = SignIn(a, "alice");
             Assert.True(Challenges(game).Single().m_ended);
-            Player alice = (Player)Last(game, "ProfileChanged")[0];
+            Player alice = (Player)game.Last("ProfileChanged")[0];
             Assert.Equal((1, 1500), (alice.m_victories, alice.m_highscore));
             game.Run("EnterChallenge " + id);
             Assert.Equal(id, ((Challenge)game.WaitFor("ChallengeEntered")[0]).m_id);
@@ -83,10 +82,10 @@ namespace Quiz.Tests
             long aliceId = GLProfileManager.instance.Profile.m_id;
             Challenge challenge = NewVersus(game, "SelectFriend " + bobId, 5);
             // Sent with the leave; then the opponent is poked once, the second poke is not sent.
-            RunUntilAnswered(game, "Taunt Beat that", "save_challenge");
-            RunUntilAnswered(game, "Poke " + challenge.m_id, "poke");
+            game.RunUntilAnswered("Taunt Beat that", "save_challenge");
+            game.RunUntilAnswered("Poke " + challenge.m_id, "poke");
             game.Run("Poke " + challenge.m_id);
-            RunUntilAnswered(game, "RefreshChallenges", "refresh_data");
+            game.RunUntilAnswered("RefreshChallenges", "refresh_data");
 
             game = SignIn(b, "bob");
             Challenge received = Challenges(game).Single();
@@ -96,7 +95,7 @@ namespace Quiz.Tests
             // Nothing pending: the taunt goes alone, then he leaves.
             game.Run("EnterChallenge " + received.m_id);
             game.WaitFor("ChallengeReady");
-            RunUntilAnswered(game, "Taunt Never", "send_taunt");
+            game.RunUntilAnswered("Taunt Never", "send_taunt");
             game.WaitFor("ChallengeLeft");
             game.Run("EnterChallenge " + received.m_id);
             game.WaitFor("ChallengeReady");
@@ -113,7 +112,7 @@ namespace Quiz.Tests
             received = Challenges(game).Single();
             Assert.True(received.m_ended);
             Assert.Equal("Never", received.m_tauntMessage);
-            Assert.Equal(1, ((Player)Last(game, "ProfileChanged")[0]).m_victories);
+            Assert.Equal(1, ((Player)game.Last("ProfileChanged")[0]).m_victories);
             server.Stop();
         }
 
@@ -146,7 +145,7 @@ namespace Quiz.Tests
                 game.Run(input);
                 game.Step(3);
             }
-            object[] changed = Last(game, "MiniScoreChanged");
+            object[] changed = game.Last("MiniScoreChanged");
             Assert.Equal(type, changed[0]);
             Assert.Equal(expected, (float)changed[1], 3);
             game.Step(520);
@@ -189,7 +188,7 @@ namespace Quiz.Tests
 
             // Killed while paused: the next launch signs him in and sends the round.
             game = new Game(b);
-            RunUntilAnswered(game, null, "finish_round");
+            game.RunUntilAnswered(null, "finish_round");
             game = SignIn(a, "alice");
             challenge = Challenges(game).Single();
             Assert.Equal(1, challenge.m_currentRoundIndex);
@@ -200,11 +199,7 @@ namespace Quiz.Tests
 
         private static Game SignUp(string data, string login)
         {
-            Game game = new Game(data);
-            game.Run("SaveAccount " + login + " " + login + "@quiz.test secret True");
-            game.WaitFor("Authenticated");
-            game.WaitFor("ChallengesListChanged");
-            return game;
+            return Game.SignIn(data, "SaveAccount " + login + " " + login + "@quiz.test secret True");
         }
 
         private static Game AliceAndHerFriendBob(string a, string b, out long bobId)
@@ -222,11 +217,7 @@ namespace Quiz.Tests
         /// </summary>
         private static Game SignIn(string data, string login)
         {
-            Game game = new Game(data);
-            game.Run("Login " + login + " secret");
-            game.WaitFor("Authenticated");
-            game.WaitFor("ChallengesListChanged");
-            return game;
+            return Game.SignIn(data, "Login " + login + " secret");
         }
 
         /// <summary>
@@ -234,7 +225,7 @@ namespace Quiz.Tests
         /// </summary>
         private static List<Challenge> Challenges(Game game)
         {
-            return new List<Challenge>((List<Challenge>)Last(game, "ChallengesListChanged")[0]);
+            return new List<Challenge>((List<Challenge>)game.Last("ChallengesListChanged")[0]);
         }
 
         /// <summary>
@@ -286,32 +277,8 @@ namespace Quiz.Tests
 
         private static void Leave(Game game, string action)
         {
-            RunUntilAnswered(game, "LeaveChallenge", action);
+            game.RunUntilAnswered("LeaveChallenge", action);
             game.WaitFor("ChallengeLeft");
-        }
-
-        /// <summary>
-        /// Runs the command (if any) and frames until the server has answered the action.
-        /// </summary>
-        private static void RunUntilAnswered(Game game, string command, string action)
-        {
-            bool answered = false;
-            ResponseHandler handler = response => answered |= response.m_what == action;
-            GLChallengesNetwork.instance.ResponseReceived += handler;
-            if (command != null)
-                game.Run(command);
-            for (int i = 0; i < 2000 && !answered; i++)
-            {
-                game.Step(1);
-                Thread.Sleep(5);
-            }
-            GLChallengesNetwork.instance.ResponseReceived -= handler;
-            Assert.True(answered, "No answer to " + action);
-        }
-
-        private static object[] Last(Game game, string name)
-        {
-            return game.m_events.Last(e => e.Key == name).Value;
         }
     }
 }
