@@ -118,6 +118,7 @@ namespace Quiz.Tests
             Game game = new Game(data);
             Listed(game, "RefreshPlaylists false");
             Listed(game, "InstallPlaylist RK1");
+            game.WaitFor("PlaylistDownloadEnded");
             game.Run("RemovePlaylist BI1");
             List<Playlist> playlists = Listed(game, "RemovePlaylist RK1");
             Assert.False(Directory.Exists(Folder(data, "RK1")));
@@ -134,6 +135,7 @@ namespace Quiz.Tests
             Game game = new Game(data);
             Listed(game, "RefreshPlaylists false");
             Listed(game, "InstallPlaylist RK1");
+            game.WaitFor("PlaylistDownloadEnded");
             server.RaisePackVersion("RK1");
             // The catalogue is cached for five seconds.
             game.Step(120);
@@ -157,6 +159,7 @@ namespace Quiz.Tests
             Game game = Game.SignIn(a, "SaveAccount kim kim@quiz.test secret True");
             Listed(game, "RefreshPlaylists false");
             Listed(game, "InstallPlaylist RK1");
+            game.WaitFor("PlaylistDownloadEnded");
             game.Run("InitializeAGame 1");
             game.Run("SelectARandomGuy");
             game.WaitFor("OpponentSelected");
@@ -181,6 +184,7 @@ namespace Quiz.Tests
             Assert.True(((Challenge)game.WaitFor("ChallengeReady")[0]).m_playlistNeeded);
             game.Run("LoadChallenge");
             Listed(game, "InstallPlaylist RK1");
+            game.WaitFor("PlaylistDownloadEnded");
             Assert.False(game.Raised("RoundLoaded"));
             game.Run("LoadChallenge");
             game.WaitFor("RoundLoaded");
