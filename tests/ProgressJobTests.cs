@@ -170,15 +170,16 @@ namespace Quiz.Tests
             Assert.True(Application.quitRequested);
             Assert.All(files, f => Assert.True(File.Exists(Path.Combine(data, f))));
 
-            // Next launch, server back: alice signs in, her saved challenge is listed, and the
-            // queued save is sent: the server's copy joins the list.
+            // Next launch, server back: alice signs in and the queued save is sent: the server's
+            // copy takes the place of the saved local -1 copy.
             m_server.Start(m_server.Port);
             Game next = new Game(data);
             Assert.Equal("alice", ((AuthenticatedEventArgs)next.WaitFor("Authenticated")[1]).Player.m_login);
-            Assert.Contains((List<Challenge>)next.WaitFor("ChallengesListChanged")[0], c => c.m_id == -1 && c.Opponent.m_login == "bob");
+            next.WaitFor("ChallengesListChanged");
             next.Run("RefreshChallenges");
             List<Challenge> challenges = (List<Challenge>)next.WaitFor("ChallengesListChanged")[0];
             Assert.Contains(challenges, c => c.m_id > 0 && c.Opponent.m_login == "bob" && !c.IsMyTurn());
+            Assert.DoesNotContain(challenges, c => c.m_id == -1);
         }
 
         /// <summary>

@@ -106,8 +106,8 @@ namespace QuizServer
         }
 
         /// <summary>
-        /// The player's challenges the client lacks or holds at another version, and the saved
-        /// ids it holds that are no longer the player's.
+        /// The player's challenges the client lacks or holds at another version, and every id
+        /// it holds that is not one of the player's challenges here, -1 included.
         /// </summary>
         private JsonNode RefreshData(Call call)
         {
@@ -131,7 +131,7 @@ namespace QuizServer
             JsonArray deleted = new JsonArray();
             foreach (long id in held.Keys)
             {
-                if (id != -1 && !m_state.m_challenges.Exists(c => c.Id == id && c.Involves(me.m_id)))
+                if (!m_state.m_challenges.Exists(c => c.Id == id && c.Involves(me.m_id)))
                     deleted.Add(id);
             }
 
