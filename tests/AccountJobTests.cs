@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 using UnityEngine;
 using Xunit;
 
+using Quiz.GameLogic.Accounts;
+using Quiz.GameLogic.Push;
 using QuizServer;
 
 namespace Quiz.Tests
@@ -237,6 +240,20 @@ namespace Quiz.Tests
             game.Run("SearchAccount jill");
             Assert.Equal("jill", Assert.Single((List<Player>)game.WaitFor("AccountsFound")[0]).m_login);
             Assert.False(game.Raised("NetworkError"));
+        }
+
+        [Fact]
+        public void APushFromThePluginRaisesNotificationReceivedAndItsRegistrationIdIsKept()
+        {
+            Game game = Launch(Game.NewDataPath());
+            GLAndroidPush push = (GLAndroidPush)typeof(GLProfileManager).GetField("m_gcm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GLProfileManager.instance);
+
+            // The plugin calls its listener's methods by name.
+            object listener = new GLAndroidPush.Listener(push);
+            listener.GetType().GetMethod("onRegistered").Invoke(listener, new object[] { "device-7" });
+            listener.GetType().GetMethod("onMessage").Invoke(listener, new object[] { "{\"challengeId\":3}" });
+            Assert.True(game.Raised("NotificationReceived"));
+            Assert.Equal("device-7", push.Id);
         }
 
         private static Game Launch(string data)

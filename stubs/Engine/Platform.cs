@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine's device and platform API: Application, Debug, PlayerPrefs, Screen,
-// SystemInfo, SleepTimeout, Input (Touch, Gyroscope), Microphone, AndroidJavaObject and
-// AndroidJavaClass, RuntimePlatform, DeviceOrientation, iOS.Device. Plain values for the device;
-// data go to the folder named by QUIZ_DATA_PATH; calls into Android Java are written to the
-// console.
+// SystemInfo, SleepTimeout, Input (Touch, Gyroscope), Microphone, AndroidJavaObject,
+// AndroidJavaClass and AndroidJavaProxy, RuntimePlatform, DeviceOrientation, iOS.Device. Plain
+// values for the device; data go to the folder named by QUIZ_DATA_PATH; calls into Android Java
+// are written to the console, and no Java calls back into a proxy.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -395,6 +395,16 @@ namespace UnityEngine
         public AndroidJavaClass(string className)
         {
             m_className = className;
+        }
+    }
+
+    /// <summary>
+    /// A C# object standing for a Java interface, whose methods Java calls by name.
+    /// </summary>
+    public class AndroidJavaProxy
+    {
+        public AndroidJavaProxy(string javaInterface)
+        {
         }
     }
 }
