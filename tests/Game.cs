@@ -123,6 +123,24 @@ namespace Quiz.Tests
         }
 
         /// <summary>
+        /// Loads and plays the current round, each question answered at once: the first ones
+        /// right, the others wrong. A mini-game ignores the answer and ends by itself.
+        /// </summary>
+        public Round PlayRound(int right)
+        {
+            Run("LoadChallenge");
+            WaitFor("RoundLoaded");
+            Run("StartRound");
+            for (int number = 1; number <= 5; number++)
+            {
+                Question question = (Question)WaitFor("QuestionChanged")[0];
+                Run("AnswerQuestion " + (number <= right ? question.m_answer : question.m_option1));
+                WaitFor("QuestionAnswered", 30f);
+            }
+            return (Round)WaitFor("RoundEnded")[0];
+        }
+
+        /// <summary>
         /// The arguments of the last such event raised.
         /// </summary>
         public object[] Last(string name)

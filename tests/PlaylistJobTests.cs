@@ -17,8 +17,16 @@ namespace Quiz.Tests
     /// The server's playlist packs (EL1, RK1, and JZ1 locked behind an achievement): listed,
     /// downloaded, cancelled, removed, updated, and needed by a challenge.
     /// </summary>
-    public class PlaylistJobTests
+    public class PlaylistJobTests : IDisposable
     {
+        private readonly Server m_server = Game.StartServer();
+
+        public void Dispose()
+        {
+            m_server.Stop();
+            Environment.SetEnvironmentVariable("QUIZ_SERVER", null);
+        }
+
         private static void Until(Game game, Func<bool> condition)
         {
             for (int i = 0; !condition(); i++)
@@ -50,19 +58,16 @@ namespace Quiz.Tests
         [Fact]
         public void RefreshListsBI1ThenTheServerPacksWithTheLockedOneLast()
         {
-            Server server = Game.StartServer();
             Game game = new Game(Game.NewDataPath());
             List<Playlist> playlists = Listed(game, "RefreshPlaylists false");
             Assert.Equal(new[] { "BI1", "EL1", "RK1", "JZ1" }, playlists.Select(p => p.m_code));
             Assert.Equal(new[] { true, false, false, false }, playlists.Select(p => p.m_downloaded));
             Assert.Equal(new[] { false, false, false, true }, playlists.Select(p => p.m_locked));
-            server.Stop();
         }
 
         [Fact]
         public void AnInstalledPackIsEncryptedListedAndPlayedFromItsFiles()
         {
-            Server server = Game.StartServer();
             string data = Game.NewDataPath();
             Game game = new Game(data);
             Listed(game, "RefreshPlaylists false");
@@ -89,13 +94,11 @@ namespace Quiz.Tests
             game.Run("StartRound");
             game.Run("AnswerQuestion " + ((Question)game.WaitFor("QuestionChanged")[0]).m_answer);
             Assert.True((bool)game.WaitFor("QuestionAnswered")[1]);
-            server.Stop();
         }
 
         [Fact]
         public void CancelDownloadStopsTheDownloadUnderWay()
         {
-            Server server = Game.StartServer();
             string data = Game.NewDataPath();
             Game game = new Game(data);
             Listed(game, "RefreshPlaylists false");
@@ -107,13 +110,11 @@ namespace Quiz.Tests
             game.Step(40);
             Assert.False(game.Raised("PlaylistDownloadEnded"));
             Assert.False(Directory.Exists(Folder(data, "EL1")));
-            server.Stop();
         }
 
         [Fact]
         public void RemovePlaylistDeletesThePackButNotBI1()
         {
-            Server server = Game.StartServer();
             string data = Game.NewDataPath();
             Game game = new Game(data);
             Listed(game, "RefreshPlaylists false");
@@ -124,19 +125,17 @@ namespace Quiz.Tests
             Assert.False(Directory.Exists(Folder(data, "RK1")));
             Assert.Equal(new[] { "BI1", "EL1", "RK1", "JZ1" }, playlists.Select(p => p.m_code));
             Assert.False(playlists[2].m_downloaded);
-            server.Stop();
         }
 
         [Fact]
         public void ANewerVersionMakesThePackObsoleteAndAlteredMetadataLeavesItOut()
         {
-            Server server = Game.StartServer();
             string data = Game.NewDataPath();
             Game game = new Game(data);
             Listed(game, "RefreshPlaylists false");
             Listed(game, "InstallPlaylist RK1");
             game.WaitFor("PlaylistDownloadEnded");
-            server.RaisePackVersion("RK1");
+            m_server.RaisePackVersion("RK1");
             // The catalogue is cached for five seconds.
             game.Step(120);
             Playlist installed = Listed(game, "RefreshPlaylists false").Single(p => p.m_code == "RK1");
@@ -145,13 +144,11 @@ namespace Quiz.Tests
             File.AppendAllText(Path.Combine(Folder(data, "RK1"), "metadata.txt"), "Someone;Something;RK1099;1999;rock;g;e\n");
             Playlist listed = Listed(game, "RefreshPlaylists false").Single(p => p.m_code == "RK1");
             Assert.False(listed.m_downloaded);
-            server.Stop();
         }
 
         [Fact]
         public void AChallengeOnAPackNotInstalledNeedsItAndLoadsOnceItIs()
         {
-            Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
             Game.SignIn(b, "SaveAccount pat pat@quiz.test secret True");
 
@@ -165,16 +162,7 @@ namespace Quiz.Tests
             game.WaitFor("OpponentSelected");
             game.Run("SelectPlaylist RK1");
             Challenge challenge = (Challenge)game.WaitFor("ChallengeReady")[0];
-            game.Run("LoadChallenge");
-            game.WaitFor("RoundLoaded");
-            game.Run("StartRound");
-            for (int number = 1; number <= 5; number++)
-            {
-                game.Run("AnswerQuestion " + ((Question)game.WaitFor("QuestionChanged")[0]).m_answer);
-                // A mini-game ignores the answer and ends by itself.
-                game.WaitFor("QuestionAnswered", 30f);
-            }
-            game.WaitFor("RoundEnded");
+            game.PlayRound(5);
             game.Run("LeaveChallenge");
             Until(game, () => challenge.m_id > 0);
 
@@ -189,7 +177,6 @@ namespace Quiz.Tests
             game.Run("LoadChallenge");
             game.WaitFor("RoundLoaded");
             Assert.False(game.Raised("ClipNotFoundError"));
-            server.Stop();
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Quiz.Tests
         {
             Game game = SignUp(Game.NewDataPath(), "bob", "alice");
             NewChallenge(game);
-            int score = PlayRound(game, true).GetRoundScoreOf(1);
+            int score = game.PlayRound(5).GetRoundScoreOf(1);
             game.RunUntilAnswered("LeaveChallenge", "save_challenge");
 
             foreach (string board in Enum.GetNames(typeof(Leaderboard)).Append("BI1"))
@@ -66,12 +66,12 @@ namespace Quiz.Tests
 
             // Alice loses every round to bob, who ends the challenge.
             NewChallenge(game);
-            PlayRound(game, false);
+            game.PlayRound(0);
             game.RunUntilAnswered("LeaveChallenge", "save_challenge");
             for (int turn = 2; turn <= 6; turn++)
             {
                 EnterMyTurn(game, turn % 2 == 0 ? "bob" : "alice");
-                PlayRound(game, turn % 2 == 0);
+                game.PlayRound(turn % 2 == 0 ? 5 : 0);
                 if (turn < 6)
                     game.RunUntilAnswered("LeaveChallenge", "finish_round");
             }
@@ -108,7 +108,7 @@ namespace Quiz.Tests
                     Assert.Contains(game.m_events, e => e.Key == "OperationStarted" && (string)e.Value[0] == "fb_login");
                     Assert.Contains("linkName=\"A draw on the music quiz!\" linkDescription=\"bob and I both scored 0 on the playlist ", written.ToString());
 
-                    int score = PlayRound(game, true).GetRoundScoreOf(1);
+                    int score = game.PlayRound(5).GetRoundScoreOf(1);
                     game.Run("FBShare");
                     game.Run("TwitterShare");
                     Assert.Contains("linkName=\"I won on the music quiz!\" linkDescription=\"I beat bob " + score + " to 0 on the playlist ", written.ToString());
@@ -117,7 +117,7 @@ namespace Quiz.Tests
                     game.RunUntilAnswered("LeaveChallenge", "save_challenge");
 
                     EnterMyTurn(game, "bob");
-                    PlayRound(game, false);
+                    game.PlayRound(0);
                     game.Run("FBShare");
                     game.Run("TwitterShare");
                     Assert.Contains("linkName=\"I lost on the music quiz...\" linkDescription=\"alice beat me " + score + " to 0 on the playlist ", written.ToString());
@@ -152,7 +152,7 @@ namespace Quiz.Tests
             string[] files = { DataFile.CHALLENGES, DataFile.PLAYER, DataFile.CHALLENGES_BUFFER, DataFile.ACCOUNTS_BUFFER };
             Game game = SignUp(data, "bob", "alice");
             NewChallenge(game);
-            PlayRound(game, true);
+            game.PlayRound(5);
 
             // The server goes down: the new challenge's save waits in the buffer.
             m_server.Stop();
@@ -230,23 +230,6 @@ namespace Quiz.Tests
         private static Playlist Jz1(Game game)
         {
             return ((List<Playlist>)game.Last("PlaylistsChanged")[0]).Single(p => p.m_code == "JZ1");
-        }
-
-        /// <summary>
-        /// Loads and plays the current round, each question answered at once, right or wrong.
-        /// </summary>
-        private static Round PlayRound(Game game, bool right)
-        {
-            game.Run("LoadChallenge");
-            game.WaitFor("RoundLoaded");
-            game.Run("StartRound");
-            for (int number = 1; number <= 5; number++)
-            {
-                Question question = (Question)game.WaitFor("QuestionChanged")[0];
-                game.Run("AnswerQuestion " + (right ? question.m_answer : question.m_option2));
-                game.WaitFor("QuestionAnswered", 30f);
-            }
-            return (Round)game.WaitFor("RoundEnded")[0];
         }
 
         /// <summary>

@@ -14,12 +14,19 @@ namespace Quiz.Tests
     /// Versus challenges between accounts on the server stand-in, each player in his own launch
     /// of the program, one after the other.
     /// </summary>
-    public class VersusJobTests
+    public class VersusJobTests : System.IDisposable
     {
+        private readonly Server m_server = Game.StartServer();
+
+        public void Dispose()
+        {
+            m_server.Stop();
+            System.Environment.SetEnvironmentVariable("QUIZ_SERVER", null);
+        }
+
         [Fact]
         public void AVersusIsCreatedSavedAndPlayedByTurnsToItsEnd()
         {
-            Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
             SignUp(Game.NewDataPath(), "carol");
             long bobId;
@@ -69,13 +76,11 @@ namespace Quiz.Tests
             Assert.Equal((1, 1500), (alice.m_victories, alice.m_highscore));
             game.Run("EnterChallenge " + id);
             Assert.Equal(id, ((Challenge)game.WaitFor("ChallengeEntered")[0]).m_id);
-            server.Stop();
         }
 
         [Fact]
         public void PokeTauntConcedeAndRevenge()
         {
-            Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
             long bobId;
             Game game = AliceAndHerFriendBob(a, b, out bobId);
@@ -113,7 +118,6 @@ namespace Quiz.Tests
             Assert.True(received.m_ended);
             Assert.Equal("Never", received.m_tauntMessage);
             Assert.Equal(1, ((Player)game.Last("ProfileChanged")[0]).m_victories);
-            server.Stop();
         }
 
         /// <summary>
@@ -128,7 +132,6 @@ namespace Quiz.Tests
         [InlineData(102, "swipe", "MiniSwipe 0.5,MiniSwipe 0.25", 15f)]
         public void AMiniGameQuestionScoresItsInput(int seed, string type, string inputs, float expected)
         {
-            Server server = Game.StartServer();
             SignUp(Game.NewDataPath(), "bob");
             Game game = SignUp(Game.NewDataPath(), "alice");
             game.Run("InitializeAGame 1");
@@ -153,13 +156,11 @@ namespace Quiz.Tests
             Assert.Equal(true, answered[0]);
             Assert.Equal(Mathf.CeilToInt(expected), answered[2]);
             Assert.Equal(Mathf.CeilToInt(expected), round.GetRoundScoreOf(1));
-            server.Stop();
         }
 
         [Fact]
         public void APauseBuffersTheRoundAResumeCancelsItAndAKilledProgramSendsItAtTheNextSignIn()
         {
-            Server server = Game.StartServer();
             string a = Game.NewDataPath(), b = Game.NewDataPath();
             long bobId;
             Game game = AliceAndHerFriendBob(a, b, out bobId);
@@ -194,7 +195,6 @@ namespace Quiz.Tests
             Assert.Equal(1, challenge.m_currentRoundIndex);
             Assert.Equal(100, challenge.m_player2Score);
             Assert.True(challenge.IsMyTurn());
-            server.Stop();
         }
 
         private static Game SignUp(string data, string login)
@@ -240,7 +240,6 @@ namespace Quiz.Tests
             Random.InitState(2);
             game.Run("SelectPlaylist BI1");
             Challenge challenge = (Challenge)game.WaitFor("ChallengeReady")[0];
-            game.Run("LoadChallenge");
             Play(game, right);
             return challenge;
         }
@@ -252,27 +251,17 @@ namespace Quiz.Tests
         {
             game.Run("EnterChallenge " + id);
             game.WaitFor("ChallengeReady");
-            game.Run("LoadChallenge");
             Play(game, right);
             Leave(game, "finish_round");
         }
 
         /// <summary>
-        /// Plays the loaded round answering at once (100 each): the first questions right, the
-        /// others wrong.
+        /// Loads and plays the round answering at once (100 each): the first questions right, the
+        /// others wrong, none of them a mini-game.
         /// </summary>
         private static void Play(Game game, int right)
         {
-            game.WaitFor("RoundLoaded");
-            game.Run("StartRound");
-            for (int number = 1; number <= 5; number++)
-            {
-                Question question = (Question)game.WaitFor("QuestionChanged")[0];
-                Assert.False(question.IsAMiniChallenge());
-                game.Run("AnswerQuestion " + (number <= right ? question.m_answer : question.m_option1));
-                game.WaitFor("QuestionAnswered");
-            }
-            game.WaitFor("RoundEnded");
+            Assert.DoesNotContain(game.PlayRound(right).m_questions, q => q.IsAMiniChallenge());
         }
 
         private static void Leave(Game game, string action)
