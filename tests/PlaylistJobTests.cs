@@ -77,7 +77,9 @@ namespace Quiz.Tests
             Assert.Equal(0f, game.WaitFor("PlaylistDownloadTicked")[0]);
             Assert.Equal(PlaylistDownloadState.EXTRACTING, game.WaitFor("PlaylistDownloadStateChanged")[0]);
             Assert.Equal(1f, game.Last("PlaylistDownloadTicked")[0]);
-            game.WaitFor("PlaylistDownloadEnded");
+            Playlist ended = (Playlist)game.WaitFor("PlaylistDownloadEnded")[0];
+            Assert.Equal("RK1", ended.m_code);
+            Assert.True(ended.m_downloaded);
             Assert.Equal(new[] { "BI1", "RK1", "EL1", "JZ1" }, playlists.Select(p => p.m_code));
             Assert.True(playlists[1].m_downloaded);
 

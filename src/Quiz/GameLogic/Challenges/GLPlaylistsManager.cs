@@ -596,11 +596,11 @@ namespace Quiz.GameLogic.Challenges
         private void OnExtractionEnded(object caller, EventArgs args)
         {
             EncryptPlaylistFile(m_currentDownload.m_playlistCode);
+            string code = m_currentDownload.m_playlistCode;
             m_currentDownload = null;
 
-            // Listeners get an empty Playlist, not the playlist that was downloaded.
-            OnDownloadEnded(new Playlist());
             RefreshPlaylists(true, true);
+            OnDownloadEnded(GetPlaylistByCode(code));
         }
 
         private void OnExtractionFileWritten(string path)
