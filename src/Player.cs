@@ -221,9 +221,8 @@ public class Player
 	}
 	
 	public string GetLeaderboardSpriteAvatarOrNull() {
-		// The literal text "null" is treated the same as a missing value.
-		if ((this.m_leaderboardAvatar != null) && (this.m_leaderboardAvatar != "null")) {
-			// Throws IndexOutOfRangeException when the value has no ':'.
+		// The literal text "null", or a value with no ':', is treated the same as a missing value.
+		if ((this.m_leaderboardAvatar != null) && (this.m_leaderboardAvatar != "null") && this.m_leaderboardAvatar.Contains(LB_SPRITE_SEPARATOR)) {
 			return this.GetLeaderboardPart(1);
 		}
 		
@@ -231,7 +230,7 @@ public class Player
 	}
 	
 	public Leaderboard? GetLeaderboardOrNull() {
-		if ((this.m_leaderboardAvatar != null) && (this.m_leaderboardAvatar != "null")) {
+		if ((this.m_leaderboardAvatar != null) && (this.m_leaderboardAvatar != "null") && this.m_leaderboardAvatar.Contains(LB_SPRITE_SEPARATOR)) {
 			string typePart = this.GetLeaderboardTypePart(0);
 			string subPart = this.GetLeaderboardTypePart(1);
 			
@@ -261,9 +260,9 @@ public class Player
 	}
 	
 	public string GetLeaderboardPlaylistCode() {
-		if (this.GetLeaderboardOrNull().HasValue) {
-			// Returns the subtype for any recognised leaderboard. For example, "at_score:x"
-			// returns "score".
+		if (this.GetLeaderboardOrNull() == Leaderboard.AT_PLAYLIST) {
+			// The subtype of an all-time playlist board is the playlist code. For example,
+			// "at_RK1:x" returns "RK1".
 			return this.GetLeaderboardTypePart(1);
 		}
 		

@@ -54,13 +54,10 @@ public class Rank
 	
 	public string AvatarSprite {
 		get {
-			// The bonus avatar takes priority. Unlike Player, the text "null" is not filtered out
-			// here.
-			if ((this.m_bonusAvatar == null) && (this.m_avatar != null)) {
+			// The bonus avatar "prefix:sprite" takes priority; one with no ':' names no sprite.
+			if ((this.m_bonusAvatar == null || !this.m_bonusAvatar.Contains(":")) && (this.m_avatar != null)) {
 				return this.m_avatar;
-			} else if (this.m_bonusAvatar != null) {
-				// Expects "prefix:sprite" and throws IndexOutOfRangeException when there is no
-				// ':'.
+			} else if (this.m_bonusAvatar != null && this.m_bonusAvatar.Contains(":")) {
 				return this.m_bonusAvatar.Split(':')[1];
 			} else {
 				// Fallback sprite used when neither avatar is set.

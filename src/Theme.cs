@@ -25,7 +25,7 @@ public class Theme
 	/// </summary>
 	public static Color GetColorOf(string type, string theme)
 	{
-		Color color = Color.white;
+		Color color = new Color(255, 255, 255);
 		
 		if(type.Equals("score"))
 		{

@@ -112,6 +112,30 @@ namespace Quiz.Tests
             game.Step(40);
             Assert.False(game.Raised("PlaylistDownloadEnded"));
             Assert.False(Directory.Exists(Folder(data, "EL1")));
+
+            // Cancelled once downloaded, before the pack is extracted: nothing is installed.
+            game.Run("InstallPlaylist EL1");
+            game.WaitFor("PlaylistDownloadStateChanged");
+            Assert.Equal(PlaylistDownloadState.EXTRACTING, game.WaitFor("PlaylistDownloadStateChanged")[0]);
+            game.Run("CancelDownload");
+            game.WaitFor("PlaylistDownloadCancelled");
+            game.Step(40);
+            Assert.False(game.Raised("PlaylistDownloadEnded"));
+            Assert.False(Directory.Exists(Folder(data, "EL1")));
+        }
+
+        [Fact]
+        public void ADownloadThatFailsIsCancelledOnce()
+        {
+            Game game = new Game(Game.NewDataPath());
+            Listed(game, "RefreshPlaylists false");
+            game.Run("InstallPlaylist EL1");
+            // The server is gone once asked for the pack's address.
+            Environment.SetEnvironmentVariable("QUIZ_SERVER", "http://127.0.0.1:" + Server.FreePort());
+            game.WaitFor("PlaylistDownloadCancelled");
+            game.Step(40);
+            Assert.Single(game.m_events, e => e.Key == "PlaylistDownloadCancelled");
+            Assert.False(game.Raised("PlaylistDownloadEnded"));
         }
 
         [Fact]
@@ -146,6 +170,10 @@ namespace Quiz.Tests
             File.AppendAllText(Path.Combine(Folder(data, "RK1"), "metadata.txt"), "Someone;Something;RK1099;1999;rock;g;e\n");
             Playlist listed = Listed(game, "RefreshPlaylists false").Single(p => p.m_code == "RK1");
             Assert.False(listed.m_downloaded);
+
+            // A data file that is neither encrypted nor a playlist leaves it out too.
+            File.WriteAllText(Path.Combine(Folder(data, "RK1"), "playlist.txt"), "not a playlist");
+            Assert.False(Listed(game, "RefreshPlaylists false").Single(p => p.m_code == "RK1").m_downloaded);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
@@ -115,6 +116,33 @@ namespace Quiz.Tests
             Assert.InRange(Time.time - askedAt, 24.9f, 25.1f);
             Assert.Equal(0, question.m_answer1.m_score);
             Assert.True(question.HasBeenAnsweredBy(1));
+        }
+
+        [Fact]
+        public void AStoppedMiniGameScoresNoMoreInput()
+        {
+            EngineLoop.Reset();
+            GLMiniChallenge[] minis = { new GLMiniTaptap(), new GLMiniShake(), new GLMiniSwipe(), new GLMiniYell() };
+            foreach (GLMiniChallenge mini in minis)
+            {
+                mini.VStartMiniChallenge(25f, 100f);
+                mini.VStopMiniChallenge();
+            }
+            EngineLoop.Step(0.2f);
+            foreach (GLMiniChallenge mini in minis)
+            {
+                mini.VProcessInput();
+                mini.VProcessInput(0.8f);
+                Assert.Equal(0f, mini.VGetFinalScore());
+            }
+        }
+
+        [Fact]
+        public void StatsWithABonusAvatarThatNamesNoSpriteStillChangeTheProfile()
+        {
+            Game game = new Game(Game.NewDataPath());
+            GLProfileManager.instance.RefreshStats(new Dictionary<string, string> { { "avatar", "avatar-2" }, { "bonusAvatar", "" } });
+            Assert.Equal("avatar-2", ((Player)game.Last("ProfileChanged")[0]).Avatar.m_sprite);
         }
 
         [Fact]

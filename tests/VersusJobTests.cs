@@ -74,8 +74,12 @@ namespace Quiz.Tests
             Assert.True(Challenges(game).Single().m_ended);
             Player alice = (Player)game.Last("ProfileChanged")[0];
             Assert.Equal((1, 1500), (alice.m_victories, alice.m_highscore));
+            // Its playlist is no longer in the catalogue: it opens all the same, marked deleted.
+            GLPlaylistsManager.instance.Playlists.RemoveAll(p => p.m_code == "BI1");
             game.Run("EnterChallenge " + id);
-            Assert.Equal(id, ((Challenge)game.WaitFor("ChallengeEntered")[0]).m_id);
+            ended = (Challenge)game.WaitFor("ChallengeEntered")[0];
+            Assert.Equal(id, ended.m_id);
+            Assert.True(ended.m_playlist.IsDeleted);
         }
 
         [Fact]

@@ -303,10 +303,10 @@ namespace Quiz.GameLogic.Accounts
         string avatarSpriteName = string.Empty;
 
         // bonusAvatar is split on ':' and its second part is used as a sprite name, e.g. "a:owl"
-        // gives "owl". The avatar counts as changed only if the new value differs from both the
-        // current sprite and that name.
+        // gives "owl"; a value with no ':' names none. The avatar counts as changed only if the new
+        // value differs from both the current sprite and that name.
         if (stats.ContainsKey("bonusAvatar"))
-          avatarSpriteName = (stats["bonusAvatar"] != null ? stats["bonusAvatar"].Split(':')[1] : null);
+          avatarSpriteName = (stats["bonusAvatar"] != null && stats["bonusAvatar"].Contains(":") ? stats["bonusAvatar"].Split(':')[1] : null);
 
         hasChanged = hasChanged || (m_profile.m_avatar.m_sprite != stats["avatar"] && m_profile.m_avatar.m_sprite != avatarSpriteName);
         m_profile.m_avatar.m_sprite = stats["avatar"];

@@ -28,6 +28,8 @@ namespace Quiz.GameLogic.Challenges
         public override void VProcessInput()
         {
             base.VProcessInput();
+            if (!this.m_active)
+                return;
 
             // The cap is RoundToInt(16 * 0.1) = RoundToInt(1.6) = 2 shakes per window, so extra
             // shakes in a window are ignored.

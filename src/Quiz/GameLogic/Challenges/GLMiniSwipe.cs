@@ -23,6 +23,8 @@ namespace Quiz.GameLogic.Challenges
         public override void VProcessInput(float value)
         {
             base.VProcessInput(value);
+            if (!this.m_active)
+                return;
             m_meterCount += value;
             // Score is rebuilt from the running total, so clamping never loses distance. For
             // example, 0.5 m gives 10 points.

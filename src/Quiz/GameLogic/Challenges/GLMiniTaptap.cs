@@ -23,6 +23,8 @@ namespace Quiz.GameLogic.Challenges
         public override void VProcessInput()
         {
             base.VProcessInput();
+            if (!this.m_active)
+                return;
             // Score is recomputed from the tap count rather than accumulated, which avoids float
             // drift. It is still capped by maxScore.
             this.Score = ++this.m_tapCount * SCORE_PER_TAP;

@@ -20,6 +20,8 @@ namespace Quiz.GameLogic.Challenges
         public override void VProcessInput(float value)
         {
             base.VProcessInput(value);
+            if (!this.m_active)
+                return;
 
             // Values at or below 0.2 add nothing.
             if (value > RMS_THRESHOLD)

@@ -128,6 +128,8 @@ namespace Quiz.GameLogic.Challenges
             {
                 WWW url = new WWW(URL);
 
+                if (m_currentDownload != null)
+                    m_currentDownload.m_www.Dispose();
                 m_currentDownload = new DownloadData();
                 m_currentDownload.m_www = url;
                 m_currentDownload.m_playlistCode = code;
@@ -394,10 +396,9 @@ namespace Quiz.GameLogic.Challenges
                             reader.Dispose();
                         }
                         // Rewrites the data file encrypted, then scans every folder again from the
-                        // start. If re-encrypting keeps failing, this recursion never ends.
-                        EncryptPlaylistFile(d.Name);
-
-                        return GetDownloadedPlaylists();
+                        // start. A file that can't be re-encrypted is left out below.
+                        if (EncryptPlaylistFile(d.Name))
+                            return GetDownloadedPlaylists();
                     }
                     catch (Exception e)
                     {
@@ -456,7 +457,7 @@ namespace Quiz.GameLogic.Challenges
                     }
                     else
                     {
-                        OnDownloadCancelled();
+                        CancelDownload();
                     }
                 }
                 else // Still downloading
@@ -467,10 +468,10 @@ namespace Quiz.GameLogic.Challenges
         }
 
         /// <summary>
-        /// Stores the metadata MD5 inside the data file and encrypts it. On any error it logs and
-        /// leaves the file as it was.
+        /// Stores the metadata MD5 inside the data file and encrypts it. On any error it logs,
+        /// leaves the file as it was and returns false.
         /// </summary>
-        private void EncryptPlaylistFile(string code)
+        private bool EncryptPlaylistFile(string code)
         {
             StreamReader reader = null;
             StreamWriter sw = null;
@@ -496,6 +497,7 @@ namespace Quiz.GameLogic.Challenges
                 sw.Write(encryptedData);
                 sw.Dispose();
                 SetNoBackupFlag(path);
+                return true;
             }
             catch(Exception e)
             {
@@ -503,6 +505,7 @@ namespace Quiz.GameLogic.Challenges
                 if (sw != null) sw.Dispose();
 
                 GameManager.instance.LogWarning(e.Message, this);
+                return false;
             }
         }
 
@@ -583,20 +586,25 @@ namespace Quiz.GameLogic.Challenges
             OnDownloadStateChanged(PlaylistDownloadState.EXTRACTING);
 
             //to avoid a "can not open... file is busy".
+            DownloadData download = m_currentDownload;
             TimerUtil.instance.CreateDelay(0.5f, () =>
                     {
+                        // A download cancelled or replaced meanwhile is not installed.
+                        if (m_currentDownload != download)
+                            return;
                         ZipManager.instance.Exract(cachedFolder, DownloadPath, true, OnExtractionEnded, S => this.OnExtractionFileWritten(S));
                     });
         }
 
         /// <summary>
-        /// m_currentDownload is still set here because extraction starts only after the download
-        /// has ended.
+        /// m_currentDownload is still set here because extraction starts only for the download that
+        /// is still the current one.
         /// </summary>
         private void OnExtractionEnded(object caller, EventArgs args)
         {
             EncryptPlaylistFile(m_currentDownload.m_playlistCode);
             string code = m_currentDownload.m_playlistCode;
+            m_currentDownload.m_www.Dispose();
             m_currentDownload = null;
 
             RefreshPlaylists(true, true);
@@ -696,8 +704,8 @@ namespace Quiz.GameLogic.Challenges
         #region MODIFY
         private void OnDownloadStarted(Playlist playlist)
         {
-            // Stops the screen sleeping while a download runs. The end and cancel handlers set the
-            // timeout back.
+            // Stops the screen sleeping while a download runs. The end and cancel handlers give the
+            // system setting back.
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
             if (DownloadStarted != null) DownloadStarted(playlist);
@@ -715,16 +723,14 @@ namespace Quiz.GameLogic.Challenges
 
         private void OnDownloadEnded(Playlist playlist)
         {
-            // Gives sleepTimeout a fixed value of 10, not the one that was set before the
-            // download.
-            Screen.sleepTimeout = 10;
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
             if (DownloadEnded != null) DownloadEnded(playlist);
         }
 
         private void OnDownloadCancelled()
         {
-            Screen.sleepTimeout = 10;
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
             if (DownloadCancelled != null) DownloadCancelled();
         }

@@ -294,7 +294,15 @@ namespace Quiz.GameLogic.States
 				else
 				{
 					//Try to laod the playlist.
-					challenge.m_playlist = GLPlaylistsManager.instance.GetPlaylistByCode(challenge.m_playlist.m_code);
+					try
+					{
+						challenge.m_playlist = GLPlaylistsManager.instance.GetPlaylistByCode(challenge.m_playlist.m_code);
+					}
+					catch (PlaylistNotFoundException)
+					{
+						challenge.m_playlist.m_noMoreExists = true;
+						challenge.m_playlist.m_checkedOnServer = true;
+					}
 					
 					challenge.CurrentPlayer = GLProfileManager.instance.Profile;
 					GLChallengeHandler.instance.EnterChallenge(challenge);
