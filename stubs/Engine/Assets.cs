@@ -114,6 +114,12 @@ namespace UnityEngine
             m_parameters[name] = value;
         }
 
+        public bool GetBool(string name)
+        {
+            object value;
+            return m_parameters.TryGetValue(name, out value) && (bool)value;
+        }
+
         public void SetInteger(string name, int value)
         {
             m_parameters[name] = value;

@@ -339,6 +339,11 @@ namespace UnityEngine
             return 0;
         }
 
+        public static bool IsRecording(string deviceName)
+        {
+            return false;
+        }
+
         public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq)
         {
             minFreq = 0;

@@ -15,8 +15,8 @@ namespace Quiz.GameView.Challenges
 		public const float LINE_HEIGHT = 0.95f;
 		
 		/// <summary>
-		/// The rank number is shown with this character appended, so RankNumber cannot parse its
-		/// own text back without stripping it.
+		/// The rank number is shown with this character appended; RankNumber strips it to parse its
+		/// own text back.
 		/// </summary>
 		public const char RANK_DELIMITER = '.';
 		/// <summary>
@@ -111,7 +111,7 @@ namespace Quiz.GameView.Challenges
 		/// <summary>
 		/// Player's rank number
 		/// </summary>
-		public int RankNumber{ get{ return int.Parse(m_rankNumber.text); } set{ m_rankNumber.text = value.ToString() + RANK_DELIMITER; } }
+		public int RankNumber{ get{ return int.Parse(m_rankNumber.text.TrimEnd(RANK_DELIMITER)); } set{ m_rankNumber.text = value.ToString() + RANK_DELIMITER; } }
 		
 		/// <summary>
 		/// Alternance in the background

@@ -94,9 +94,9 @@ namespace Quiz.GameView.Views
                 }
             }
 
-            // Mouse input is read after touch and overwrites the distance when a button is
-            // involved.
-            if (Input.GetMouseButtonDown(0))
+            // Mouse input is read only without touches, since touches are also reported as mouse
+            // presses and would measure the same move twice.
+            else if (Input.GetMouseButtonDown(0))
                 OnTouchStarted(Input.mousePosition.y);
             else if (Input.GetMouseButton(0))
                 travelledDistance = GetTravelledDistance(Input.mousePosition.y);

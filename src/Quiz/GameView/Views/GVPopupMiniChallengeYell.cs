@@ -39,12 +39,12 @@ namespace Quiz.GameView.Views
 
             m_miniChallengeKey = "yell";
 
-            // Without a microphone, selectedDevice and samples stay null, so StartMicrophone does
-            // nothing.
+            // Without a microphone, selectedDevice stays null, so StartMicrophone does nothing
+            // and AnalyzeSound reads silence.
+            samples = new float[SAMPLECOUNT];
             if (Microphone.devices.Length > 0)
             {
                 selectedDevice = Microphone.devices[0].ToString();
-                samples = new float[SAMPLECOUNT];
                 m_audio.loop = true;
             }
         }
@@ -102,10 +102,10 @@ namespace Quiz.GameView.Views
                 // Loops a 20-second buffer so recording can run for the whole challenge.
                 m_audio.clip = Microphone.Start(selectedDevice, true, 20, maxFreq);
                 // Blocks the main thread until recording has produced its first sample, so
-                // playback does not start on an empty clip.
+                // playback does not start on an empty clip, or until recording failed or stopped.
                 do
                 {
-                } while (!(Microphone.GetPosition(selectedDevice) > 0));
+                } while (Microphone.IsRecording(selectedDevice) && !(Microphone.GetPosition(selectedDevice) > 0));
                 m_audio.Play();
                 
             }

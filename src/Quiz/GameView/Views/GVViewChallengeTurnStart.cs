@@ -46,9 +46,9 @@ namespace Quiz.GameView.Views
 				
 				if (currentChallenge != null)
 				{
-					// The animator flag is true only when the downloaded playlist is this
+					// The animator flag is false only when the downloaded playlist is this
 					// challenge's playlist and has finished downloading.
-					m_animator.SetBool(KEY_PLAYLIST_NEEDED, value.m_code.Equals(currentChallenge.m_playlist.m_code) && value.m_downloaded);
+					m_animator.SetBool(KEY_PLAYLIST_NEEDED, !(value.m_code.Equals(currentChallenge.m_playlist.m_code) && value.m_downloaded));
 					m_animator.SetBool(KEY_HAS_TAUNT, currentChallenge.HasATaunt());
 				}
 			}

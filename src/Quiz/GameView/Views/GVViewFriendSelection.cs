@@ -279,7 +279,7 @@ namespace Quiz.GameView.Views
                 }
                 else
                 {
-                    Destroy(item);
+                    Destroy(item.gameObject);
                 }
             }
           

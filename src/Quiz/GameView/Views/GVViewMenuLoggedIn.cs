@@ -315,9 +315,9 @@ namespace Quiz.GameView.Views {
 			if (lastAvatar == player.Avatar.m_sprite) {
 				return;
 			}
-			// The first avatar change after a guest only records the guest state; the animation
+			// An avatar change to or from a guest only records the guest state; the animation
 			// plays only when a non-guest's avatar changes.
-			if (m_lastWasAGuest) {
+			if (m_lastWasAGuest || player.IsAGuest) {
 				m_lastWasAGuest = player.IsAGuest;
 				return;
 			}

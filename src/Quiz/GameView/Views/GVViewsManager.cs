@@ -135,7 +135,7 @@ namespace Quiz.GameView.Views
 		public void SwitchToView(string key)
 		{
 			// Unknown keys, including the null default view, are ignored silently.
-			if(m_views.ContainsKey(key))
+			if(key != null && m_views.ContainsKey(key))
 			{
 				GVView view = m_views[key];
 
