@@ -11,6 +11,8 @@ public class tk2dTextMeshLocalized : GameBehaviour
 
     private tk2dTextMesh m_textMesh;
 
+    private OnLanguageChangedHandler m_onLanguageChanged;
+
     /// <summary>
     /// Setting it shows the new text at once.
     /// </summary>
@@ -33,7 +35,13 @@ public class tk2dTextMeshLocalized : GameBehaviour
     internal override void VAwake()
     {
         base.VAwake();
-        Localize.instance.OnLanguageChanged += (language) => Refresh();
+        m_onLanguageChanged = (language) => Refresh();
+        Localize.instance.OnLanguageChanged += m_onLanguageChanged;
+    }
+
+    internal void OnDestroy()
+    {
+        Localize.instance.OnLanguageChanged -= m_onLanguageChanged;
     }
 
     internal override void VStart()

@@ -24,6 +24,7 @@ namespace Quiz.GameView.Challenges
 		protected tk2dTextMesh m_name;
 		protected tk2dTextMeshLocalized m_difficulty;
 		protected tk2dSprite[] m_difficultyIcons;
+		private OnLanguageChangedHandler m_onLanguageChanged;
 
 		protected abstract void Setup();
 	
@@ -72,9 +73,15 @@ namespace Quiz.GameView.Challenges
 			
 			base.VAwake();
 			
-			// A subscription is added per instance and never removed. The label is re-keyed only
-			// when the language changes.
-			Localize.instance.OnLanguageChanged += (language) => SetDifficultyLabel();
+			// A subscription is added per instance and removed in OnDestroy. The label is re-keyed
+			// only when the language changes.
+			m_onLanguageChanged = (language) => SetDifficultyLabel();
+			Localize.instance.OnLanguageChanged += m_onLanguageChanged;
+		}
+		
+		internal void OnDestroy()
+		{
+			Localize.instance.OnLanguageChanged -= m_onLanguageChanged;
 		}
 		
 		private void SetDifficultyLevel()

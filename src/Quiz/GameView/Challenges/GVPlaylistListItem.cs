@@ -30,6 +30,8 @@ namespace Quiz.GameView.Challenges
 		private Color m_availableNameColor = new Color(47 / 255f, 117 / 255f, 120 / 255f, 1f);
 		private Color m_lockedColor = new Color(27 / 255f, 71 / 255f, 75 / 255f, 1f);
 		private Color m_availableDifficultyColor = new Color(237 / 255f, 1f, 38 / 255f, 1f);
+		private Color m_playableNameColor;
+		private Color m_playableDifficultyColor;
 		
 		private tk2dSprite m_buttonSprite;
 		private tk2dSprite m_background;
@@ -51,6 +53,8 @@ namespace Quiz.GameView.Challenges
 		{
 			m_name = SOLLETRO.Utils.GameObjectUtils.GetComponent<tk2dTextMesh>(transform.Find("Main/Name").gameObject);
 			m_difficulty = SOLLETRO.Utils.GameObjectUtils.GetComponent<tk2dTextMeshLocalized>(transform.Find("Main/Difficulty/Label").gameObject);
+			m_playableNameColor = m_name.color;
+			m_playableDifficultyColor = m_difficulty.GetComponent<tk2dTextMesh>().color;
 			
 			m_playlistType = SOLLETRO.Utils.GameObjectUtils.GetComponent<tk2dSprite>(transform.Find("Button").gameObject);
 			
@@ -106,8 +110,10 @@ namespace Quiz.GameView.Challenges
 			m_badgeObsoleteText.Refresh();
 			m_badgeDeletedText.Refresh();
 			
-			// Colours are set only here and never reset to defaults. A reused row keeps the
-			// colours from its previous playlist when this test fails.
+			// Colours start from the row's own, the playable ones, so a reused row drops the
+			// colours of its previous playlist.
+			m_name.color = m_playableNameColor;
+			m_difficulty.GetComponent<tk2dTextMesh>().color = m_playableDifficultyColor;
 			if(m_playlist.IsDeleted || !m_playlist.m_downloaded || m_playlist.m_obsolete)
 			{
 				m_name.color = m_availableNameColor;

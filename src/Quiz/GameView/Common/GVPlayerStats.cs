@@ -31,6 +31,11 @@ public class GVPlayerStats : GameBehaviour
         GVStatesManager.instance.CurrentPlayerChanged += Setup;
     }
 
+    internal void OnDestroy()
+    {
+        GVStatesManager.instance.CurrentPlayerChanged -= Setup;
+    }
+
     protected override void VGetReferences()
     {
         base.VGetReferences();

@@ -24,6 +24,7 @@ namespace Quiz.GameView.Views
 		private tk2dUIScrollableArea m_scrollable;
 		private tk2dTiledSprite	m_background;
 		private List<GVAchievementListItem> m_items;
+		private List<Transform> m_groupTitles;
 
 		private List<Achievement> 	m_achievements;
 		private Transform			m_achievementsContainer;
@@ -53,6 +54,7 @@ namespace Quiz.GameView.Views
 			
 			// Contains items
 			m_items	= new List<GVAchievementListItem>();
+			m_groupTitles = new List<Transform>();
 		}
 
 		protected override void VGetReferences ()
@@ -91,6 +93,12 @@ namespace Quiz.GameView.Views
 				m_items.RemoveAt(i);
 				item.VDestroyBehaviour();
 			}
+			// Group titles go too, so a new list does not lay its titles over the old ones
+			foreach(Transform title in m_groupTitles)
+			{
+				Destroy(title.gameObject);
+			}
+			m_groupTitles.Clear();
 		}
 
 		private void RefillList()
@@ -120,11 +128,12 @@ namespace Quiz.GameView.Views
 					// Instanciate template
 					Transform title = (Transform)Instantiate(this.m_groupTitle, Vector3.zero, Quaternion.identity);
 					title.transform.parent = m_achievementsContainer.transform;
+					m_groupTitles.Add(title);
 
 					// Position it
 					posY -= 0.53333336f;
-					// Each title takes 0.53 above plus 0.4 below, about 0.93 in all; MeasureLength
-					// allows 0.8 per group.
+					// Each title takes 0.53 above plus 0.4 below, about 0.93 in all, as MeasureLength
+					// allows per group.
 					title.localPosition = new Vector3(0.0f, posY, 0.0f);
 
 					posY -= 0.4f;
@@ -177,8 +186,8 @@ namespace Quiz.GameView.Views
 			float minLength = GVCamera.instance.tkCamera.NativeResolution.y;
 			float pixelToMeters = GVCamera.instance.tkCamera.CameraSettings.orthographicPixelsPerMeter;
 
-			// For example 5 items in 2 groups give 5*1.4 + 2*0.8 = 8.6.
-			float length = numberOfItems * 1.4f + numberOfGroups * 0.8f;
+			// For example 5 items in 2 groups give 5*1.4 + 2*0.93 = 8.87.
+			float length = numberOfItems * 1.4f + numberOfGroups * (0.53333336f + 0.4f);
 
 			// Modify content length (minus the overpadding)
 			this.m_scrollable.ContentLength = -0.8f + length;
