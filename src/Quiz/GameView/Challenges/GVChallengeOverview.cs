@@ -122,9 +122,11 @@ namespace Quiz.GameView.Challenges
 					SetPillsAt(m_opponentPills, opponentIndex);
 				}
 					
-				// A handler is added on every assignment and none is ever removed. Assigning the
-				// same challenge twice runs CheckPokeButton twice per save.
-				value.Saved += (sender, e) => CheckPokeButton();
+				// The handler leaves the previous challenge, so only the shown challenge's saves
+				// run CheckPokeButton, once each.
+				if (m_challenge != null)
+					m_challenge.Saved -= OnChallengeSaved;
+				value.Saved += OnChallengeSaved;
 				
 				// Stored only after the display is filled. CheckPokeButton reads m_challenge, so
 				// it must run after this line.
@@ -240,6 +242,11 @@ namespace Quiz.GameView.Challenges
 				// only shown call.
 				PokeAction(m_challenge);
 			}
+		}
+		
+		private void OnChallengeSaved(object sender, EventArgs e)
+		{
+			CheckPokeButton();
 		}
 		
 		private void OnChallengeEntered(Challenge challenge)

@@ -57,6 +57,7 @@ public class GVUserForm : GameBehaviour
     private tk2dTextMeshLocalized m_submitLabel;
     private tk2dTextMesh       m_passwordLabel, m_passwordIndications;
     private bool               m_emailShown;
+    private OnLanguageChangedHandler m_onLanguageChanged;
 
     public string Login
     {
@@ -149,7 +150,7 @@ public class GVUserForm : GameBehaviour
 
         // The email counts as shown until IsEmailFieldShown is set to false.
         m_emailShown = true;
-        Localize.instance.OnLanguageChanged += (language) =>
+        m_onLanguageChanged = (language) =>
         {
             switch(m_formType)
             {
@@ -164,6 +165,12 @@ public class GVUserForm : GameBehaviour
                     break;
             }
         };
+        Localize.instance.OnLanguageChanged += m_onLanguageChanged;
+    }
+
+    internal void OnDestroy()
+    {
+        Localize.instance.OnLanguageChanged -= m_onLanguageChanged;
     }
 
     protected override void VGetReferences()

@@ -172,8 +172,7 @@ namespace Quiz.GameView.Views
 					
 					currentItem++;
 				}else{
-					// Only the Transform component is destroyed here, not its GameObject.
-					Destroy(item);
+					Destroy(item.gameObject);
 				}
 			}
 

@@ -424,7 +424,7 @@ namespace Quiz.GameView.Views {
 
 			m_emptyLabel.gameObject.SetActive(counter == 0);
 			m_firstLine.gameObject.SetActive(!(counter == 0));
-			m_emptyLabel.LocalizedKey = KEY_EMPTY;
+			m_emptyLabel.LocalizedKey = type == Leaderboard.AT_PLAYLIST ? KEY_EMPTY_PLAYLIST : KEY_EMPTY;
             // Passes one more than the rows drawn, so an empty board still measures one row,
             // keeping the background at least screen-high.
             MeasureLength(counter + 1);
@@ -522,6 +522,10 @@ namespace Quiz.GameView.Views {
                     m_playlist = item, 
                     m_avatar = Avatar.GetAvatarSpriteFromThemeCode(item.m_theme)
                 });
+			}
+			// A selected board past the shorter list falls back to its last board.
+			if (m_currentLeaderboardList == m_allTimeLeaderboards && m_selectedLeaderboardIndex >= m_allTimeLeaderboards.Count) {
+				m_selectedLeaderboardIndex = m_allTimeLeaderboards.Count - 1;
 			}
 		}
         #endregion

@@ -95,7 +95,7 @@ namespace Quiz.GameView.Views
                 }
                 else
                 {
-                    Destroy(item);
+                    Destroy(item.gameObject);
                 }
             }
 
