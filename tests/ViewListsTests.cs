@@ -28,25 +28,9 @@ namespace Quiz.Tests
             root.AddComponent<GVStatesManager>();
         }
 
-        private static GameObject Node(GameObject root, string path)
-        {
-            Transform parent = root.transform;
-            foreach (string name in path.Split('/'))
-            {
-                Transform child = parent.Find(name);
-                if (child == null)
-                {
-                    child = new GameObject(name).transform;
-                    child.parent = parent;
-                }
-                parent = child;
-            }
-            return parent.gameObject;
-        }
-
         private static T Add<T>(GameObject root, string path) where T : Component, new()
         {
-            return Node(root, path).AddComponent<T>();
+            return ViewScreensTests.Path(root, path).AddComponent<T>();
         }
 
         [Fact]
@@ -136,14 +120,14 @@ namespace Quiz.Tests
             }
             Add<tk2dSprite>(item, "Background");
             Add<tk2dClippedSprite>(item, "Progress bar/Bar");
-            Node(item, "Unlocked");
-            Node(item, "Information");
+            ViewScreensTests.Path(item, "Unlocked");
+            ViewScreensTests.Path(item, "Information");
             item.AddComponent<GVAchievementListItem>();
 
             GameObject viewObject = new GameObject("Achievements");
             Add<tk2dUIScrollableArea>(viewObject, "Layout");
             Add<tk2dTiledSprite>(viewObject, "Layout/Scrollable/Content/Background/Repeatable");
-            Node(viewObject, "Layout/Scrollable/Content/List");
+            ViewScreensTests.Path(viewObject, "Layout/Scrollable/Content/List");
             Add<tk2dSprite>(viewObject, "Layout/Scrollable/Content/Avatar summary/Avatar");
             Add<tk2dTextMeshLocalized>(viewObject, "Layout/Scrollable/Content/Avatar summary/Ranking title");
             Add<tk2dTextMeshLocalized>(viewObject, "Layout/Scrollable/Content/Avatar summary/Ranking description");

@@ -27,7 +27,7 @@ namespace Quiz.Tests
         /// <summary>
         /// The object at the given path under parent, made with its missing parts.
         /// </summary>
-        private static GameObject Path(GameObject parent, string path)
+        internal static GameObject Path(GameObject parent, string path)
         {
             foreach (string name in path.Split('/'))
             {
