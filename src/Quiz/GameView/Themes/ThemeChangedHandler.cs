@@ -1,0 +1,4 @@
+namespace Quiz.GameView.Themes
+{
+    public delegate void ThemeChangedHandler(string theme);
+}
