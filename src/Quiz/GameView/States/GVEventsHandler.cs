@@ -207,7 +207,7 @@ namespace Quiz.GameView.States
       //Quit handling
       if(
         GVPopupsManager.instance.ActivePopup == GVPopupKeys.MESSAGE &&
-        (this.m_popupMessage as GVPopupMessage).WaitingAction == "quit"
+        this.m_popupMessage.WaitingAction == "quit"
       ){
           GLCommands.Exit();
       }
@@ -222,9 +222,9 @@ namespace Quiz.GameView.States
         // through the "quit" action.
         case GVViewKeys.MENU_LOGGED_OUT:
         case GVViewKeys.MENU_LOGGED_IN:
-          (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-          (this.m_popupMessage as GVPopupMessage).WaitingAction = "quit";
-          (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.QUIT_CONFIRM, MessType.SUCCESS);
+          this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+          this.m_popupMessage.WaitingAction = "quit";
+          this.m_popupMessage.SetMessage(LocalizedKeys.QUIT_CONFIRM, MessType.SUCCESS);
           GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
           break;
         case GVViewKeys.INFORMATION:
@@ -282,9 +282,9 @@ namespace Quiz.GameView.States
       };
       this.m_viewMenuLoggedOut.FacebookLogin += new ActionPerformedHandler(this.GLCommands.FacebookLogin);
       this.m_viewMenuLoggedOut.ForgotAction += delegate(){
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FORGOT_PASSWORD , MessType.SUCCESS);
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_INPUT;
-        (this.m_popupMessage as GVPopupMessage).WaitingAction = "forgot";
+        this.m_popupMessage.SetMessage(LocalizedKeys.FORGOT_PASSWORD , MessType.SUCCESS);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_INPUT;
+        this.m_popupMessage.WaitingAction = "forgot";
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -329,10 +329,10 @@ namespace Quiz.GameView.States
       // The playlist code is stored as the "code" argument and read back by OnPopupConfirmAction
       // when the player confirms.
       this.m_viewPlaylistPack.PlaylistUninstallAction += delegate(string code){
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-        (this.m_popupMessage as GVPopupMessage).AddArg("code", code);
-        (this.m_popupMessage as GVPopupMessage).WaitingAction = "uninstall";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.UNINSTALL_CONFIRM, 1, 2);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+        this.m_popupMessage.AddArg("code", code);
+        this.m_popupMessage.WaitingAction = "uninstall";
+        this.m_popupMessage.SetMessage(LocalizedKeys.UNINSTALL_CONFIRM, 1, 2);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
       this.m_viewPlaylistPack.PlaylistInfoAction += delegate(string code) {
@@ -340,16 +340,16 @@ namespace Quiz.GameView.States
         string locKey = !GVStatesManager.instance.IsLoggedIn ?
             LocalizedKeys.PLAYLIST_LOCKED_DISCO :
             LocalizedKeys.PLAYLIST_LOCKED;
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
-        (this.m_popupMessage as GVPopupMessage).SetMessage(locKey, MessType.ERROR);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_MESSAGE;
+        this.m_popupMessage.SetMessage(locKey, MessType.ERROR);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
         
 
       this.m_viewFriendSelection.BackAction += new ActionPerformedHandler(this.GLCommands.AbortChallenge);
       this.m_viewFriendSelection.SearchError += delegate (string errorLocalizedKey) {
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
-        (this.m_popupMessage as GVPopupMessage).SetMessage(errorLocalizedKey, MessType.ERROR);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_MESSAGE;
+        this.m_popupMessage.SetMessage(errorLocalizedKey, MessType.ERROR);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
       this.m_viewFriendSelection.FriendSelectedAction += delegate(long friendId) {
@@ -360,10 +360,10 @@ namespace Quiz.GameView.States
       };
       // The friend id is stored as a string under "id" and parsed back to a long on confirmation.
       this.m_viewFriendSelection.FriendRemovedAction += delegate(long friendId){
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-        (this.m_popupMessage as GVPopupMessage).WaitingAction = "remove_friend";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FRIEND_REMOVE_CONFIRM, MessType.SUCCESS);
-        (this.m_popupMessage as GVPopupMessage).AddArg("id", friendId.ToString());
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+        this.m_popupMessage.WaitingAction = "remove_friend";
+        this.m_popupMessage.SetMessage(LocalizedKeys.FRIEND_REMOVE_CONFIRM, MessType.SUCCESS);
+        this.m_popupMessage.AddArg("id", friendId.ToString());
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
       this.m_viewFriendSelection.AddFriendAction += new AddFriendActionHandler(this.GLCommands.AddFriend);
@@ -409,9 +409,9 @@ namespace Quiz.GameView.States
         this.StartChallenge();
       };
       this.m_viewChallengeTurnStart.ConcedeAction += delegate(){
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-        (this.m_popupMessage as GVPopupMessage).WaitingAction = "concede";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.CONCEDE_CONFIRM, MessType.SUCCESS);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+        this.m_popupMessage.WaitingAction = "concede";
+        this.m_popupMessage.SetMessage(LocalizedKeys.CONCEDE_CONFIRM, MessType.SUCCESS);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
       this.m_viewChallengeTurnStart.LeaveAction += delegate(){
@@ -421,8 +421,8 @@ namespace Quiz.GameView.States
         this.GLCommands.InstallPlaylist(code);
       };
       this.m_viewChallengeTurnStart.InfoAction += delegate(string code){
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.PLAYLIST_LOCKED, MessType.ERROR);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_MESSAGE;
+        this.m_popupMessage.SetMessage(LocalizedKeys.PLAYLIST_LOCKED, MessType.ERROR);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -435,7 +435,7 @@ namespace Quiz.GameView.States
           ShowEnd();
         }
         else{
-          (this.m_popupLoading as GVPopupLoading).Action = LocalizedKeys.LOAD_ROUND;
+          this.m_popupLoading.Action = LocalizedKeys.LOAD_ROUND;
           GVPopupsManager.instance.ShowPopup(GVPopupKeys.LOADING);
           TimerUtil.instance.CreateDelay(GVEventsHandler.POPUP_DELAY, delegate(){
             GLCommands.LoadNextRound();
@@ -516,9 +516,9 @@ namespace Quiz.GameView.States
         this.GLCommands.Logout();
       };
       this.m_viewAccountEdit.EraseAction += delegate(object sender, System.EventArgs e){
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-        (this.m_popupMessage as GVPopupMessage).WaitingAction = "erase_account";
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.ERASE_ACCOUNT, MessType.SUCCESS);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+        this.m_popupMessage.WaitingAction = "erase_account";
+        this.m_popupMessage.SetMessage(LocalizedKeys.ERASE_ACCOUNT, MessType.SUCCESS);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -541,14 +541,14 @@ namespace Quiz.GameView.States
 
       this.m_popupDownload.DownloadCancelled += new ActionPerformedHandler(this.GLCommands.CancelDownload);
 
-      (this.m_popupMessage as GVPopupMessage).ConfirmAction += new GVPopupMessage.ConfirmActionHandler(OnPopupConfirmAction);
-      (this.m_popupMessage as GVPopupMessage).ValidateInputAction += new GVPopupMessage.ValidateInputActionHandler(OnPopupInputAction);
+      this.m_popupMessage.ConfirmAction += new GVPopupMessage.ConfirmActionHandler(OnPopupConfirmAction);
+      this.m_popupMessage.ValidateInputAction += new GVPopupMessage.ValidateInputActionHandler(OnPopupInputAction);
       this.m_popupChallengeTap.TapAction += new ActionPerformedHandler(this.GLCommands.MiniTap);
       this.m_popupChallengeYell.YellAction += new GVPopupMiniChallengeYell.YellActionHandler(this.GLCommands.MiniYell);
       this.m_popupChallengeShake.ShakeAction += new GVPopupMiniChallengeShake.ShakeActionHandler(this.GLCommands.MiniShake);
       this.m_popupChallengeSwipe.SwipeAction += new GVPopupMiniChallengeSwipe.SwipeActionhandler(this.GLCommands.MiniSwipe);
 
-      (this.m_popupTutorial as GVPopupTutorial).StepChanged += delegate(object sender, StepChangedEventArgs e){
+      this.m_popupTutorial.StepChanged += delegate(object sender, StepChangedEventArgs e){
         // Reaching step 3 of the tutorial starts a versus game.
         if(e.Step == 3){
           this.GLCommands.InitializeAGame(ChallengeMode.MULTIPLAYER);
@@ -556,7 +556,7 @@ namespace Quiz.GameView.States
       };
 
 
-      (this.m_popupGrantAccess as GVPopupGrantAccess).Confirmed += delegate(object sender, System.EventArgs e) {
+      this.m_popupGrantAccess.Confirmed += delegate(object sender, System.EventArgs e) {
         GVPopupsManager.instance.HideActivePopup();
         this.GLCommands.AndroidActiveBluetooth();
       };
@@ -617,8 +617,8 @@ namespace Quiz.GameView.States
       };
 
       GLEvents.PasswordRecovered += delegate() {
-        (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.FORGOT_PASSWORD_CONFIRM , MessType.SUCCESS);
-        (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
+        this.m_popupMessage.SetMessage(LocalizedKeys.FORGOT_PASSWORD_CONFIRM , MessType.SUCCESS);
+        this.m_popupMessage.Mode = GVPopupMessage.MODE_MESSAGE;
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -731,9 +731,9 @@ namespace Quiz.GameView.States
           // The prompt appears exactly when the count reaches 5. Counts of 6 and above never show
           // it again.
           if(numCreated.Equals(5)){
-            (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-            (this.m_popupMessage as GVPopupMessage).WaitingAction = "rate_app";
-            (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.RATE_APP, MessType.SUCCESS);
+            this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+            this.m_popupMessage.WaitingAction = "rate_app";
+            this.m_popupMessage.SetMessage(LocalizedKeys.RATE_APP, MessType.SUCCESS);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
           }
         }
@@ -889,14 +889,14 @@ namespace Quiz.GameView.States
         switch(errorCode)
         {
           case ErrorCode.BAD_VERSION:
-            (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_CONFIRM;
-            (this.m_popupMessage as GVPopupMessage).WaitingAction = "update";
-            (this.m_popupMessage as GVPopupMessage).SetMessage(LocalizedKeys.UPDATE, MessType.SUCCESS);
+            this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
+            this.m_popupMessage.WaitingAction = "update";
+            this.m_popupMessage.SetMessage(LocalizedKeys.UPDATE, MessType.SUCCESS);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
             break;
           default:
-            (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
-            (this.m_popupMessage as GVPopupMessage).SetMessage(errorCode, MessType.ERROR);
+            this.m_popupMessage.Mode = GVPopupMessage.MODE_MESSAGE;
+            this.m_popupMessage.SetMessage(errorCode, MessType.ERROR);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
             break;
         }
@@ -907,11 +907,11 @@ namespace Quiz.GameView.States
 		  // popups either.
 		  GLEvents.OperationStarted +=  delegate(string action){
         if(
-          !(this.m_popupMessage as GVPopupMessage).WaitingAction.Equals("rate_app") && 
+          !this.m_popupMessage.WaitingAction.Equals("rate_app") && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.ACHIEVEMENTS && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.TUTORIAL
         ){
-    		  (this.m_popupLoading as GVPopupLoading).Action = action;
+    		  this.m_popupLoading.Action = action;
     		  GVPopupsManager.instance.ShowPopup(GVPopupKeys.LOADING);
         }
 		  };
@@ -919,7 +919,7 @@ namespace Quiz.GameView.States
 		  GLEvents.OperationEnded +=  delegate (string action){
 
         if(
-          !(this.m_popupMessage as GVPopupMessage).WaitingAction.Equals("rate_app") && 
+          !this.m_popupMessage.WaitingAction.Equals("rate_app") && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.ACHIEVEMENTS && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.TUTORIAL
         )
@@ -975,7 +975,7 @@ namespace Quiz.GameView.States
     /// Shows the round loading popup, then loads the challenge after POPUP_DELAY (0.15 s).
     /// </summary>
     private void StartChallenge(){
-      (this.m_popupLoading as GVPopupLoading).Action = LocalizedKeys.LOAD_ROUND;
+      this.m_popupLoading.Action = LocalizedKeys.LOAD_ROUND;
       GVPopupsManager.instance.ShowPopup(GVPopupKeys.LOADING);
       TimerUtil.instance.CreateDelay(GVEventsHandler.POPUP_DELAY, delegate() {
         GLCommands.LoadChallenge();
@@ -1045,8 +1045,8 @@ namespace Quiz.GameView.States
 
     private void ShowErrorMessage(string errorLocalizedKey)
     {
-      (this.m_popupMessage as GVPopupMessage).Mode = GVPopupMessage.MODE_MESSAGE;
-      (this.m_popupMessage as GVPopupMessage).SetMessage(errorLocalizedKey, MessType.ERROR);
+      this.m_popupMessage.Mode = GVPopupMessage.MODE_MESSAGE;
+      this.m_popupMessage.SetMessage(errorLocalizedKey, MessType.ERROR);
       GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
     }
 
@@ -1062,16 +1062,16 @@ namespace Quiz.GameView.States
     private void RefreshChallengesList()
     {
       //Do not refresh twice at a time
-      if(GVPopupsManager.instance.ActivePopup == GVPopupKeys.LOADING && (m_popupLoading as GVPopupLoading).Action == "refresh_data"){
+      if(GVPopupsManager.instance.ActivePopup == GVPopupKeys.LOADING && m_popupLoading.Action == "refresh_data"){
         this.m_needARefresh = false; //make sure it's not still left true to not refresh 2 times in a row
         return;
       }
 
-      (this.m_popupLoading as GVPopupLoading).Action = "refresh_data";
+      this.m_popupLoading.Action = "refresh_data";
       // The loading popup is kept off while the rate prompt is pending or the achievements or
       // tutorial popup is on screen, so it does not replace them.
       if(
-        !(this.m_popupMessage as GVPopupMessage).WaitingAction.Equals("rate_app") && 
+        !this.m_popupMessage.WaitingAction.Equals("rate_app") && 
         GVPopupsManager.instance.ActivePopup != GVPopupKeys.ACHIEVEMENTS && 
         GVPopupsManager.instance.ActivePopup != GVPopupKeys.TUTORIAL
       ){
