@@ -164,7 +164,7 @@ namespace Quiz.GameView.Challenges
 				m_bgEnd.SetSprite(BG_END_DRAW);
 				m_bgRepeatable.SetSprite(BG_REPEATABLE_DRAW);
 				m_bgLabel.LocalizedKey = BG_LABEL_DRAW;
-				bool hasNormal = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(3);
+				bool hasNormal = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(AchievementType.ANIMATION_LOSE);
 				m_animator.SetTrigger(hasNormal ? KEY_NORMAL : KEY_NORMAL);
 			}
 			else if(won)
@@ -172,7 +172,7 @@ namespace Quiz.GameView.Challenges
 				m_bgEnd.SetSprite(BG_END_WIN);
 				m_bgRepeatable.SetSprite(BG_REPEATABLE_WIN);
 				m_bgLabel.LocalizedKey = BG_LABEL_WIN;
-				bool hasVictory = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(2);
+				bool hasVictory = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(AchievementType.ANIMATION_WIN);
 				m_animator.SetTrigger(hasVictory ? KEY_VICTORY : KEY_NORMAL);
 			}
 			else
@@ -180,7 +180,7 @@ namespace Quiz.GameView.Challenges
 				m_bgEnd.SetSprite(BG_END_LOSE);
 				m_bgRepeatable.SetSprite(BG_REPEATABLE_LOSE);
 				m_bgLabel.LocalizedKey = BG_LABEL_LOSE;
-				bool hasLose = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(3);
+				bool hasLose = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(AchievementType.ANIMATION_LOSE);
 				m_animator.SetTrigger(hasLose ? KEY_LOSE : KEY_NORMAL);
 			}
 		}
@@ -214,7 +214,7 @@ namespace Quiz.GameView.Challenges
 		
 		private void ACT_Tulas()
 		{
-			bool canRandomize = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(4);
+			bool canRandomize = GVStatesManager.instance.CurrentPlayer.HasSingleAchievement(AchievementType.ANIMATION_TAUNT);
 			if(m_canTaunt)
 			{
 				if(canRandomize)
