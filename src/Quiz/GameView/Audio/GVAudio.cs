@@ -205,7 +205,7 @@ namespace Quiz.GameView.Audio
 		/// </summary>
 		internal override void VStart()
 		{
-			GVPopupEasterEggsSound easterEggSoundPopup = GVPopupsManager.instance.GetPopup("EASTEREGG_SOUNDS") as GVPopupEasterEggsSound;
+			GVPopupEasterEggsSound easterEggSoundPopup = GVPopupsManager.instance.GetPopup(Popups.EASTEREGG_SOUNDS) as GVPopupEasterEggsSound;
 			easterEggSoundPopup.PlayAction += delegate(object sender, System.EventArgs e) {
 				RandomATaunt();
 			};
@@ -374,7 +374,7 @@ namespace Quiz.GameView.Audio
 				string dicWithGVViewKey = GVViewsManager.instance.CurrentViewKey;
 				switch (dicWithGVViewKey)
 				{
-					case "LEADERBOARD":
+					case View.LEADERBOARD:
 					m_meuh.Play();
 					break;
 				}

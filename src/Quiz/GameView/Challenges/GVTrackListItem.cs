@@ -95,22 +95,22 @@ namespace Quiz.GameView.Challenges
 				string key = KEY_MINI_SHAKE;
 				switch(m_question.m_type)
 				{
-					case "yell":
+					case MiniChallengeType.YELL:
 					{
 						key = KEY_MINI_YELL;					
 						break;
 					}
-					case "taptap":
+					case MiniChallengeType.TAPTAP:
 					{
 						key = KEY_MINI_TAP;					
 						break;
 					}
-					case "shake":
+					case MiniChallengeType.SHAKE:
 					{
 						key = KEY_MINI_SHAKE;					
 						break;
 					}
-					case "swipe":
+					case MiniChallengeType.SWIPE:
 					{
 						key = KEY_MINI_SWIPE;					
 						break;

@@ -823,9 +823,9 @@ namespace Quiz.GameView.States
               this.m_currentMiniChallenge = this.m_popupChallengeTap;
               break;
             case MiniChallengeType.YELL:
-              // This literal has to match the popup object name "MINIGAME_SHOUT" used in
+              // This key has to match the popup object name "MINIGAME_SHOUT" used in
               // VGetReferences.
-              popupKey = "MINIGAME_SHOUT";
+              popupKey = GVPopupKeys.MINIGAME_SHOUT;
               tauntId = GVAudio.TAUNT_YELL;
               this.m_currentMiniChallenge = this.m_popupChallengeYell;
               break;

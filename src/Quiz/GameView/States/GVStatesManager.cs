@@ -162,8 +162,8 @@ namespace Quiz.GameView.States
         {
             base.VStart();
             // Pool sizes are one above the name, 21 for Pool20 and 6 for Pool5.
-            PoolManager.instance.RegisterPool("Pool20", "Pools/UI/Pool20", 21);
-            PoolManager.instance.RegisterPool("Pool5", "Pools/UI/Pool5", 6);
+            PoolManager.instance.RegisterPool(POOL_20, "Pools/UI/Pool20", 21);
+            PoolManager.instance.RegisterPool(POOL_5, "Pools/UI/Pool5", 6);
         }
 
         private void OnCurrentChallengeChanged(Challenge challenge)
