@@ -371,8 +371,7 @@ namespace Quiz.GameView.Audio
 			     	m_lastOrientation != DeviceOrientation.LandscapeLeft) 
 			{
 
-				string dicWithGVViewKey = GVViewsManager.instance.CurrentViewKey;
-				switch (dicWithGVViewKey)
+				switch (GVViewsManager.instance.CurrentViewKey)
 				{
 					case View.LEADERBOARD:
 					m_meuh.Play();

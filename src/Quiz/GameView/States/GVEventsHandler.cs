@@ -109,9 +109,7 @@ namespace Quiz.GameView.States
     /// </summary>
     private bool IsReady { 
       get {
-        return this.m_challengesRetrieved && this.m_introEnded ?
-          true : 
-          false;
+        return this.m_challengesRetrieved && this.m_introEnded;
       } 
     }
     #endregion

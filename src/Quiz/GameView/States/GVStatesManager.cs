@@ -132,8 +132,7 @@ namespace Quiz.GameView.States
         {
             try
             {
-                Playlist playlist = this.m_currentPlaylists.Single<Playlist>((Playlist p) => p.m_code == code);
-                return playlist;
+                return this.m_currentPlaylists.Single<Playlist>((Playlist p) => p.m_code == code);
             }
             catch (Exception)
             {

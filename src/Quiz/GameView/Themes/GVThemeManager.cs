@@ -76,13 +76,9 @@ namespace Quiz.GameView.Themes
         {
             this.m_currentCollection = spriteCollection;
 
-            GVThemeSprite[] sprites = this.m_themeSprites;
-
-            int length = sprites.Length;
-            for(int i = 0; i < length; i++)
+            for(int i = 0; i < this.m_themeSprites.Length; i++)
             {
-                GVThemeSprite sprite = sprites[i];
-                sprite.ChangeSprite(spriteCollection);
+                this.m_themeSprites[i].ChangeSprite(spriteCollection);
             }
         }
 
