@@ -160,8 +160,8 @@ namespace Quiz.GameView.Audio
 			viewMore.DisconnectedAction += OnDisconnectAction;
 
 			GVViewMenuLoggedIn viewMenuLoggedIn = GameObjectUtils.GetComponent<GVViewMenuLoggedIn>(transform.Find("Views/Menu/MENU_LOGGED_IN").gameObject);
-			viewMenuLoggedIn.EnterChallengeAction += (Challenge) => {	PlaySoundDesign(SOUNDDESIGN_CLICK); };
-			viewMenuLoggedIn.PokeAction += (Challenge) => {	PlaySoundDesign(SOUNDDESIGN_CLICK); };
+			viewMenuLoggedIn.EnterChallengeAction += (challenge) => {	PlaySoundDesign(SOUNDDESIGN_CLICK); };
+			viewMenuLoggedIn.PokeAction += (challenge) => {	PlaySoundDesign(SOUNDDESIGN_CLICK); };
 			viewMenuLoggedIn.LoadMoreAction += delegate() { PlaySoundDesign(SOUNDDESIGN_CLICK); };
 
 			GVViewFriendSelection viewFriendSelection = GameObjectUtils.GetComponent<GVViewFriendSelection>(transform.Find("Views/Challenge/CHALLENGE_FRIEND_SELECTION").gameObject);

@@ -42,8 +42,8 @@ namespace Quiz.GameView.Challenges
 				// to 5 throws an index exception here.
 				m_pills[m_index].SetSprite(QUESTION_CURRENT);
 				
-				tk2dTextMesh m_text = m_pills[m_index].transform.Find("Number").GetComponent<tk2dTextMesh>();
-				m_text.color = Color.black;
+				tk2dTextMesh text = m_pills[m_index].transform.Find("Number").GetComponent<tk2dTextMesh>();
+				text.color = Color.black;
 				
 				// The animator is driven with the 1-based number, not the pill index.
 				m_animator.SetInteger(PARAM_QUESTION, value.m_number);

@@ -62,7 +62,7 @@ public class GVPlayerStats : GameBehaviour
         if (!GVStatesManager.instance.IsLoggedIn) return;
 
         float sideSpace = -2.5f;
-        Vector3 massPos = m_victoriesNumber.transform.localPosition;
+        Vector3 numberPos = m_victoriesNumber.transform.localPosition;
         
         m_total.text = profile.TotalGames.ToString();
         // Rounded to two decimals: 7 victories and 3 defeats give 7/3 = 2.333, times 100 rounds to
@@ -89,17 +89,17 @@ public class GVPlayerStats : GameBehaviour
         // The bar spans 5 units starting at -2.5, and each number sits at the middle of its
         // segment. A 0.6 victory share puts it at -2.5 + 1.5 = -1.0.
         float position = sideSpace + victoriesPercent * 5f / 2;
-        m_victoriesNumber.localPosition = new Vector3(position, massPos.y, massPos.z);
+        m_victoriesNumber.localPosition = new Vector3(position, numberPos.y, numberPos.z);
         m_victoriesNumber.gameObject.SetActive(victoriesPercent > 0);
 
         // This steps from the middle of one segment to the middle of the next. The 0.15 minimum
         // keeps two labels apart when both shares are tiny.
         position += Mathf.Clamp((victoriesPercent * 5f / 2 + defeatsPercent * 5f / 2), 0.15f, float.MaxValue);
-        m_defeatsNumber.localPosition = new Vector3(position, massPos.y, massPos.z);
+        m_defeatsNumber.localPosition = new Vector3(position, numberPos.y, numberPos.z);
         m_defeatsNumber.gameObject.SetActive(defeatsPercent > 0);
 
         position += Mathf.Clamp((defeatsPercent * 5f / 2 + drawsPercent * 5f / 2), 0.15f, float.MaxValue);
-        m_drawsNumber.localPosition = new Vector3(position, massPos.y, massPos.z);
+        m_drawsNumber.localPosition = new Vector3(position, numberPos.y, numberPos.z);
         m_drawsNumber.gameObject.SetActive(drawsPercent > 0);
     }
 }

@@ -39,10 +39,10 @@ public class GVComponentsManager : GameBehaviour
     {
         if (m_components.ContainsKey(key))
         {
-            GVComponent c = m_components[key];
-            c.VShow();
-            c.transform.position = m_showPosition;
-            return c;
+            GVComponent component = m_components[key];
+            component.VShow();
+            component.transform.position = m_showPosition;
+            return component;
         }
         else
             return null;

@@ -581,9 +581,9 @@ namespace Quiz.GameView.States
         GVStatesManager.instance.CurrentPlayer = profile;
       };
 
-      GLEvents.AccountsFound +=  delegate(List<Player> list, bool facebookFriends) {
+      GLEvents.AccountsFound +=  delegate(List<Player> players, bool facebookFriends) {
         this.m_viewFriendSelection.Mode = facebookFriends ? GVViewFriendSelection.MODE_ADD_FB : GVViewFriendSelection.MODE_ADD;
-        this.m_viewFriendSelection.ProfilesFound = list;
+        this.m_viewFriendSelection.ProfilesFound = players;
       };
 
       // Facebook mode is kept when a friend is added from it. Other modes switch to add mode.
@@ -986,16 +986,16 @@ namespace Quiz.GameView.States
 		/// </summary>
 		private void ShowPlaylistSelection()
 		{
-		  string vsheader = GVStatesManager.instance.CurrentChallenge.IsMultiPlayer() ? 
+		  string headerId = GVStatesManager.instance.CurrentChallenge.IsMultiPlayer() ? 
 		    ComponentId.VERSUS_HEADER_MULTI : 
 		    ComponentId.VERSUS_HEADER_SOLO;
 
 		  if(this.m_currentVSHeader == null){
-		    this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(vsheader) as GVVersusHeaderAbstract;
+		    this.m_currentVSHeader = GVComponentsManager.instance.ShowComponent(headerId) as GVVersusHeaderAbstract;
   		  this.m_currentVSHeader.VStartChallenge();
 		  }
       else
-        GVComponentsManager.instance.ShowComponent(vsheader);
+        GVComponentsManager.instance.ShowComponent(headerId);
 
 		  this.m_currentVSHeader.PlaylistSelection = true;
 		  this.m_currentVSHeader.Refresh();
