@@ -46,19 +46,19 @@ public class GVPopupAchievements : GVPopup
         // Type values outside 0 to 4 leave the cheer key empty.
         switch(a.m_type)
         {
-            case 1:
+            case AchievementType.PLAYLIST:
                 cheerKey = "popup.achievements.cheer.playlist";
                 break;
-            case 0:
+            case AchievementType.AVATAR:
                 cheerKey = "popup.achievements.cheer.avatar";
                 break;
-            case 2:
+            case AchievementType.ANIMATION_WIN:
                 cheerKey = "popup.achievements.cheer.animation.win";
                 break;
-            case 3:
+            case AchievementType.ANIMATION_LOSE:
                 cheerKey = "popup.achievements.cheer.animation.lose";
                 break;
-            case 4:
+            case AchievementType.ANIMATION_TAUNT:
                 cheerKey = "popup.achievements.cheer.animation.taunt";
                 break;
         }

@@ -50,10 +50,10 @@ public class GVPopupDownload : GVPopup
             m_state = value;
             switch (m_state)
             {
-                case 0:
+                case PlaylistDownloadState.DOWNLOADING:
                     m_stateKey.LocalizedKey = KEY_DOWLOADING;
                     break;
-                case 1:
+                case PlaylistDownloadState.EXTRACTING:
                     m_stateKey.LocalizedKey = KEY_EXTRACTING;
                     m_cancelButton.SetActive(false);
                     break;

@@ -170,27 +170,27 @@ namespace Quiz.GameView.Views
             int nbLabels = -1;
             switch (code)
             {
-                case 1:
+                case ErrorCode.DATABASE_ERROR:
                     // Code 1 is shown with the labels of code 1000.
-                    code = 1000;
+                    code = ErrorCode.ANSWER_MALFORMED;
                     nbLabels = 2;
                     break;
-                case 1000:
+                case ErrorCode.ANSWER_MALFORMED:
                     nbLabels = 2;
                     break;
-                case 1010:
+                case ErrorCode.DATA_INCORRECT:
                     nbLabels = 2;
                     break;
-                case 1020:
+                case ErrorCode.REQUEST_TIMEOUT:
                     nbLabels = 6;
                     break;
-                case 1030:
+                case ErrorCode.UNKNOW:
                     nbLabels = 2;
                     break;
-                case 1040:
+                case ErrorCode.HOST_UNREACHABLE:
                     nbLabels = 4;
                     break;
-                case 2000:
+                case ErrorCode.CLIP_NOT_FOUND:
                     nbLabels = 6;
                     break;
                 default:

@@ -129,7 +129,7 @@ namespace Quiz.GameView.Views
             }
 
             // Root mean square of the 1024 output samples, the loudness reported by YellAction.
-            rmsValue = Mathf.Sqrt(sqrSum / 1024);
+            rmsValue = Mathf.Sqrt(sqrSum / SAMPLECOUNT);
 
             return rmsValue;
         }

@@ -203,14 +203,14 @@ namespace Quiz.GameView.Views
 			GVPopupAchievementExample popup = GVPopupsManager.instance.GetPopup("ACHIEVEMENT_EXAMPLE") as GVPopupAchievementExample;
 			if(popup != null)
 			{
-				int type = 0;
+				int type = GVPopupAchievementExample.EXAMPLE_DEFEAT;
 				// Maps achievement type to popup type: 3 to 0, 2 to 1, 4 to 2; any other type
 				// shows 0.
 				switch(achievement.m_type)
 				{
-				case 3: type = 0; break;
-				case 4: type = 2; break;
-				case 2: type = 1; break;
+				case AchievementType.ANIMATION_LOSE: type = GVPopupAchievementExample.EXAMPLE_DEFEAT; break;
+				case AchievementType.ANIMATION_TAUNT: type = GVPopupAchievementExample.EXAMPLE_TAUNT; break;
+				case AchievementType.ANIMATION_WIN: type = GVPopupAchievementExample.EXAMPLE_VICTORY; break;
 				}
 
 				popup.Type = type;

@@ -60,7 +60,7 @@ namespace Quiz.GameView.Views
                 }
 
                 this.m_videoDelayPassed = false;
-                this.m_movieDelay = TimerUtil.instance.CreateDelay(4f, delegate
+                this.m_movieDelay = TimerUtil.instance.CreateDelay(MOVIE_DELAY, delegate
                 {
                     this.m_videoDelayPassed = true;
                 });
@@ -112,7 +112,7 @@ namespace Quiz.GameView.Views
                 this.m_currentQuestion = value;
                 this.m_shuffledOptions = shuffledOptions;
 
-                this.m_animator.SetTrigger("Answer switch");
+                this.m_animator.SetTrigger(KEY_ANSWER_SWITCH);
             }
         }
 
