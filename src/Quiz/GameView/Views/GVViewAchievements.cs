@@ -200,7 +200,7 @@ namespace Quiz.GameView.Views
 		private void OnInfoAction(Achievement achievement)
 		{
 			// Achievement Example Popup
-			GVPopupAchievementExample popup = GVPopupsManager.instance.GetPopup("ACHIEVEMENT_EXAMPLE") as GVPopupAchievementExample;
+			GVPopupAchievementExample popup = GVPopupsManager.instance.GetPopup(Popups.ACHIEVEMENT_EXAMPLE) as GVPopupAchievementExample;
 			if(popup != null)
 			{
 				int type = GVPopupAchievementExample.EXAMPLE_DEFEAT;
@@ -215,7 +215,7 @@ namespace Quiz.GameView.Views
 
 				popup.Type = type;
 
-				GVPopupsManager.instance.ShowPopup("ACHIEVEMENT_EXAMPLE");
+				GVPopupsManager.instance.ShowPopup(Popups.ACHIEVEMENT_EXAMPLE);
 			}
 		}
 

@@ -78,7 +78,7 @@ namespace Quiz.GameView.Views
 
         public void ACT_Taunt()
         {
-            Quiz.GameView.Views.GVViewsManager.instance.SwitchToView("CHALLENGE_TAUNT");
+            GVViewsManager.instance.SwitchToView(View.CHALLENGE_TAUNT);
         }
 
         public void ACT_Revenge()

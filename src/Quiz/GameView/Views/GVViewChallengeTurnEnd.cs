@@ -178,7 +178,7 @@ namespace Quiz.GameView.Views
 				item.StopAction -= OnTrackStopped;
 				// Items go back to the shared pool instead of being destroyed, so handlers must be
 				// removed first or a reused item would call this view twice.
-				PoolManager.instance.AddObjectInPool("Pool5", item.gameObject);
+				PoolManager.instance.AddObjectInPool(GVStatesManager.POOL_5, item.gameObject);
 			}
 
 			m_items.Clear();
@@ -194,7 +194,7 @@ namespace Quiz.GameView.Views
 			{
 				// The pool name must match the one used in ClearList, or items will pile up in
 				// another pool.
-				Transform listItemGO = PoolManager.instance.TakeOutFrom("Pool5", 1).transform;
+				Transform listItemGO = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_5, 1).transform;
 				listItemGO.parent = m_turnOverview;
 				// Rows are 0.9 apart, starting at 0.75: the third track (i = 2) sits at 0.75 - 1.8
 				// = -1.05.
@@ -294,7 +294,7 @@ namespace Quiz.GameView.Views
 
 		private void ACT_Taunt(tk2dUIItem item)
 		{
-			GVViewsManager.instance.SwitchToView("CHALLENGE_TAUNT");
+			GVViewsManager.instance.SwitchToView(View.CHALLENGE_TAUNT);
 		}
 
 		private void ACT_Next(tk2dUIItem item)

@@ -214,7 +214,7 @@ namespace Quiz.GameView.Views {
 				// never raises events into this view twice.
 				challengeItem.EnterChallengeAction -= OnChallengeEnteredAction;
                 challengeItem.PokeAction -= OnPokeAction;
-                PoolManager.instance.AddObjectInPool("Pool20", challengeItem.gameObject);
+                PoolManager.instance.AddObjectInPool(GVStatesManager.POOL_20, challengeItem.gameObject);
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace Quiz.GameView.Views {
 
 			int count = 0;
 			while (count < challenges.Count) {
-				Transform instanceTransform = PoolManager.instance.TakeOutFrom("Pool20", 1).transform;
+				Transform instanceTransform = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_20, 1).transform;
 				GVChallengeOverview challengeItem = instanceTransform.GetComponent<GVChallengeOverview>();
 				challengeItem.Challenge = challenges[count];
 				challengeItem.EnterChallengeAction += OnChallengeEnteredAction;
@@ -361,28 +361,28 @@ namespace Quiz.GameView.Views {
         /// Shows the Achievements view, when the achievements button is pressed.
         /// </summary>
         private void ACT_Achievements() {
-			GVViewsManager.instance.SwitchToView("ACHIEVEMENTS");
+			GVViewsManager.instance.SwitchToView(View.ACHIEVEMENTS);
 		}
 
 		/// <summary>
 		/// Shows the playlist pack view, when the playlist button is pressed.
 		/// </summary>
 		private void ACT_MyPlaylists() {
-			GVViewsManager.instance.SwitchToView("PLAYLIST_PACK");
+			GVViewsManager.instance.SwitchToView(View.PLAYLIST_PACK);
 		}
 
 		/// <summary>
 		/// Shows the more view, when the more button is pressed.
 		/// </summary>
 		private void ACT_More() {
-			GVViewsManager.instance.SwitchToView("MORE");
+			GVViewsManager.instance.SwitchToView(View.MORE);
 		}
 
         /// <summary>
         /// Shows the Leaderboard view, when the leaderboard button is pressed.
         /// </summary>
         private void ACT_Leaderboard() {
-            GVViewsManager.instance.SwitchToView("LEADERBOARD");
+            GVViewsManager.instance.SwitchToView(View.LEADERBOARD);
         }
             #endregion
         #region Challenges

@@ -83,11 +83,11 @@ namespace Quiz.GameView.Views
             }
         }
 
-        private void ACT_NewAccount() { GVViewsManager.instance.SwitchToView("ACCOUNT_NEW"); }
+        private void ACT_NewAccount() { GVViewsManager.instance.SwitchToView(View.ACCOUNT_NEW); }
 
-        private void ACT_MyPlaylists() { GVViewsManager.instance.SwitchToView("PLAYLIST_PACK"); }
+        private void ACT_MyPlaylists() { GVViewsManager.instance.SwitchToView(View.PLAYLIST_PACK); }
 
-        private void ACT_More() { GVViewsManager.instance.SwitchToView("MORE"); }
+        private void ACT_More() { GVViewsManager.instance.SwitchToView(View.MORE); }
 
         private void ACT_Solo()
         {

@@ -168,7 +168,7 @@ namespace Quiz.GameView.Views
             // matters.
             if (EasterEggUnlocked)
             {
-                GVPopupsManager.instance.ShowPopup("EASTEREGG_SOUNDS");
+                GVPopupsManager.instance.ShowPopup(Popups.EASTEREGG_SOUNDS);
             }
             else if (m_phase == UnlockPhase.COIN_RD)
             {                
@@ -178,7 +178,7 @@ namespace Quiz.GameView.Views
             {
                 // Tapping the gift before the third coin restarts the sequence.
                 m_phase = UnlockPhase.NONE;
-                GVPopupsManager.instance.ShowPopup("GIFT");
+                GVPopupsManager.instance.ShowPopup(Popups.GIFT);
             }
         }
 
@@ -206,19 +206,19 @@ namespace Quiz.GameView.Views
         private void ACT_Edit()
         {
             m_phase = UnlockPhase.NONE;
-            GVViewsManager.instance.SwitchToView("ACCOUNT_EDIT");
+            GVViewsManager.instance.SwitchToView(View.ACCOUNT_EDIT);
         }
 
         private void ACT_Information()
         {
             m_phase = UnlockPhase.NONE;
-            GVViewsManager.instance.SwitchToView("INFORMATION");
+            GVViewsManager.instance.SwitchToView(View.INFORMATION);
         }
 
         private void ACT_Achievements()
         {
             m_phase = UnlockPhase.NONE;
-            GVViewsManager.instance.SwitchToView("ACHIEVEMENTS");
+            GVViewsManager.instance.SwitchToView(View.ACHIEVEMENTS);
         }
         #endregion
     }
