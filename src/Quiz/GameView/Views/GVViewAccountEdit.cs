@@ -8,8 +8,6 @@ using Quiz.GameView.Common;
 using SOLLETRO;
 using SOLLETRO.Utils;
 
-using Map = Quiz.GameView.Views;
-
 namespace Quiz.GameView.Views
 {
 	// Game View Script
@@ -101,7 +99,7 @@ namespace Quiz.GameView.Views
 
 		private void ACT_Back()
 		{
-			GVViewsManager.instance.SwitchToView(Map.View.MORE);
+			GVViewsManager.instance.SwitchToView(View.MORE);
 		}
 		#endregion
 	}

@@ -4,7 +4,6 @@ using System;
 
 using SOLLETRO.Utils;
 
-using Map = Quiz.GameView.Views;
 using Quiz.GameView.States;
 
 namespace Quiz.GameView.Views
@@ -57,7 +56,7 @@ namespace Quiz.GameView.Views
 		#region Action methods
 		private void ACT_Back()
 		{
-			GVViewsManager.instance.SwitchToView(Map.View.MORE );
+			GVViewsManager.instance.SwitchToView(View.MORE );
 		}
 
 		private void ACT_Tutorial()
@@ -68,7 +67,7 @@ namespace Quiz.GameView.Views
 
 		private void ACT_Conditions()
 		{
-			GVViewsManager.instance.SwitchToView(Map.View.CONDITIONS );
+			GVViewsManager.instance.SwitchToView(View.CONDITIONS );
 		}
 
 		private void ACT_Facebook()

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Map = Quiz.GameView.Views;
-
 using SOLLETRO;
 using SOLLETRO.Utils;
 
@@ -162,7 +160,7 @@ namespace Quiz.GameView.Views
 		public void SwitchToMenu()
 		{
 			// Chooses the menu by login state, so callers need not know which menu applies.
-			string key = GVStatesManager.instance.IsLoggedIn ? Map.View.MENU_LOGGED_IN : Map.View.MENU_LOGGED_OUT;
+			string key = GVStatesManager.instance.IsLoggedIn ? View.MENU_LOGGED_IN : View.MENU_LOGGED_OUT;
 			this.SwitchToView(key);
 		}
 
@@ -247,13 +245,13 @@ namespace Quiz.GameView.Views
 			// Background color switch
 			switch(view)
 			{
-			case Map.View.CHALLENGE_PLAY:
-			case Map.View.CHALLENGE_TURN_END:
-			case Map.View.CHALLENGE_SOLO_END:
-			case Map.View.CHALLENGE_DRAW:
-			case Map.View.CHALLENGE_LOSE:
-			case Map.View.CHALLENGE_VICTORY:
-			case Map.View.CHALLENGE_TAUNT:
+			case View.CHALLENGE_PLAY:
+			case View.CHALLENGE_TURN_END:
+			case View.CHALLENGE_SOLO_END:
+			case View.CHALLENGE_DRAW:
+			case View.CHALLENGE_LOSE:
+			case View.CHALLENGE_VICTORY:
+			case View.CHALLENGE_TAUNT:
 				this.ShowThemedBG();
 				break;
 
@@ -266,27 +264,27 @@ namespace Quiz.GameView.Views
 			// Shining sun handling
 			switch(view)
 			{	
-			case Map.View.MENU_LOGGED_IN:
-			case Map.View.MENU_LOGGED_OUT:
-			case Map.View.ACCOUNT_EDIT:
-			case Map.View.ACCOUNT_NEW:
-			case Map.View.LEADERBOARD:
-			case Map.View.MORE:
-			case Map.View.INFORMATION:
-			case Map.View.CONDITIONS:
-			case Map.View.ACHIEVEMENTS:
-			case Map.View.PLAYLIST_PACK:
-			case Map.View.FRIEND_SELECTION:
+			case View.MENU_LOGGED_IN:
+			case View.MENU_LOGGED_OUT:
+			case View.ACCOUNT_EDIT:
+			case View.ACCOUNT_NEW:
+			case View.LEADERBOARD:
+			case View.MORE:
+			case View.INFORMATION:
+			case View.CONDITIONS:
+			case View.ACHIEVEMENTS:
+			case View.PLAYLIST_PACK:
+			case View.FRIEND_SELECTION:
 				this.ShowMenuRays();
 				break;
 				
 			// These two views show no rays at all.
-			case Map.View.CHALLENGE_TURN_START:
-			case Map.View.ACCOUNT_NEW_FB:
+			case View.CHALLENGE_TURN_START:
+			case View.ACCOUNT_NEW_FB:
 				this.HideRays();
 				break;
 
-			case Map.View.CHALLENGE_VICTORY:
+			case View.CHALLENGE_VICTORY:
 				this.ShowChallengeRays(true);
 				break;
 
