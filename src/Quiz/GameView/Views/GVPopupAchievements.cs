@@ -41,10 +41,10 @@ public class GVPopupAchievements : GVPopup
 
     private void SingleSetup()
     {
-        Achievement a = m_achievements[0];
+        Achievement achievement = m_achievements[0];
         string cheerKey = string.Empty;
         // Type values outside 0 to 4 leave the cheer key empty.
-        switch(a.m_type)
+        switch(achievement.m_type)
         {
             case AchievementType.PLAYLIST:
                 cheerKey = "popup.achievements.cheer.playlist";
@@ -65,8 +65,8 @@ public class GVPopupAchievements : GVPopup
 
         // Allows up to 150 characters of unlocked-content text.
         m_what.maxChars = 150;
-        m_what.text = a.m_what;
-        m_how.text = a.m_how;
+        m_what.text = achievement.m_what;
+        m_how.text = achievement.m_how;
         m_cheer.LocalizedKey = cheerKey;
     }
 

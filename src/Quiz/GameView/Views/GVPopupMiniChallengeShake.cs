@@ -16,7 +16,7 @@ namespace Quiz.GameView.Views
         private const float OPENING_TIME = 1f;
 
         // Private members
-        private float m_kEraseAccelerationThreshold;
+        private float m_shakeThreshold;
 
         private float m_openTime;
 
@@ -30,7 +30,7 @@ namespace Quiz.GameView.Views
 
             // Acceleration magnitude, in units of g, that counts as a shake; a device at rest
             // reads about 1.
-            m_kEraseAccelerationThreshold = 2.0f;
+            m_shakeThreshold = 2.0f;
             m_miniChallengeKey = "shake";
         }
 
@@ -72,7 +72,7 @@ namespace Quiz.GameView.Views
 
             // The event fires on every frame the magnitude stays at or above the threshold, not
             // once per shake.
-            if (total >= m_kEraseAccelerationThreshold)
+            if (total >= m_shakeThreshold)
                 OnShakeAction();
         }
 

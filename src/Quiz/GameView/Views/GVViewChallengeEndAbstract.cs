@@ -50,12 +50,12 @@ namespace Quiz.GameView.Views
         {
             if ((challenge != null))
             {
-                bool boardState = challenge.HasATaunt();
+                bool tauntShown = challenge.HasATaunt();
                 // The received taunt is shown only when one exists and the current number is not
                 // 2.
-                boardState &= !challenge.m_currentNumber.Equals(2);
+                tauntShown &= !challenge.m_currentNumber.Equals(2);
 
-                this.m_tauntContainer.SetActive(boardState);
+                this.m_tauntContainer.SetActive(tauntShown);
                 this.m_tauntLabel.text = challenge.Opponent.m_login + " " + SOLLETRO.Localization.Localize.instance.ThatString(KEY_TAUNT_BASE);
                 this.m_tauntMessage.text = challenge.m_tauntMessage;
                 // The taunt button appears only when the current number is 2 and no taunt exists

@@ -35,8 +35,8 @@ namespace Quiz.GameView.Views
         {
             base.VUpdate();
             // Rebuilt every frame; goes negative if the input holds more than 70 characters.
-            int value = MAX_TAUNT_CHARS - this.m_tauntMessage.Text.Length;
-            this.m_charsLeftText.text = value + " " + SOLLETRO.Localization.Localize.instance.ThatString(KEY_CHARS_LEFT);
+            int charsLeft = MAX_TAUNT_CHARS - this.m_tauntMessage.Text.Length;
+            this.m_charsLeftText.text = charsLeft + " " + SOLLETRO.Localization.Localize.instance.ThatString(KEY_CHARS_LEFT);
         }
 
         public override void VShow()

@@ -194,13 +194,13 @@ namespace Quiz.GameView.Views
 			{
 				// The pool name must match the one used in ClearList, or items will pile up in
 				// another pool.
-				Transform listItemGO = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_5, 1).transform;
-				listItemGO.parent = m_turnOverview;
+				Transform listItemTransform = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_5, 1).transform;
+				listItemTransform.parent = m_turnOverview;
 				// Rows are 0.9 apart, starting at 0.75: the third track (i = 2) sits at 0.75 - 1.8
 				// = -1.05.
-				listItemGO.localPosition = new Vector3(0f, +0.75f - i * 0.9f, 0f);
+				listItemTransform.localPosition = new Vector3(0f, +0.75f - i * 0.9f, 0f);
 
-				GVTrackListItem listItem = listItemGO.GetComponent<GVTrackListItem>();
+				GVTrackListItem listItem = listItemTransform.GetComponent<GVTrackListItem>();
 				// GetComponent is dereferenced before the null check, so a pooled object without
 				// GVTrackListItem fails here.
 				listItem.gameObject.name = "Track " + i;

@@ -111,8 +111,8 @@ namespace Quiz.GameView.Views
             }
             // Number of rows rounded up; 5 items give 3 rows, so the button sits at y = -6.25
             // below the last row.
-            int columnCount = itemsCount%2 != 0 ? Mathf.RoundToInt(itemsCount/2) + 1 : Mathf.RoundToInt(itemsCount/2);
-            m_playlistsButton.transform.localPosition = new Vector3(0, -1 - columnCount*1.75f);
+            int rowCount = itemsCount%2 != 0 ? Mathf.RoundToInt(itemsCount/2) + 1 : Mathf.RoundToInt(itemsCount/2);
+            m_playlistsButton.transform.localPosition = new Vector3(0, -1 - rowCount*1.75f);
 
             //fix the scrollable area length
             MeasureContentLength(itemsCount, 2);
@@ -122,9 +122,9 @@ namespace Quiz.GameView.Views
         /// Rows are rounded up, so 5 items in rows of 2 give 3 rows and a length of -3 + 5.25 =
         /// 2.25.
         /// </summary>
-        void MeasureContentLength(int numberOfItems, int itemPerColumn)
+        void MeasureContentLength(int numberOfItems, int itemsPerRow)
         {
-            float divide = (float)numberOfItems / (float)itemPerColumn;
+            float divide = (float)numberOfItems / (float)itemsPerRow;
             int count = (int)divide;
             if ((divide % 1f) != 0f)
                 count += 1;
