@@ -179,8 +179,7 @@ namespace Quiz.GameView.Views
 		private void GetViews()
 		{
 			m_views = new Dictionary<string, GVView>();
-			GVView[] list = GetComponentsInChildren<GVView>();
-			foreach(GVView view in list)
+			foreach(GVView view in GetComponentsInChildren<GVView>())
 			{
 				try
 				{
