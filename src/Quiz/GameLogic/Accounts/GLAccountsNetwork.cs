@@ -105,14 +105,14 @@ namespace Quiz.GameLogic.Accounts {
                 // A missing profile is reported through OnNetworkError with code 1000 and the
                 // callback is not called.
                 if (player == null) {
-                    OnNetworkError(null, "Could not deserialize the player profile.", 1000);
+                    OnNetworkError(null, "Could not deserialize the player profile.", ErrorCode.ANSWER_MALFORMED);
                 } else {
                     if(callback != null)
                         callback(player, achievements);
                 }
             }, (response) => {
 				if (AuthenticationFailed != null)
-                    AuthenticationFailed(response.m_message, 1010);
+                    AuthenticationFailed(response.m_message, ErrorCode.DATA_INCORRECT);
             });
 
             // These OAuth fields go as extra POST arguments beside request_data; the username and
@@ -168,7 +168,7 @@ namespace Quiz.GameLogic.Accounts {
                     callback(player);
 			}, (response) => {
 				if (SaveAccountFailed != null)
-                    SaveAccountFailed(response.m_message, 1010);
+                    SaveAccountFailed(response.m_message, ErrorCode.DATA_INCORRECT);
 			});
 
 			SendRequest(req);
@@ -197,9 +197,9 @@ namespace Quiz.GameLogic.Accounts {
                         if (account != null)
                             accounts.Add(account);
                         else
-                            OnNetworkError(null, "Could not deserialize the profile player.", 1000);
+                            OnNetworkError(null, "Could not deserialize the profile player.", ErrorCode.ANSWER_MALFORMED);
                     } else
-                        OnNetworkError(null, "Could not deserialize the accounts list.", 1000);
+                        OnNetworkError(null, "Could not deserialize the accounts list.", ErrorCode.ANSWER_MALFORMED);
                 }
 
                 if (callback != null)
@@ -245,9 +245,9 @@ namespace Quiz.GameLogic.Accounts {
                         if (account != null)
                             friends.Add(account);
                         else
-                            OnNetworkError(null, "Could not deserialize the profile player.", 1000);
+                            OnNetworkError(null, "Could not deserialize the profile player.", ErrorCode.ANSWER_MALFORMED);
                     } else
-                        OnNetworkError(null, "Could not deserialize the accounts list.", 1000);
+                        OnNetworkError(null, "Could not deserialize the accounts list.", ErrorCode.ANSWER_MALFORMED);
                 }
                 
                 if (callback != null)
@@ -280,9 +280,9 @@ namespace Quiz.GameLogic.Accounts {
                         if (account != null)
                             friends.Add(account);
                         else
-                            OnNetworkError(null, "Could not deserialize the profile player.", 1000);
+                            OnNetworkError(null, "Could not deserialize the profile player.", ErrorCode.ANSWER_MALFORMED);
                     } else
-                        OnNetworkError(null, "Could not deserialize the accounts list.", 1000);
+                        OnNetworkError(null, "Could not deserialize the accounts list.", ErrorCode.ANSWER_MALFORMED);
                 }
                 
                 if (callback != null)
@@ -304,7 +304,7 @@ namespace Quiz.GameLogic.Accounts {
                 player = JSONCoder.Deserialize(response.m_data as Dictionary<string, object>, player) as Player;
 
                 if (player == null) {
-                    OnNetworkError(null, "Could not deserialize the friend profile.", 1000);
+                    OnNetworkError(null, "Could not deserialize the friend profile.", ErrorCode.ANSWER_MALFORMED);
                 } else {
                     if (callback != null)
                         callback(player);
@@ -313,7 +313,7 @@ namespace Quiz.GameLogic.Accounts {
 				// Reports a fixed message with code 1030 rather than the server message, unlike
 				// SaveAccountFailed.
 				if (AddFriendFailed != null)
-                    AddFriendFailed("Could not add a new friend.", 1030);
+                    AddFriendFailed("Could not add a new friend.", ErrorCode.UNKNOW);
             });
 
             SendRequest(req);
@@ -349,14 +349,14 @@ namespace Quiz.GameLogic.Accounts {
                 player = JSONCoder.Deserialize(response.m_data as Dictionary<string, object>, player) as Player;
 
                 if (player == null) {
-                    OnNetworkError(null, "Could not deserialize the friend profile.", 1000);
+                    OnNetworkError(null, "Could not deserialize the friend profile.", ErrorCode.ANSWER_MALFORMED);
                 } else {
                     if (callback != null)
                         callback(player);
                 }
             }, (response) => {
 				if (RemoveFriendFailed != null)
-                    RemoveFriendFailed("Could not remove the friend.", 1030);
+                    RemoveFriendFailed("Could not remove the friend.", ErrorCode.UNKNOW);
             });
 
             SendRequest(req);

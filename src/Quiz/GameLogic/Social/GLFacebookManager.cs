@@ -76,7 +76,7 @@ namespace Quiz.GameLogic.Social
                 {
                     // Raised only after a whole frame finds the timer at or past 10 seconds, so
                     // the real wait may run slightly over.
-                    OnFacebookError("Facebook timed out.", 1020);
+                    OnFacebookError("Facebook timed out.", ErrorCode.REQUEST_TIMEOUT);
                 }
             }
         }
