@@ -68,11 +68,11 @@ namespace Quiz.GameLogic.Challenges
             }
             // Mode 1 needs both players and mode 0 needs only player 1. Any other mode value
             // passes with just a playlist.
-            if (m_challengeOnChain.m_gameMode.Equals(1) && (m_challengeOnChain.m_player1 == null || m_challengeOnChain.m_player2 == null))
+            if (m_challengeOnChain.m_gameMode.Equals(ChallengeMode.MULTIPLAYER) && (m_challengeOnChain.m_player1 == null || m_challengeOnChain.m_player2 == null))
             {
                 return false;
             }
-            if (m_challengeOnChain.m_gameMode.Equals(0) && m_challengeOnChain.m_player1 == null)
+            if (m_challengeOnChain.m_gameMode.Equals(ChallengeMode.SOLO) && m_challengeOnChain.m_player1 == null)
             {
                 return false;
             }

@@ -123,7 +123,7 @@ namespace Quiz.GameLogic.Challenges
             if (m_currentChallenge != null)
             {
                 // Only mode 0 moves to the next round here, and it always starts from turn 1.
-                if (!m_currentChallenge.m_gameMode.Equals(0) || m_currentChallenge.m_ended) return;
+                if (!m_currentChallenge.m_gameMode.Equals(ChallengeMode.SOLO) || m_currentChallenge.m_ended) return;
                 Round round = m_currentChallenge.m_rounds[m_currentChallenge.m_currentRoundIndex];
                 GLRoundHandler.instance.LoadRound(round, 1);
             }
@@ -255,7 +255,7 @@ namespace Quiz.GameLogic.Challenges
         private bool ChangeRoundState(ref Round round, bool affectChallenge)
         {
             bool challengeEnded = false;
-            if(m_currentChallenge.m_gameMode.Equals(1))
+            if(m_currentChallenge.m_gameMode.Equals(ChallengeMode.MULTIPLAYER))
             {
                 m_currentChallenge.m_version = !affectChallenge ? m_currentChallenge.m_version : m_currentChallenge.m_version + 1;
                 // In mode 1, player 2 plays the same round after player 1, and the round closes

@@ -172,7 +172,7 @@ namespace Quiz.GameLogic.States
 					
 					// Every challenge that comes from the server is treated as game mode 1, which
 					// is the same mode Revenge creates.
-					challengesToUpdate[i].m_gameMode = 1;
+					challengesToUpdate[i].m_gameMode = ChallengeMode.MULTIPLAYER;
 					challengesToUpdate[i].CurrentPlayer = GLProfileManager.instance.Profile;
 					// A challenge is highlighted only when it is the player's turn and it changed
 					// after the player's last login.
@@ -272,7 +272,7 @@ namespace Quiz.GameLogic.States
 									                                        GameManager.instance.LogWarning("STATES: Playlist could not be loaded. m_playlistNeeded flag: " + challengeFromServer.m_playlistNeeded, this);
 								                                        }
 							                                        }
-							                                        challengeFromServer.m_gameMode = 1;
+							                                        challengeFromServer.m_gameMode = ChallengeMode.MULTIPLAYER;
 							
 							                                        // If the server challenge is not in the local list,
 							                                        // this stays null and null is passed on.
@@ -462,7 +462,7 @@ namespace Quiz.GameLogic.States
 				// moved straight to FRIEND_SELECTED.
 				GLChallengeHandler.instance.LeaveChallenge();
 				
-				GLChallengeHandler.instance.CreateChallenge(GLProfileManager.instance.Profile, 1);
+				GLChallengeHandler.instance.CreateChallenge(GLProfileManager.instance.Profile, ChallengeMode.MULTIPLAYER);
 				GLChallengeHandler.instance.SetOpponent(challenge.Opponent);
 				m_state = State.FRIEND_SELECTED;
 				
