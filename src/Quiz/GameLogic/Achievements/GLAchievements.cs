@@ -103,28 +103,28 @@ namespace Quiz.GameLogic.Achievements
 
       switch (achievement.m_type)
       {
-        case 3:
+        case AchievementType.ANIMATION_LOSE:
           what = "achievementListItem.how.animation.lose";
           achievement.m_currentAmounts[0] = player.m_defeatsStreak;
           break;
 
-        case 2:
+        case AchievementType.ANIMATION_WIN:
           what = "achievementListItem.how.animation.win";
           achievement.m_currentAmounts[0] = player.m_victoriesStreak;
           break;
 
-        case 4:
+        case AchievementType.ANIMATION_TAUNT:
           what = "achievementListItem.how.animation.taunt";
           // Type 4 progress is all or nothing.
           achievement.m_currentAmounts[0] = achievement.m_unlocked ? achievement.m_amount : 0;
           break;
 
-        case 0:
+        case AchievementType.AVATAR:
           what = "achievementListItem.how.avatar";
           achievement.m_currentAmounts[0] = player.m_victories;
           break;
 
-        case 1:
+        case AchievementType.PLAYLIST:
           achievement.m_currentAmounts[0] = player.TotalGames;
           what = "achievementListItem.how.playlist";
           break;
@@ -146,19 +146,19 @@ namespace Quiz.GameLogic.Achievements
 
       switch (achievement.m_type)
       {
-        case 3:
+        case AchievementType.ANIMATION_LOSE:
           what = "achievementListItem.what.animation.lose";
           break;
 
-        case 2:
+        case AchievementType.ANIMATION_WIN:
           what = "achievementListItem.what.animation.win";
           break;
 
-        case 4:
+        case AchievementType.ANIMATION_TAUNT:
           what = "achievementListItem.what.animation.taunt";
           break;
 
-        case 0:
+        case AchievementType.AVATAR:
           {
             int level = 0;
             // m_code is read as an avatar level; if it fails to parse, level stays 0.
@@ -169,7 +169,7 @@ namespace Quiz.GameLogic.Achievements
           }
           break;
 
-        case 1:
+        case AchievementType.PLAYLIST:
           what = "achievementListItem.what.playlist";
 
           // A missing playlist shows a localized fallback instead of throwing.
