@@ -66,7 +66,7 @@ namespace Quiz.GameLogic.Accounts
     /// </summary>
     public static Player Guest
     {
-      get{ return new Player(0, string.Empty, GUEST_NAME, string.Empty); }
+      get{ return new Player(PlayerId.GUEST, string.Empty, GUEST_NAME, string.Empty); }
     }
 
     #region EVENTS
@@ -132,7 +132,7 @@ namespace Quiz.GameLogic.Accounts
     {
       bool allowNotif = true;
 
-      if (!Profile.m_id.Equals(0L))
+      if (!Profile.m_id.Equals(PlayerId.GUEST))
       {
         if (login.Equals(string.Empty))
           login = Profile.m_login;

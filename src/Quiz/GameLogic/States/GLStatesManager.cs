@@ -560,7 +560,7 @@ namespace Quiz.GameLogic.States
 				p = JSONCoder.Deserialize(data, p) as Player;
 				
 				// A deserialized player with id 0 counts as no saved player.
-				if (p != null && p.m_id.Equals(0) == false)
+				if (p != null && p.m_id.Equals(PlayerId.GUEST) == false)
 					return p;
 				else
 					return null;
