@@ -67,7 +67,7 @@ namespace Quiz.GameLogic.Accounts {
             request_data.Add(KEY_FB_ACCESS_TOKEN, fbAccessToken);
             request_data.Add(KEY_GCM, string.Empty);
             request_data.Add(KEY_APN, string.Empty);
-			request_data.Add(KEY_GAME_VERSION, "1.5.3");
+			request_data.Add(KEY_GAME_VERSION, GlobalParams.GAME_VERSION);
 			request_data.Add(KEY_MODEL, SystemInfo.deviceModel);
 			request_data.Add(KEY_SYSTEM, SystemInfo.operatingSystem);
 			request_data.Add(KEY_GRAPHICS_VENDOR, SystemInfo.graphicsDeviceVendor);

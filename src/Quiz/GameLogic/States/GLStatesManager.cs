@@ -116,7 +116,7 @@ namespace Quiz.GameLogic.States
 		{
 			base.VAwake();
 			
-			Screen.sleepTimeout = 10;
+			Screen.sleepTimeout = GlobalParams.SCREEN_SLEEP;
 			
 			m_challengesList = new List<Challenge>();
 			
@@ -514,14 +514,14 @@ namespace Quiz.GameLogic.States
 			string version = PlayerPrefs.GetString("version");
 			// Any stored version other than this one wipes the saved challenges and queued
 			// requests, then logs out. In that case OnGameInizialized does not fire.
-			if (version != "1.5.3")
+			if (version != GlobalParams.GAME_VERSION)
 			{
 				//Erase the challenges and the buffers.
 				GLDataPersister.Erase(DataFile.CHALLENGES);
 				GLDataPersister.Erase(DataFile.ACCOUNTS_BUFFER);
 				GLDataPersister.Erase(DataFile.CHALLENGES_BUFFER);
 
-				PlayerPrefs.SetString("version", "1.5.3");
+				PlayerPrefs.SetString("version", GlobalParams.GAME_VERSION);
 				
 				GameManager.instance.LogInfo("STATES: Game version changed. Erasing all saved data.", this);
 				
