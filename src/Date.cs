@@ -28,7 +28,6 @@ public class Date {
 	public DateTime GetDate() {
 		// Parses with the current culture. Unparsable text throws FormatException, and a null
 		// string gives DateTime.MinValue. The timezone fields are not used.
-		DateTime date = System.Convert.ToDateTime(this.m_date);
-		return date;
+		return System.Convert.ToDateTime(this.m_date);
 	}
 }

@@ -91,8 +91,7 @@ namespace Quiz.GameLogic.Challenges
                 roundTracks.Add(questions[i].m_track);
             }
 
-            Round round = new Round(number, questions, 1, false);
-            return round;
+            return new Round(number, questions, 1, false);
         }
 
         private Question CreateQuestion(int number, List<Track> roundTracks)
@@ -135,8 +134,7 @@ namespace Quiz.GameLogic.Challenges
                 float artistBreakPoint = playlist.m_weightedArtist;
                 float titleBreakPoint = playlist.m_weightedTitle + artistBreakPoint;
                 float yearBreakPoint = playlist.m_weightedYear + titleBreakPoint;
-                float randomBreakPoint = yearBreakPoint;
-                float artistSong = UnityEngine.Random.Range(0f, randomBreakPoint);
+                float artistSong = UnityEngine.Random.Range(0f, yearBreakPoint);
                 string artist = "artist";
                 if (artistSong <= artistBreakPoint)
                 {

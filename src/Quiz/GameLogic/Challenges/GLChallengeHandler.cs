@@ -302,8 +302,7 @@ namespace Quiz.GameLogic.Challenges
                     // playlist.
                     if(question.m_track == null)
                     {
-                        Track track = challenge.m_playlist.GetTrack(question.m_trackPath);
-                        question.m_track = track;
+                        question.m_track = challenge.m_playlist.GetTrack(question.m_trackPath);
                     }
                 }
 

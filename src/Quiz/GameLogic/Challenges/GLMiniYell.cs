@@ -30,8 +30,7 @@ namespace Quiz.GameLogic.Challenges
                 // ≈ 6.02, about 12 points. Anything from 0.2 to 0.4 gives a negative value,
                 // clamped to 1, so 2 points.
                 float force = Mathf.Clamp(20 * Mathf.Log10(value / MULTIPLIER_FORCE), 1, 12);
-                float displayValue = force * SCORE_INCREMENT;
-                this.Score += displayValue;
+                this.Score += force * SCORE_INCREMENT;
             }
         }
     }

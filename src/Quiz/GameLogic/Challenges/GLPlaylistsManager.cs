@@ -438,10 +438,9 @@ namespace Quiz.GameLogic.Challenges
 
         private bool VerifyIntegrity(DirectoryInfo directory)
         {
-            bool result =   File.Exists(GetMetaFilePath(directory.Name, false)) &&
-                            Directory.Exists(GetTrackFolder(directory.Name, false)) &&
-                            File.Exists(GetPlaylistDataPath(directory.Name, false));
-            return result;
+            return File.Exists(GetMetaFilePath(directory.Name, false)) &&
+                   Directory.Exists(GetTrackFolder(directory.Name, false)) &&
+                   File.Exists(GetPlaylistDataPath(directory.Name, false));
         }
 
         private void Download()
@@ -518,9 +517,7 @@ namespace Quiz.GameLogic.Challenges
                 MD5 md5 = MD5.Create();
                 byte[] data = md5.ComputeHash(stream);
                 // Uppercase hex without dashes, 32 characters for the 16-byte MD5.
-                string hash = BitConverter.ToString(data).Replace("-", string.Empty);
-
-                return hash;
+                return BitConverter.ToString(data).Replace("-", string.Empty);
             }
             catch (Exception)
             {
@@ -576,8 +573,7 @@ namespace Quiz.GameLogic.Challenges
                 Directory.Delete(folder, true);
             }
 
-            byte[] content = m_currentDownload.m_www.bytes;
-            File.WriteAllBytes(cachedFolder, content);   
+            File.WriteAllBytes(cachedFolder, m_currentDownload.m_www.bytes);
             SetNoBackupFlag(cachedFolder);
 
             // Setting this flag stops the per-step polling from firing the end event again while
