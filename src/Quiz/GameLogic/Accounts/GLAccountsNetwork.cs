@@ -192,7 +192,7 @@ namespace Quiz.GameLogic.Accounts {
 
                     if (account_data != null) {
                         var account = new Player();
-                        account = JSONCoder.Deserialize(account_data as Dictionary<string, object>, account) as Player;
+                        account = JSONCoder.Deserialize(account_data, account) as Player;
 
                         if (account != null)
                             accounts.Add(account);
@@ -240,7 +240,7 @@ namespace Quiz.GameLogic.Accounts {
 
                     if (account_data != null) {
                         var account = new Player();
-                        account = JSONCoder.Deserialize(account_data as Dictionary<string, object>, account) as Player;
+                        account = JSONCoder.Deserialize(account_data, account) as Player;
 
                         if (account != null)
                             friends.Add(account);
@@ -275,7 +275,7 @@ namespace Quiz.GameLogic.Accounts {
 
                     if (account_data != null) {
                         var account = new Player();
-                        account = JSONCoder.Deserialize(account_data as Dictionary<string, object>, account) as Player;
+                        account = JSONCoder.Deserialize(account_data, account) as Player;
 
                         if (account != null)
                             friends.Add(account);

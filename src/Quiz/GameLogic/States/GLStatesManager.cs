@@ -652,7 +652,7 @@ namespace Quiz.GameLogic.States
 
 				if (json != null)
 				{
-					foreach (object s in json as List<object>)
+					foreach (object s in json)
 					{
 						Challenge challenge = new Challenge();
 						challenge = JSONCoder.Deserialize(s as Dictionary<string, object>, challenge) as Challenge;
