@@ -134,19 +134,19 @@ namespace Quiz.GameLogic.Challenges
                 float artistBreakPoint = playlist.m_weightedArtist;
                 float titleBreakPoint = playlist.m_weightedTitle + artistBreakPoint;
                 float yearBreakPoint = playlist.m_weightedYear + titleBreakPoint;
-                float artistSong = UnityEngine.Random.Range(0f, yearBreakPoint);
-                string artist = "artist";
-                if (artistSong <= artistBreakPoint)
+                float typeRnd = UnityEngine.Random.Range(0f, yearBreakPoint);
+                string type = "artist";
+                if (typeRnd <= artistBreakPoint)
                 {
-                    artist = "artist";
+                    type = "artist";
                 }
-                else if (artistSong <= titleBreakPoint)
+                else if (typeRnd <= titleBreakPoint)
                 {
-                    artist = "name";
+                    type = "name";
                 }
-                else if (artistSong <= yearBreakPoint)
+                else if (typeRnd <= yearBreakPoint)
                 {
-                    artist = "year";
+                    type = "year";
                 }
                 List<Track> tracks = new List<Track>(playlist.m_realTracksIndex.Values);
                 Track track = tracks[UnityEngine.Random.Range(0, tracks.Count)];
@@ -164,7 +164,7 @@ namespace Quiz.GameLogic.Challenges
                         break;
                     }
                 }
-                this.Generate(ref question, track, playlist, artist);
+                this.Generate(ref question, track, playlist, type);
             }
 
             return question;
