@@ -128,7 +128,7 @@ namespace Quiz.GameLogic.Challenges
                 List<object> achievements = responseData[KEY_ACHIEVEMENTS] as List<object>;
                 List<Achievement> newAchievements = new List<Achievement>();
 
-                Dictionary<string, object> replayData = responseData[KEY_STATS] as Dictionary<string, object>;
+                Dictionary<string, object> stats = responseData[KEY_STATS] as Dictionary<string, object>;
 
                 foreach (object a in achievements)
                 {
@@ -141,7 +141,7 @@ namespace Quiz.GameLogic.Challenges
                 {
                     // Only the achievements and stats are filled in. The challenge lists of
                     // RefreshDataCallback are passed as null.
-                    Callback(null, null, newAchievements, replayData);
+                    Callback(null, null, newAchievements, stats);
                 }
             };
 
@@ -219,7 +219,7 @@ namespace Quiz.GameLogic.Challenges
                 List<object> userChallenges = responseData[KEY_CHALLENGES] as List<object>;
                 List<object> userChallengesDeleted = responseData[KEY_CHALLENGES_TO_DELETE] as List<object>;
                 List<object> newAchievements = responseData[KEY_ACHIEVEMENTS] as List<object>;
-                Dictionary<string, object> replayData = responseData[KEY_STATS] as Dictionary<string, object>;
+                Dictionary<string, object> stats = responseData[KEY_STATS] as Dictionary<string, object>;
 
                 List<Achievement> achievements = new List<Achievement>();
                 List<Challenge> challenges = new List<Challenge>();
@@ -244,7 +244,7 @@ namespace Quiz.GameLogic.Challenges
                 {
                     // Deleted ids must arrive as boxed longs. Cast<long> throws on any other
                     // numeric type, such as int.
-                    callback(challenges, userChallengesDeleted.Cast<long>().ToList(), achievements, replayData);
+                    callback(challenges, userChallengesDeleted.Cast<long>().ToList(), achievements, stats);
                 }
             };
 
@@ -398,13 +398,13 @@ namespace Quiz.GameLogic.Challenges
             {
                 // The cache key is action plus playlist code. A null code concatenates as empty,
                 // so every board without a playlist shares one key.
-                string playerString = action + playlistCode;
+                string cacheKey = action + playlistCode;
                 Dictionary<string, object> data = new Dictionary<string, object>();
                 data.Add(KEY_PLAYLIST_CODE, playlistCode);
                 data.Add(KEY_PLAYER_ID, playerId);
                 data.Add(KEY_LEADERBOARD_LIMIT, maxResults);
 
-                Request r = Request.GetCachedRequest(typeof(Dictionary<string, object>), action, API_CHALLENGES, data, playerString, LEADERBOARD_CACHE_LIFETIME ,delegate (Response response)
+                Request r = Request.GetCachedRequest(typeof(Dictionary<string, object>), action, API_CHALLENGES, data, cacheKey, LEADERBOARD_CACHE_LIFETIME ,delegate (Response response)
                 {
                     Dictionary<string, object> responseData = response.m_data as Dictionary<string, object>;
 
@@ -429,10 +429,10 @@ namespace Quiz.GameLogic.Challenges
 
                         foreach (object o in topData)
                         {
-                            Rank r2 = new Rank();
-                            r2 = JSONCoder.Deserialize(o as Dictionary<string, object>, r2) as Rank;
+                            Rank rank = new Rank();
+                            rank = JSONCoder.Deserialize(o as Dictionary<string, object>, rank) as Rank;
 
-                            top.Add(r2);
+                            top.Add(rank);
                         }    
                     }
 
