@@ -12,7 +12,7 @@ namespace Quiz.GameLogic.Challenges
         private const float CHECK_FREQUENCY_IN_SECONDS = 0.1f;
 
         private int m_currentShakeCount;
-        private float m_tx;
+        private float m_windowStart;
 
         protected override string Type
         {
@@ -37,7 +37,7 @@ namespace Quiz.GameLogic.Challenges
 
             // A window closes on the first shake that arrives at least 0.1 s after the last reset.
             // With no shakes, no score is added.
-            if (Time.time - CHECK_FREQUENCY_IN_SECONDS >= this.m_tx)
+            if (Time.time - CHECK_FREQUENCY_IN_SECONDS >= this.m_windowStart)
                 this.ComputeScore();
         }
 
@@ -52,7 +52,7 @@ namespace Quiz.GameLogic.Challenges
         private void ResetParameters()
         {
             // Uses Time.time, so the window length follows scaled game time.
-            this.m_tx = Time.time;
+            this.m_windowStart = Time.time;
             this.m_currentShakeCount = 0;
         }
     }
