@@ -124,14 +124,14 @@ namespace Quiz.GameLogic.Challenges
         public void DownloadPlaylist(string code)
         {
             Playlist playlist = GetPlaylistByCode(code);
-            GLChallengesNetwork.instance.GetPlaylistLocation(code, (URL) =>
+            GLChallengesNetwork.instance.GetPlaylistLocation(code, (location) =>
             {
-                WWW url = new WWW(URL);
+                WWW www = new WWW(location);
 
                 if (m_currentDownload != null)
                     m_currentDownload.m_www.Dispose();
                 m_currentDownload = new DownloadData();
-                m_currentDownload.m_www = url;
+                m_currentDownload.m_www = www;
                 m_currentDownload.m_playlistCode = code;
                 m_currentDownload.m_ended = false;
 
@@ -566,15 +566,15 @@ namespace Quiz.GameLogic.Challenges
 
             // DownloadPath already ends in a separator, so this path has a doubled separator.
             string folder = DownloadPath + Path.DirectorySeparatorChar + m_currentDownload.m_playlistCode;
-            string cachedFolder = folder + PLAYLIST_EXTENSION;
+            string archivePath = folder + PLAYLIST_EXTENSION;
             // Removes an older copy of the folder so the archive unpacks into an empty place.
             if (Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
             }
 
-            File.WriteAllBytes(cachedFolder, m_currentDownload.m_www.bytes);
-            SetNoBackupFlag(cachedFolder);
+            File.WriteAllBytes(archivePath, m_currentDownload.m_www.bytes);
+            SetNoBackupFlag(archivePath);
 
             // Setting this flag stops the per-step polling from firing the end event again while
             // extraction runs.
@@ -588,7 +588,7 @@ namespace Quiz.GameLogic.Challenges
                         // A download cancelled or replaced meanwhile is not installed.
                         if (m_currentDownload != download)
                             return;
-                        ZipManager.instance.Exract(cachedFolder, DownloadPath, true, OnExtractionEnded, S => this.OnExtractionFileWritten(S));
+                        ZipManager.instance.Exract(archivePath, DownloadPath, true, OnExtractionEnded, path => this.OnExtractionFileWritten(path));
                     });
         }
 
@@ -762,13 +762,13 @@ namespace Quiz.GameLogic.Challenges
         {
             Playlist p = instance.LoadPlaylist(code);
 
-            GLChallengeFactory tmp = new GLChallengeFactory();
+            GLChallengeFactory factory = new GLChallengeFactory();
 
             List<Track> tracks = new List<Track>(p.m_realTracksIndex.Values);
             for (int i = 0; i < tracks.Count; i++)
             {
                 Question question = new Question();
-                tmp.Generate(ref question, tracks[i], p, "name");
+                factory.Generate(ref question, tracks[i], p, "name");
 
                 Debug.Log(i + " -- " + question.m_answer);
                 Debug.Log(question.m_option1);
