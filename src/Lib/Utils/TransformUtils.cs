@@ -78,16 +78,16 @@ namespace Lib.Utils
 		}
 		
 		// Rotate the object around the given degree.
-		public static IEnumerator Rotate(float rotSpeed, Vector3 degrees, Transform obj, CallBackFunction callBackFunction)
+		public static IEnumerator Rotate(float duration, Vector3 degrees, Transform obj, CallBackFunction callBackFunction)
 		{
 		    Quaternion startRotation = obj.rotation;
 		    // The target is relative to the starting rotation, so degrees are applied in local
 		    // axes on top of it.
 		    Quaternion endRotation = obj.rotation * Quaternion.Euler(degrees);
 		    
-		    // rotSpeed is the duration in seconds, not a speed; rotSpeed = 0.5 gives rate 2 and
+		    // duration is in seconds; duration = 0.5 gives rate 2 and
 		    // finishes in half a second.
-		    float rate = 1.0f / rotSpeed;
+		    float rate = 1.0f / duration;
 		    float t = 0.0f;
 		    
 		    while (t < 1.0f)
