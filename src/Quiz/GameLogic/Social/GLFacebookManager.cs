@@ -231,16 +231,16 @@ namespace Quiz.GameLogic.Social
                 var profile = new Dictionary<string, string>();
 
                 // The initial value is overwritten by TryGetValue.
-                object obj = 0;
-                if (fbInfo.TryGetValue("first_name", out obj))
+                object value = 0;
+                if (fbInfo.TryGetValue("first_name", out value))
                 {
                     // A non-string value throws an InvalidCastException, caught below, so the
                     // whole result is null.
-                    profile["first_name"] = (string)obj;
+                    profile["first_name"] = (string)value;
                 }
-                if (fbInfo.TryGetValue("email", out obj))
+                if (fbInfo.TryGetValue("email", out value))
                 {
-                    profile["email"] = (string)obj;
+                    profile["email"] = (string)value;
                 }
 
                 return profile;

@@ -212,7 +212,7 @@ namespace Quiz.GameLogic.States
             {
                 // DateTime.Now is read twice, so a line written across midnight can pair one day's
                 // date with the next day's time.
-                string text = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString();
+                string timestamp = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString();
                 // The file is reopened in append mode and closed again for every line, so each
                 // line reaches disk before the call returns and nothing stays open between events.
                 // A line looks like "<short date> <long time>@<frame>: message", e.g. "…@1520:
@@ -220,7 +220,7 @@ namespace Quiz.GameLogic.States
                 streamWriter = new StreamWriter(path, true, Encoding.UTF8);
                 streamWriter.WriteLine(string.Concat(new object[]
                 {
-                    text,
+                    timestamp,
                     '@',
                     Time.frameCount,
                     ": ",
