@@ -134,7 +134,7 @@ public class Player
 		// SylaVel-555: Brand new account's avatar
 		Avatar avatar = new Avatar();
 		// Default sprite kept until a leaderboard sprite overrides it through the Avatar getter.
-		avatar.m_sprite = "avatar-egg";
+		avatar.m_sprite = Avatar.SPRITE_BASE;
 		this.m_avatar = avatar;
 	}
 	

@@ -61,7 +61,7 @@ public class Rank
 				return this.m_bonusAvatar.Split(':')[1];
 			} else {
 				// Fallback sprite used when neither avatar is set.
-				return "avatar-0";
+				return Avatar.SPRITE_0;
 			}
 
 		}

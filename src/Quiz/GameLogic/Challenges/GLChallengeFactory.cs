@@ -105,23 +105,23 @@ namespace Quiz.GameLogic.Challenges
             if (rnd <= 3f && !m_miniAdded && m_challengeOnChain.IsMultiPlayer())
             {
                 //mini game
-                string mini = "yell";
+                string mini = MiniChallengeType.YELL;
                 float miniRnd = UnityEngine.Random.Range(0f, 100f);
                 if(miniRnd <= 25f)
                 {
-                    mini = "yell";
+                    mini = MiniChallengeType.YELL;
                 }
                 else if(miniRnd <= 50f)
                 {
-                    mini = "shake";
+                    mini = MiniChallengeType.SHAKE;
                 }
                 else if(miniRnd <= 75f)
                 {
-                    mini = "swipe";
+                    mini = MiniChallengeType.SWIPE;
                 }
                 else
                 {
-                    mini = "taptap";
+                    mini = MiniChallengeType.TAPTAP;
                 }
 
                 question.m_type = mini;
@@ -135,18 +135,18 @@ namespace Quiz.GameLogic.Challenges
                 float titleBreakPoint = playlist.m_weightedTitle + artistBreakPoint;
                 float yearBreakPoint = playlist.m_weightedYear + titleBreakPoint;
                 float typeRnd = UnityEngine.Random.Range(0f, yearBreakPoint);
-                string type = "artist";
+                string type = Track.FIELD_ARTIST;
                 if (typeRnd <= artistBreakPoint)
                 {
-                    type = "artist";
+                    type = Track.FIELD_ARTIST;
                 }
                 else if (typeRnd <= titleBreakPoint)
                 {
-                    type = "name";
+                    type = Track.FIELD_NAME;
                 }
                 else if (typeRnd <= yearBreakPoint)
                 {
-                    type = "year";
+                    type = Track.FIELD_YEAR;
                 }
                 List<Track> tracks = new List<Track>(playlist.m_realTracksIndex.Values);
                 Track track = tracks[UnityEngine.Random.Range(0, tracks.Count)];

@@ -768,7 +768,7 @@ namespace Quiz.GameLogic.Challenges
             for (int i = 0; i < tracks.Count; i++)
             {
                 Question question = new Question();
-                factory.Generate(ref question, tracks[i], p, "name");
+                factory.Generate(ref question, tracks[i], p, Track.FIELD_NAME);
 
                 Debug.Log(i + " -- " + question.m_answer);
                 Debug.Log(question.m_option1);
