@@ -79,7 +79,7 @@ namespace Quiz.GameLogic.Accounts {
 			if(request_data.ContainsKey(KEY_GCM)) request_data[KEY_GCM] = pushId;
 			else request_data.Add(KEY_GCM, pushId);
 			
-            Request req = Request.GetRequest(typeof(Dictionary<string, object>), "authenticate", API_ACCOUNTS, request_data, (response) => {
+            Request req = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.AUTHENTICATE, API_ACCOUNTS, request_data, (response) => {
                 var json_root = response.m_data as Dictionary<string, object>;
                 var player_data = json_root["profile"] as Dictionary<string, object>;
                 var achievements_data = json_root["achievements"] as List<object>;
@@ -129,7 +129,7 @@ namespace Quiz.GameLogic.Accounts {
 
 			// The reply is cast straight to bool; a non-boolean reply throws inside the handler,
 			// and a failed request calls nothing.
-			Request req = Request.GetRequest(typeof(bool), "account_exists", API_ACCOUNTS, request_data, (response) => {
+			Request req = Request.GetRequest(typeof(bool), NetworkAction.ACCOUNT_EXISTS, API_ACCOUNTS, request_data, (response) => {
 				if(callback != null)
 					callback((bool)response.m_data);
 			}, (response) => {
@@ -160,7 +160,7 @@ namespace Quiz.GameLogic.Accounts {
 
 			// On success the callback receives the parsed player, which may be null, as this
 			// method does not check it.
-			Request req = Request.GetRequest(typeof(Dictionary<string, object>), "save_account", API_ACCOUNTS, request_data, (response) => {
+			Request req = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.CREATE_ACCOUNT, API_ACCOUNTS, request_data, (response) => {
                 var player = new Player();
                 player = JSONCoder.Deserialize(response.m_data as Dictionary<string, object>, player) as Player;
 
@@ -182,7 +182,7 @@ namespace Quiz.GameLogic.Accounts {
 
             // Entries that fail to parse are reported with code 1000 and skipped; the callback
             // still gets the rest, possibly an empty list.
-            Request req = Request.GetRequest(typeof(List<object>), "search_people", API_ACCOUNTS, request_data, (response) => {
+            Request req = Request.GetRequest(typeof(List<object>), NetworkAction.SEARCH_ACCOUNT, API_ACCOUNTS, request_data, (response) => {
                 var accounts = new List<Player>();
                 var accounts_data = response.m_data as List<object>;
 
@@ -215,7 +215,7 @@ namespace Quiz.GameLogic.Accounts {
 				{ KEY_PLAYER_ID, playerId }
 			};
 
-			Request req = Request.GetRequest(typeof(bool), "erase_account", API_ACCOUNTS, request_data, (response) => {
+			Request req = Request.GetRequest(typeof(bool), NetworkAction.DELETE_ACCOUNT, API_ACCOUNTS, request_data, (response) => {
 				if (callback != null)
 					callback();
 			}, (response) => {
@@ -231,7 +231,7 @@ namespace Quiz.GameLogic.Accounts {
 
             // Cached under "refreshFriends" for 30 seconds, so repeated calls inside that window
             // can return the same list without a new fetch.
-            Request req = Request.GetCachedRequest(typeof(List<object>), "get_friends", API_ACCOUNTS, request_data, "refreshFriends", 30f, (response) => {
+            Request req = Request.GetCachedRequest(typeof(List<object>), NetworkAction.REFRESH_FRIENDS, API_ACCOUNTS, request_data, "refreshFriends", 30f, (response) => {
                 var friends = new List<Player>();
                 var friends_data = response.m_data as List<object>;
 			    
@@ -266,7 +266,7 @@ namespace Quiz.GameLogic.Accounts {
 
 			// Cached under "getFriends" for 300 seconds, five minutes, ten times longer than the
 			// plain friend list.
-			Request req = Request.GetCachedRequest(typeof(List<object>), "get_friends_playing_fb", API_ACCOUNTS, request_data, "getFriends", 300f, (response) => {
+			Request req = Request.GetCachedRequest(typeof(List<object>), NetworkAction.GET_FRIENDS_PLAYING_FB, API_ACCOUNTS, request_data, "getFriends", 300f, (response) => {
                 var friends = new List<Player>();
                 var friends_data = response.m_data as List<object>;
 
@@ -299,7 +299,7 @@ namespace Quiz.GameLogic.Accounts {
 				{ KEY_FRIEND_ID, id }
 			};
 
-            Request req = Request.GetRequest(typeof(Dictionary<string, object>), "add_friend", API_ACCOUNTS, request_data, (response) => {
+            Request req = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.ADD_FRIEND, API_ACCOUNTS, request_data, (response) => {
                 var player = new Player();
                 player = JSONCoder.Deserialize(response.m_data as Dictionary<string, object>, player) as Player;
 
@@ -326,7 +326,7 @@ namespace Quiz.GameLogic.Accounts {
 
             // The callback may receive null if the reply cannot be parsed, and nothing is called
             // on failure.
-            Request req = Request.GetRequest(typeof(Dictionary<string, object>), "get_random_opponent", API_ACCOUNTS, request_data, (response) => {
+            Request req = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.GET_RANDOM_OPPONENT, API_ACCOUNTS, request_data, (response) => {
                 var player = new Player();
                 player = JSONCoder.Deserialize(response.m_data as Dictionary<string, object>, player) as Player;
 
@@ -344,7 +344,7 @@ namespace Quiz.GameLogic.Accounts {
 				{ KEY_FRIEND_ID, id }
 			};
 
-            Request req = Request.GetRequest(typeof(Dictionary<string, object>), "remove_friend", API_ACCOUNTS, request_data, (response) => {
+            Request req = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.REMOVE_FRIEND, API_ACCOUNTS, request_data, (response) => {
                 var player = new Player();
                 player = JSONCoder.Deserialize(response.m_data as Dictionary<string, object>, player) as Player;
 
@@ -369,7 +369,7 @@ namespace Quiz.GameLogic.Accounts {
 			
             // The callback runs only when the server answers true; a false answer and a failed
             // request both call nothing.
-            Request req = Request.GetRequest(typeof(bool), "retrieve_password", API_ACCOUNTS, request_data, (response) => {
+            Request req = Request.GetRequest(typeof(bool), NetworkAction.RECOVER_PASSWORD, API_ACCOUNTS, request_data, (response) => {
                 var okay = (bool)response.m_data;
 
                 if (okay) {

@@ -91,7 +91,7 @@ namespace Quiz.GameLogic.Challenges
                 challenge.m_version = -1;
             };
 
-            Request r = Request.GetRequest(typeof(Dictionary<string, object>), "save_challenge", API_CHALLENGES, data, saveSuccess, saveFailure);
+            Request r = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.SAVE_CHALLENGE, API_CHALLENGES, data, saveSuccess, saveFailure);
             r.m_silent = false;
 
             // Set before the choice below, so both sent and buffer-only requests are marked
@@ -151,7 +151,7 @@ namespace Quiz.GameLogic.Challenges
                 challenge.m_version = -1;
             };
 
-            Request r = Request.GetRequest(typeof(Dictionary<string, object>), "finish_round", API_CHALLENGES, data, finishRoundSuccess, finishRoundFailure);
+            Request r = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.FINISH_ROUND, API_CHALLENGES, data, finishRoundSuccess, finishRoundFailure);
             r.m_silent = true;
             r.m_buffered = true;
 
@@ -188,7 +188,7 @@ namespace Quiz.GameLogic.Challenges
             {
             };
 
-            Request r = Request.GetRequest(typeof(bool), "send_taunt", API_CHALLENGES, data, tauntSuccess, tauntFailure);
+            Request r = Request.GetRequest(typeof(bool), NetworkAction.SEND_TAUNT, API_CHALLENGES, data, tauntSuccess, tauntFailure);
             r.m_buffered = true;
 
             SendRequest(r);
@@ -252,7 +252,7 @@ namespace Quiz.GameLogic.Challenges
             {
             };
 
-            Request r = Request.GetRequest(typeof(Dictionary<string, object>), "refresh_data", API_CHALLENGES, data, updateSuccess, updateFailure);
+            Request r = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.REFRESH_DATA, API_CHALLENGES, data, updateSuccess, updateFailure);
             // The filter value is passed through to Request as is. Its meaning is defined there.
             r.m_jsonFilters = new int[] { 1 };
 
@@ -281,7 +281,7 @@ namespace Quiz.GameLogic.Challenges
             {
             };
 
-            Request r = Request.GetRequest(typeof(Dictionary<string, object>), "enter_challenge", API_CHALLENGES, data, success, failure);
+            Request r = Request.GetRequest(typeof(Dictionary<string, object>), NetworkAction.ENTER_CHALLENGE, API_CHALLENGES, data, success, failure);
 
             SendRequest(r);
         }
@@ -301,7 +301,7 @@ namespace Quiz.GameLogic.Challenges
             };
 
             // Fire-and-forget: both handlers are empty, so the caller gets no result.
-            Request r = Request.GetRequest(typeof(bool), "poke", API_CHALLENGES, data, success, failure);
+            Request r = Request.GetRequest(typeof(bool), NetworkAction.POKE, API_CHALLENGES, data, success, failure);
             r.m_silent = true;
 
             SendRequest(r);
@@ -325,7 +325,7 @@ namespace Quiz.GameLogic.Challenges
 
             // The callback runs on any successful response. The boolean returned in the data is
             // not checked here.
-            Request r = Request.GetRequest(typeof(bool), "concede_challenge", API_CHALLENGES, data, success, failure);
+            Request r = Request.GetRequest(typeof(bool), NetworkAction.CONCEDE_CHALLENGE, API_CHALLENGES, data, success, failure);
 
             SendRequest(r);
         }
@@ -337,7 +337,7 @@ namespace Quiz.GameLogic.Challenges
         {
             // Cached under "getPlaylists" for 5 s, so repeated calls within that time reuse the
             // last list.
-            Request r = Request.GetCachedRequest(typeof(List<object>), "get_playlists", API_CHALLENGES, null, "getPlaylists", 5F, delegate (Response response)
+            Request r = Request.GetCachedRequest(typeof(List<object>), NetworkAction.GET_PLAYLISTS, API_CHALLENGES, null, "getPlaylists", 5F, delegate (Response response)
             {
                 List<object> playlists = response.m_data as List<object>;
                 List<Playlist> clientPlaylists = new List<Playlist>();
@@ -369,7 +369,7 @@ namespace Quiz.GameLogic.Challenges
             Dictionary<string, object> data = new Dictionary<string, object>();
             data.Add(KEY_PLAYLIST_CODE, code);
 
-            Request r = Request.GetRequest(typeof(string), "load_playlist", API_CHALLENGES, data, delegate (Response response)
+            Request r = Request.GetRequest(typeof(string), NetworkAction.GET_PLAYLIST, API_CHALLENGES, data, delegate (Response response)
             {
                 // A cast rather than "as": a non-string reply throws here instead of passing null
                 // on.
@@ -463,17 +463,17 @@ namespace Quiz.GameLogic.Challenges
             switch(type)
             {
                 case Leaderboard.AT_SCORE:
-                    result = "get_top_score_all_time"; break;
+                    result = NetworkAction.LB_AT_SCORE; break;
                 case Leaderboard.AT_PLAYLIST:
-                    result = "get_top_playlist_all_time"; break;
+                    result = NetworkAction.LB_AT_PLAYLIST; break;
                 case Leaderboard.PE_SCORE:
-                    result = "get_top_score_periodical"; break;
+                    result = NetworkAction.LB_PE_SCORE; break;
                 case Leaderboard.PE_VICTORIES:
-                    result = "get_top_victories_periodical"; break;
+                    result = NetworkAction.LB_PE_VICTORIES; break;
                 case Leaderboard.PE_DEFEATS:
-                    result = "get_top_defeats_periodical"; break;
+                    result = NetworkAction.LB_PE_DEFEATS; break;
                 case Leaderboard.PE_AMOUNT:
-                    result = "get_top_amount_periodical"; break;
+                    result = NetworkAction.LB_PE_AMOUNT; break;
             }
 
             return result;
