@@ -53,25 +53,25 @@ public class Avatar{
 	/// </summary>
 	public static string GetAvatarSpriteFromThemeCode(string themeCode){
 		switch (themeCode){
-			case "A":
+			case Theme.A:
 				return SPRITE_LB_TOP_ROCK;
-			case "B":
+			case Theme.B:
 				return SPRITE_LB_TOP_HAPPY;
-			case "C":
+			case Theme.C:
 				return SPRITE_LB_TOP_ELECTRO;
-			case "D":
+			case Theme.D:
 				return SPRITE_LB_TOP_GROOVY;
-			case "E":
+			case Theme.E:
 				return SPRITE_LB_TOP_BS;
-			case "F":
+			case Theme.F:
 				return SPRITE_LB_TOP_REPERAGE;
-			case "G":
+			case Theme.G:
 				return SPRITE_LB_TOP_BOF;
-			case "H":
+			case Theme.H:
 				return SPRITE_LB_TOP_JAZZ;
-			case "STD":
+			case Theme.STD:
 				return SPRITE_LB_TOP_STD;
-			case "STDD":
+			case Theme.STD_DARK:
 				return SPRITE_LB_TOP_STDD;
 		}
 

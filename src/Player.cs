@@ -120,7 +120,7 @@ public class Player
 	
 	public Player() {
 		// 0 equals PlayerId.GUEST, so a default Player reports IsAGuest.
-		this.m_id = 0;
+		this.m_id = PlayerId.GUEST;
 		this.m_fbId = string.Empty;
 		this.m_fbToken = string.Empty;
 		this.m_login = string.Empty;

@@ -147,6 +147,6 @@ public class Question {
 	/// </returns>
 	public bool IsAMiniChallenge() {
 		// Exact, case-sensitive match against the four mini-challenge type names.
-		return this.m_type.Equals("shake") || this.m_type.Equals("taptap") || this.m_type.Equals("swipe") || this.m_type.Equals("yell");
+		return this.m_type.Equals(MiniChallengeType.SHAKE) || this.m_type.Equals(MiniChallengeType.TAPTAP) || this.m_type.Equals(MiniChallengeType.SWIPE) || this.m_type.Equals(MiniChallengeType.YELL);
 	}
 }

@@ -359,7 +359,7 @@ namespace Quiz.GameLogic.Challenges
             classicPlaylist.m_code = "BI1";            
             classicPlaylist.m_name = "Basique Instinct I";
             classicPlaylist.m_version = Int32.MaxValue;
-            classicPlaylist.m_theme = "STD";
+            classicPlaylist.m_theme = Theme.STD;
             classicPlaylist.m_difficultyLevel = 1;
             classicPlaylist.m_downloaded = true;
 

@@ -140,11 +140,11 @@ namespace Quiz.GameLogic.States
                 // logged.
                 if (type != null)
                 {
-                    if (type == "success")
+                    if (type == Response.TYPE_SUCCESS)
                     {
                         LogInfo("NETWORK ACCOUNTS: Successful response received. " + response.m_message, GLAccountsNetwork.instance);
                     }
-                    else if (type == "error")
+                    else if (type == Response.TYPE_ERROR)
                     {
                         // A response of type "error" is logged as a warning, not an error.
                         LogWarning("NETWORK ACCOUNTS: Warning response received. " + response.m_message, GLAccountsNetwork.instance);
@@ -156,11 +156,11 @@ namespace Quiz.GameLogic.States
                 string type = response.m_type;
                 if (type != null)
                 {
-                    if (type == "success")
+                    if (type == Response.TYPE_SUCCESS)
                     {
                         LogInfo("NETWORK CHALLENGES: Successful response received. " + response.m_message, GLChallengesNetwork.instance);
                     }
-                    else if (type == "error")
+                    else if (type == Response.TYPE_ERROR)
                     {
                         LogWarning("NETWORK CHALLENGES: Warning response received. " + response.m_message, GLChallengesNetwork.instance);
                     }
