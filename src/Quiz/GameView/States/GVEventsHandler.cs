@@ -657,7 +657,7 @@ namespace Quiz.GameView.States
         float themeDelay = challenge.m_gameMode.Equals(ChallengeMode.SOLO) ? 0f : 0.5f;
 		    GVStatesManager.instance.CurrentChallenge = challenge;
 		    TimerUtil.instance.CreateDelay(themeDelay, delegate(){
-		      GVThemeManager.instance.CurrentTheme = "STD";
+		      GVThemeManager.instance.CurrentTheme = Theme.STD;
 		    });
         this.m_audio.PlayTaunt(challenge.m_gameMode.Equals(ChallengeMode.SOLO)? GVAudio.TAUNT_SOLO : GVAudio.TAUNT_MULTI);
 		    switch(challenge.m_gameMode){
@@ -1020,7 +1020,7 @@ namespace Quiz.GameView.States
         StartChallenge();
       }
       else{
-  		  GVThemeManager.instance.CurrentTheme = "STD";
+  		  GVThemeManager.instance.CurrentTheme = Theme.STD;
         GVViewsManager.instance.SwitchToView(GVViewKeys.CHALLENGE_TURN_START);
       }
 		}

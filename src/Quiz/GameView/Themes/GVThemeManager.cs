@@ -67,7 +67,7 @@ namespace Quiz.GameView.Themes
                 GameManager.instance.LogWarning("THEME: Theme " + theme + " not found. Switching to STD.", this);
                 // Unknown theme names fall back to the STD collection; if STD is also missing,
                 // data stays null.
-                data = tk2dSystem.LoadResourceByName<tk2dSpriteCollectionData>("STD");
+                data = tk2dSystem.LoadResourceByName<tk2dSpriteCollectionData>(Theme.STD);
             }
             return data;
         }

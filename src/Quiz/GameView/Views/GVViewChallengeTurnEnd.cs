@@ -75,7 +75,7 @@ namespace Quiz.GameView.Views
 			GVThemeManager.instance.ThemeChanged += OnThemeChanged;
 			GVAudio.instance.SongEnded += OnTrackStopped;
 			// Theme used for track colours until the first ThemeChanged event arrives.
-			m_currentTheme = "STD";
+			m_currentTheme = Theme.STD;
 
 			m_items = new System.Collections.Generic.List<GVTrackListItem>();
 		}
