@@ -350,7 +350,7 @@ public class Challenge {
 	public bool IsMyTurn() {
 		// An ended challenge is never anyone's turn. Otherwise the current round is read, which
 		// throws when there are no rounds.
-		return this.m_ended ? false : this.m_rounds[this.m_currentRoundIndex].m_currentTurn.Equals(this.m_currentNumber);
+		return !this.m_ended && this.m_rounds[this.m_currentRoundIndex].m_currentTurn.Equals(this.m_currentNumber);
 	}
 	
 	/// <summary>
