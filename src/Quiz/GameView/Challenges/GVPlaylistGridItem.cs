@@ -48,7 +48,7 @@ namespace Quiz.GameView.Challenges
 			m_name.text = m_playlist.m_name;
 			
 			// Theme "G" marks a movie playlist; any other theme is treated as music.
-			if(m_playlist.m_theme == "G")
+			if(m_playlist.m_theme == Theme.G)
 			{
 				m_playlistType.SetSprite(SPRITE_MOVIE);
 			}
@@ -60,7 +60,7 @@ namespace Quiz.GameView.Challenges
 			// Only the button matching the theme can show, and only when the playlist is obsolete.
 			if (m_buttonUpdate != null && m_buttonUpdateMovie != null)
 			{
-				if (m_playlist.m_theme == "G")
+				if (m_playlist.m_theme == Theme.G)
 				{
 					m_buttonUpdateMovie.SetActive(m_playlist.m_obsolete);
 					m_buttonUpdate.SetActive(false);

@@ -88,7 +88,7 @@ namespace Quiz.GameView.Challenges
 			// Local playlists have no action button at all.
 			m_buttonSprite.transform.parent.gameObject.SetActive(!m_playlist.m_local);
 			
-			if(m_playlist.m_theme == "G")
+			if(m_playlist.m_theme == Theme.G)
 			{
 				m_playlistType.SetSprite(SPRITE_MOVIE);
 			}

@@ -205,7 +205,7 @@ namespace Quiz.GameView.States
       //Quit handling
       if(
         GVPopupsManager.instance.ActivePopup == GVPopupKeys.MESSAGE &&
-        this.m_popupMessage.WaitingAction == "quit"
+        this.m_popupMessage.WaitingAction == ConfirmActions.QUIT
       ){
           GLCommands.Exit();
       }
@@ -221,7 +221,7 @@ namespace Quiz.GameView.States
         case GVViewKeys.MENU_LOGGED_OUT:
         case GVViewKeys.MENU_LOGGED_IN:
           this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
-          this.m_popupMessage.WaitingAction = "quit";
+          this.m_popupMessage.WaitingAction = ConfirmActions.QUIT;
           this.m_popupMessage.SetMessage(LocalizedKeys.QUIT_CONFIRM, MessType.SUCCESS);
           GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
           break;
@@ -282,7 +282,7 @@ namespace Quiz.GameView.States
       this.m_viewMenuLoggedOut.ForgotAction += delegate(){
         this.m_popupMessage.SetMessage(LocalizedKeys.FORGOT_PASSWORD , MessType.SUCCESS);
         this.m_popupMessage.Mode = GVPopupMessage.MODE_INPUT;
-        this.m_popupMessage.WaitingAction = "forgot";
+        this.m_popupMessage.WaitingAction = ConfirmActions.FORGOT;
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
 
@@ -329,7 +329,7 @@ namespace Quiz.GameView.States
       this.m_viewPlaylistPack.PlaylistUninstallAction += delegate(string code){
         this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
         this.m_popupMessage.AddArg("code", code);
-        this.m_popupMessage.WaitingAction = "uninstall";
+        this.m_popupMessage.WaitingAction = ConfirmActions.UNINSTALL;
         this.m_popupMessage.SetMessage(LocalizedKeys.UNINSTALL_CONFIRM, 1, 2);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
@@ -359,7 +359,7 @@ namespace Quiz.GameView.States
       // The friend id is stored as a string under "id" and parsed back to a long on confirmation.
       this.m_viewFriendSelection.FriendRemovedAction += delegate(long friendId){
         this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
-        this.m_popupMessage.WaitingAction = "remove_friend";
+        this.m_popupMessage.WaitingAction = ConfirmActions.REMOVE_FRIEND;
         this.m_popupMessage.SetMessage(LocalizedKeys.FRIEND_REMOVE_CONFIRM, MessType.SUCCESS);
         this.m_popupMessage.AddArg("id", friendId.ToString());
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
@@ -408,7 +408,7 @@ namespace Quiz.GameView.States
       };
       this.m_viewChallengeTurnStart.ConcedeAction += delegate(){
         this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
-        this.m_popupMessage.WaitingAction = "concede";
+        this.m_popupMessage.WaitingAction = ConfirmActions.CONCEDE;
         this.m_popupMessage.SetMessage(LocalizedKeys.CONCEDE_CONFIRM, MessType.SUCCESS);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
@@ -515,7 +515,7 @@ namespace Quiz.GameView.States
       };
       this.m_viewAccountEdit.EraseAction += delegate(object sender, System.EventArgs e){
         this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
-        this.m_popupMessage.WaitingAction = "erase_account";
+        this.m_popupMessage.WaitingAction = ConfirmActions.ERASE_ACCOUNT;
         this.m_popupMessage.SetMessage(LocalizedKeys.ERASE_ACCOUNT, MessType.SUCCESS);
         GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
       };
@@ -531,8 +531,8 @@ namespace Quiz.GameView.States
 
         // The grant-access popup appears only on the first launch. The PlayerPrefs key is written
         // before the popup is shown, so it is never asked again.
-        if(!PlayerPrefs.HasKey("accessGranted")){
-          PlayerPrefs.SetInt("accessGranted", 1);
+        if(!PlayerPrefs.HasKey(GlobalParams.ACCESS_GRANTED_PREFSKEY)){
+          PlayerPrefs.SetInt(GlobalParams.ACCESS_GRANTED_PREFSKEY, 1);
           GVPopupsManager.instance.ShowPopup(GVPopupKeys.GRANT_ACCESS);
         }
       };
@@ -730,7 +730,7 @@ namespace Quiz.GameView.States
           // it again.
           if(numCreated.Equals(5)){
             this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
-            this.m_popupMessage.WaitingAction = "rate_app";
+            this.m_popupMessage.WaitingAction = ConfirmActions.RATE_APP;
             this.m_popupMessage.SetMessage(LocalizedKeys.RATE_APP, MessType.SUCCESS);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
           }
@@ -888,7 +888,7 @@ namespace Quiz.GameView.States
         {
           case ErrorCode.BAD_VERSION:
             this.m_popupMessage.Mode = GVPopupMessage.MODE_CONFIRM;
-            this.m_popupMessage.WaitingAction = "update";
+            this.m_popupMessage.WaitingAction = ConfirmActions.UPDATE;
             this.m_popupMessage.SetMessage(LocalizedKeys.UPDATE, MessType.SUCCESS);
             GVPopupsManager.instance.ShowPopup(GVPopupKeys.MESSAGE);
             break;
@@ -905,7 +905,7 @@ namespace Quiz.GameView.States
 		  // popups either.
 		  GLEvents.OperationStarted +=  delegate(string action){
         if(
-          !this.m_popupMessage.WaitingAction.Equals("rate_app") && 
+          !this.m_popupMessage.WaitingAction.Equals(ConfirmActions.RATE_APP) && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.ACHIEVEMENTS && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.TUTORIAL
         ){
@@ -917,7 +917,7 @@ namespace Quiz.GameView.States
 		  GLEvents.OperationEnded +=  delegate (string action){
 
         if(
-          !this.m_popupMessage.WaitingAction.Equals("rate_app") && 
+          !this.m_popupMessage.WaitingAction.Equals(ConfirmActions.RATE_APP) && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.ACHIEVEMENTS && 
           GVPopupsManager.instance.ActivePopup != GVPopupKeys.TUTORIAL
         )
@@ -1060,16 +1060,16 @@ namespace Quiz.GameView.States
     private void RefreshChallengesList()
     {
       //Do not refresh twice at a time
-      if(GVPopupsManager.instance.ActivePopup == GVPopupKeys.LOADING && m_popupLoading.Action == "refresh_data"){
+      if(GVPopupsManager.instance.ActivePopup == GVPopupKeys.LOADING && m_popupLoading.Action == NetworkAction.REFRESH_DATA){
         this.m_needARefresh = false; //make sure it's not still left true to not refresh 2 times in a row
         return;
       }
 
-      this.m_popupLoading.Action = "refresh_data";
+      this.m_popupLoading.Action = NetworkAction.REFRESH_DATA;
       // The loading popup is kept off while the rate prompt is pending or the achievements or
       // tutorial popup is on screen, so it does not replace them.
       if(
-        !this.m_popupMessage.WaitingAction.Equals("rate_app") && 
+        !this.m_popupMessage.WaitingAction.Equals(ConfirmActions.RATE_APP) && 
         GVPopupsManager.instance.ActivePopup != GVPopupKeys.ACHIEVEMENTS && 
         GVPopupsManager.instance.ActivePopup != GVPopupKeys.TUTORIAL
       ){
@@ -1187,7 +1187,7 @@ namespace Quiz.GameView.States
     {
       switch(action)
       {
-        case "forgot":
+        case ConfirmActions.FORGOT:
           if(value.Equals(string.Empty)){
             this.ShowErrorMessage(LocalizedKeys.ERROR_EMPTY);
           }
@@ -1211,25 +1211,25 @@ namespace Quiz.GameView.States
       GVPopupsManager.instance.HideActivePopup();
       switch(action)
       {
-        case "concede":
+        case ConfirmActions.CONCEDE:
           this.m_audio.PlayTaunt(GVAudio.TAUNT_CONCEDE);
           GLCommands.ConcedeChallenge();
           break;
-        case "uninstall":
+        case ConfirmActions.UNINSTALL:
           GLCommands.RemovePlaylist(args["code"]);
           break;
-        case "quit":
+        case ConfirmActions.QUIT:
           GLCommands.Exit();
           break;
         // Both the rating prompt and the update prompt open the store page.
-        case "rate_app":
-        case "update":
+        case ConfirmActions.RATE_APP:
+        case ConfirmActions.UPDATE:
           OpenStore();
           break;
-        case "remove_friend":
+        case ConfirmActions.REMOVE_FRIEND:
           GLCommands.RemoveFriend(long.Parse(args["id"]));
           break;
-        case "erase_account":
+        case ConfirmActions.ERASE_ACCOUNT:
           GLCommands.EraseAccount();
           break;
       }

@@ -120,7 +120,7 @@ namespace Quiz.GameView.States
         {
             get
             {
-                return !this.CurrentPlayer.m_id.Equals(0L);
+                return !this.CurrentPlayer.m_id.Equals(PlayerId.GUEST);
             }
         }
 
@@ -144,7 +144,7 @@ namespace Quiz.GameView.States
         {
             get
             {
-                return new Player(0L, string.Empty, "Noob", string.Empty);
+                return new Player(PlayerId.GUEST, string.Empty, "Noob", string.Empty);
             }
         }
 

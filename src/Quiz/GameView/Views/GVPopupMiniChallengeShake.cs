@@ -31,7 +31,7 @@ namespace Quiz.GameView.Views
             // Acceleration magnitude, in units of g, that counts as a shake; a device at rest
             // reads about 1.
             m_shakeThreshold = 2.0f;
-            m_miniChallengeKey = "shake";
+            m_miniChallengeKey = MiniChallengeType.SHAKE;
         }
 
         internal override void VUpdate()

@@ -23,7 +23,7 @@ namespace Quiz.GameView.Views
         {
             base.VAwake();
 
-            m_miniChallengeKey = "swipe";
+            m_miniChallengeKey = MiniChallengeType.SWIPE;
         }
 
         protected override void VGetReferences()

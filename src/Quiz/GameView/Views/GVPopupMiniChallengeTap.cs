@@ -25,7 +25,7 @@ namespace Quiz.GameView.Views
         {
             base.VAwake();
 
-            m_miniChallengeKey = "taptap";
+            m_miniChallengeKey = MiniChallengeType.TAPTAP;
         }
 
         protected override void VGetReferences()

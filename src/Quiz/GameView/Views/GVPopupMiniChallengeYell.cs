@@ -37,7 +37,7 @@ namespace Quiz.GameView.Views
         {
             base.VAwake();
 
-            m_miniChallengeKey = "yell";
+            m_miniChallengeKey = MiniChallengeType.YELL;
 
             // Without a microphone, selectedDevice stays null, so StartMicrophone does nothing
             // and AnalyzeSound reads silence.

@@ -186,7 +186,7 @@ namespace Quiz.GameView.Views
 			float pixelToMeters = GVCamera.instance.tkCamera.CameraSettings.orthographicPixelsPerMeter;
 
 			// For example 5 items in 2 groups give 5*1.4 + 2*0.93 = 8.87.
-			float length = numberOfItems * 1.4f + numberOfGroups * (0.53333336f + 0.4f);
+			float length = numberOfItems * GVAchievementListItem.LINE_HEIGHT + numberOfGroups * (0.53333336f + 0.4f);
 
 			// Modify content length (minus the overpadding)
 			this.m_scrollable.ContentLength = -0.8f + length;

@@ -74,7 +74,7 @@ namespace Quiz.GameView.Views
                 string questionType = "question." + value.m_type.ToLower();
 
                 // Theme G adds a .movie suffix to the localization key, e.g. question.text.movie.
-                if(GVStatesManager.instance.CurrentChallenge.m_playlist.m_theme == "G") 
+                if(GVStatesManager.instance.CurrentChallenge.m_playlist.m_theme == Theme.G) 
                 {
                     questionType += ".movie";
                 }
@@ -153,7 +153,7 @@ namespace Quiz.GameView.Views
         /// </summary>
         public override void VShow()
         {
-            bool isDuo = GVStatesManager.instance.CurrentChallenge.m_playlist.m_theme == "G";
+            bool isDuo = GVStatesManager.instance.CurrentChallenge.m_playlist.m_theme == Theme.G;
 
             this.m_animator.SetBool("Double columns", isDuo);
             this.m_animator.SetBool("Delayed", true);
@@ -205,7 +205,7 @@ namespace Quiz.GameView.Views
 
             this.m_lifeBar.gameObject.SetActive(true);
 
-            this.m_lifeBar.SetCurrentType(miniChallenge ? "questions-overview-minigame" : success ? "questions-overview-correct" : "questions-overview-wrong");
+            this.m_lifeBar.SetCurrentType(miniChallenge ? GVRoundLifeBar.QUESTION_CHALLENGE : success ? GVRoundLifeBar.QUESTION_SUCCESS : GVRoundLifeBar.QUESTION_FAILED);
 
             if(miniChallenge) {
                 return;

@@ -194,11 +194,11 @@ namespace Quiz.GameView.Views
 			{
 				// The pool name must match the one used in ClearList, or items will pile up in
 				// another pool.
-				Transform listItemTransform = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_5, 1).transform;
+				Transform listItemTransform = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_5, GVStatesManager.TYPE_TRACK_LIST).transform;
 				listItemTransform.parent = m_turnOverview;
 				// Rows are 0.9 apart, starting at 0.75: the third track (i = 2) sits at 0.75 - 1.8
 				// = -1.05.
-				listItemTransform.localPosition = new Vector3(0f, +0.75f - i * 0.9f, 0f);
+				listItemTransform.localPosition = new Vector3(0f, +0.75f - i * GVTrackListItem.LINE_HEIGHT, 0f);
 
 				GVTrackListItem listItem = listItemTransform.GetComponent<GVTrackListItem>();
 				// GetComponent is dereferenced before the null check, so a pooled object without

@@ -407,7 +407,7 @@ namespace Quiz.GameView.Views {
                         instanceTransform.transform.parent = m_ranksContainer.transform;
                         // Second rank sits at -2.85, third at -3.80, and each further row 0.95
                         // lower, below the fixed first line.
-                        instanceTransform.transform.localPosition = new Vector3(0, - 2.85f - (counter - 1) * 0.95f, 0);
+                        instanceTransform.transform.localPosition = new Vector3(0, - 2.85f - (counter - 1) * GVRankListItem.LINE_HEIGHT, 0);
                         // Matches on login only, so the player's row is highlighted only when
                         // MyRank was assigned before Ranks.
                         rankItem.IsHighlighted = m_myRank != null && rank.m_login.Equals(m_myRank.m_login);
@@ -444,11 +444,11 @@ namespace Quiz.GameView.Views {
             float ppm = GVCamera.instance.tkCamera.CameraSettings.orthographicPixelsPerMeter;
             // Content length in world units grows 0.95 per row, matching the row spacing used in
             // RefillList.
-            m_scrollableArea.ContentLength = -ylimit + numberOfItems * 0.95f;
+            m_scrollableArea.ContentLength = -ylimit + numberOfItems * GVRankListItem.LINE_HEIGHT;
             // The background height is in pixels, 0.95 units per row times pixels per meter plus a
             // 50 pixel margin, clamped to at least the native screen height; e.g. 10 rows at 100
             // ppm give 1000 pixels.
-            m_background.dimensions = new Vector2(751, Mathf.Clamp(50f + numberOfItems * 0.95f*ppm, size, float.MaxValue));
+            m_background.dimensions = new Vector2(751, Mathf.Clamp(50f + numberOfItems * GVRankListItem.LINE_HEIGHT*ppm, size, float.MaxValue));
         }
 		#endregion
 
@@ -488,15 +488,15 @@ namespace Quiz.GameView.Views {
 			// Order here sets the order ACT_Next and ACT_Previous step through; index 0 is the
 			// board shown when the periodical mode opens.
 			m_periodicalLeaderboards = new List<GVLeaderboard> {
-                new GVLeaderboard { m_type = Leaderboard.PE_SCORE, m_avatar = "avatar-top-weekly" },
-				new GVLeaderboard { m_type = Leaderboard.PE_VICTORIES, m_avatar = "avatar-top-wins" },
-				new GVLeaderboard { m_type = Leaderboard.PE_DEFEATS, m_avatar = "avatar-top-loses" },
-				new GVLeaderboard { m_type = Leaderboard.PE_AMOUNT, m_avatar = "avatar-top-played" }
+                new GVLeaderboard { m_type = Leaderboard.PE_SCORE, m_avatar = Avatar.SPRITE_LB_TOP_WEEKLY },
+				new GVLeaderboard { m_type = Leaderboard.PE_VICTORIES, m_avatar = Avatar.SPRITE_LB_TOP_VICTORIES },
+				new GVLeaderboard { m_type = Leaderboard.PE_DEFEATS, m_avatar = Avatar.SPRITE_LB_TOP_DEFEATS },
+				new GVLeaderboard { m_type = Leaderboard.PE_AMOUNT, m_avatar = Avatar.SPRITE_LB_TOP_AMOUNT }
 			};
             // Index 0 must stay the overall all-time board, since CreatePlaylistsSelectors keeps
             // exactly the first entry and replaces the rest.
             m_allTimeLeaderboards = new List<GVLeaderboard> {
-                new GVLeaderboard { m_type = Leaderboard.AT_SCORE, m_avatar = "avatar-top-ever" },
+                new GVLeaderboard { m_type = Leaderboard.AT_SCORE, m_avatar = Avatar.SPRITE_LB_TOP_EVER },
 			};
 		}
 

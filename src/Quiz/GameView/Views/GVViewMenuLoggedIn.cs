@@ -228,13 +228,13 @@ namespace Quiz.GameView.Views {
 
 			int count = 0;
 			while (count < challenges.Count) {
-				Transform instanceTransform = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_20, 1).transform;
+				Transform instanceTransform = PoolManager.instance.TakeOutFrom(GVStatesManager.POOL_20, GVStatesManager.TYPE_CHALLENGE_OVERVIEW).transform;
 				GVChallengeOverview challengeItem = instanceTransform.GetComponent<GVChallengeOverview>();
 				challengeItem.Challenge = challenges[count];
 				challengeItem.EnterChallengeAction += OnChallengeEnteredAction;
                 challengeItem.PokeAction += OnPokeAction;
 				instanceTransform.parent = m_challengesContainer;
-				instanceTransform.localPosition = new Vector3(0, -0.8f - count * 2.25f, 0);
+				instanceTransform.localPosition = new Vector3(0, -0.8f - count * GVChallengeOverview.LINE_HEIGHT, 0);
 				m_items.Add(challengeItem);
 				count ++;
 				// Stops after offset times 15 items, e.g. 30 on the second page; pages are
@@ -254,7 +254,7 @@ namespace Quiz.GameView.Views {
 				}
 				// Sits 2 units under the last item's position, e.g. with 15 items at -0.8 -
 				// 14*2.25 - 2 = -34.3.
-				m_buttonMore.transform.localPosition = new Vector3(0, -0.8f - (count - 1) * 2.25f - 2 , 0);
+				m_buttonMore.transform.localPosition = new Vector3(0, -0.8f - (count - 1) * GVChallengeOverview.LINE_HEIGHT - 2 , 0);
 			} else if (m_buttonMore != null) {
 				Destroy(m_buttonMore.gameObject);
 				m_buttonMore = null;
@@ -272,7 +272,7 @@ namespace Quiz.GameView.Views {
 		private void MeasureContentLength(int numberOfItems) {
 			// Each item adds 2.25 units and the more button 1.25; the -4.8 offset lets short lists
 			// fit without scrolling.
-			m_scrollableArea.ContentLength = -4.8f + numberOfItems * 2.25f + (m_buttonMore == null ? 0 : 1.25f);
+			m_scrollableArea.ContentLength = -4.8f + numberOfItems * GVChallengeOverview.LINE_HEIGHT + (m_buttonMore == null ? 0 : 1.25f);
 		}
 			#endregion
         #endregion

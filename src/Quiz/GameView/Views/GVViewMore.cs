@@ -130,7 +130,7 @@ namespace Quiz.GameView.Views
         private void OnCurrentPlayerChanged(Player player)
         {
             // An id of 0 means no logged-in player; only then are the account buttons hidden.
-            if (player.m_id.Equals(0L))
+            if (player.m_id.Equals(PlayerId.GUEST))
             {
                 SetupLoggedOut();
             }

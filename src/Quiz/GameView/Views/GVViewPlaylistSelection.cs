@@ -106,13 +106,13 @@ namespace Quiz.GameView.Views
                 item.transform.parent = m_playlistsContainer.transform;
                 // The column is x = -1 or 1.5 and each row is 1.75 lower, using integer division:
                 // item 3 goes at (1.5, -2.75).
-                item.transform.localPosition = new Vector3(-1 + (itemsCount%2)*2.5f, -1 - Mathf.RoundToInt(itemsCount/2)*1.75f, 0);
+                item.transform.localPosition = new Vector3(-1 + (itemsCount%2)*GVPlaylistGridItem.COL_WIDTH, -1 - Mathf.RoundToInt(itemsCount/2)*GVPlaylistGridItem.LINE_HEIGHT, 0);
                 itemsCount++;
             }
             // Number of rows rounded up; 5 items give 3 rows, so the button sits at y = -6.25
             // below the last row.
             int rowCount = itemsCount%2 != 0 ? Mathf.RoundToInt(itemsCount/2) + 1 : Mathf.RoundToInt(itemsCount/2);
-            m_playlistsButton.transform.localPosition = new Vector3(0, -1 - rowCount*1.75f);
+            m_playlistsButton.transform.localPosition = new Vector3(0, -1 - rowCount*GVPlaylistGridItem.LINE_HEIGHT);
 
             //fix the scrollable area length
             MeasureContentLength(itemsCount, 2);
@@ -129,7 +129,7 @@ namespace Quiz.GameView.Views
             if ((divide % 1f) != 0f)
                 count += 1;
 
-            m_scrollableArea.ContentLength = -3 + (count*1.75f);
+            m_scrollableArea.ContentLength = -3 + (count*GVPlaylistGridItem.LINE_HEIGHT);
         }
 
         #region CALLBACKS
