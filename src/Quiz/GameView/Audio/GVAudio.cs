@@ -138,9 +138,9 @@ namespace Quiz.GameView.Audio
 			// Only UI items present when Awake runs get the click sound; items created later are
 			// not subscribed.
 			tk2dUIItem[] items = FindObjectsOfType<tk2dUIItem>();
-			foreach(tk2dUIItem tmpItem in items)
+			foreach(tk2dUIItem item in items)
 			{
-				SubscribeToUIItem(tmpItem);
+				SubscribeToUIItem(item);
 			}
 		}	
 
@@ -406,15 +406,15 @@ namespace Quiz.GameView.Audio
 			m_tauntsIndex = new List<AudioClip> ();
 
 			GVView[] views = FindObjectsOfType<GVView>();
-			foreach(GVView tmpView in views)
+			foreach(GVView view in views)
 			{
-				m_tauntsIndex.AddRange(tmpView.m_taunts);
+				m_tauntsIndex.AddRange(view.m_taunts);
 			}
 			{
 				GVPopup[] popups = FindObjectsOfType<GVPopup>();
-				foreach(GVPopup tmpPopup in popups)
+				foreach(GVPopup popup in popups)
 				{
-					m_tauntsIndex.AddRange(tmpPopup.m_taunts);
+					m_tauntsIndex.AddRange(popup.m_taunts);
 				}
 
 

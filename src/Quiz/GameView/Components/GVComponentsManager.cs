@@ -65,20 +65,20 @@ public class GVComponentsManager : GameBehaviour
         m_components = new Dictionary<string, GVComponent>();
         // Without includeInactive, GetComponentsInChildren finds only active objects, so
         // components must be active when this runs to be registered.
-        foreach (GVComponent c in GetComponentsInChildren<GVComponent>())
+        foreach (GVComponent component in GetComponentsInChildren<GVComponent>())
         {
             try
             {
                 // A duplicate or null key makes Add throw. The first entry is kept, and the
                 // rejected one is still initialized and deactivated.
-                m_components.Add(c.m_key, c);
+                m_components.Add(component.m_key, component);
             }
             catch (System.Exception e)
             {
                 GameManager.instance.LogWarning("Exception occured when trying to add a new component ;" + e.Message, this);
             }
-            c.VInitialize();
-            c.gameObject.SetActive(false);
+            component.VInitialize();
+            component.gameObject.SetActive(false);
         }
     }
 }

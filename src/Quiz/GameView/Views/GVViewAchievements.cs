@@ -107,7 +107,7 @@ namespace Quiz.GameView.Views
 			this.ClearList();
 			
 			// Contains number of item instanciated
-			int currentItem = 0;
+			int itemsCount = 0;
 
 			// View's length change according to number of item
 			int numberOfGroup = 0;
@@ -170,20 +170,20 @@ namespace Quiz.GameView.Views
 
 					posY -= 0.7f;
 					
-					currentItem++;
+					itemsCount++;
 				}else{
 					Destroy(item.gameObject);
 				}
 			}
 
 			// Change the length of content
-			this.MeasureLength(currentItem, numberOfGroup);
+			this.MeasureLength(itemsCount, numberOfGroup);
 		}
 
 		private void MeasureLength(int numberOfItems, int numberOfGroups)
 		{
 			float minLength = GVCamera.instance.tkCamera.NativeResolution.y;
-			float pixelToMeters = GVCamera.instance.tkCamera.CameraSettings.orthographicPixelsPerMeter;
+			float pixelsPerMeter = GVCamera.instance.tkCamera.CameraSettings.orthographicPixelsPerMeter;
 
 			// For example 5 items in 2 groups give 5*1.4 + 2*0.93 = 8.87.
 			float length = numberOfItems * GVAchievementListItem.LINE_HEIGHT + numberOfGroups * (0.53333336f + 0.4f);
@@ -192,7 +192,7 @@ namespace Quiz.GameView.Views
 			this.m_scrollable.ContentLength = -0.8f + length;
 
 			// Modify background size
-			m_background.dimensions = new Vector2(751.0f, Mathf.Clamp(600.0f + length*pixelToMeters, minLength, float.MaxValue));
+			m_background.dimensions = new Vector2(751.0f, Mathf.Clamp(600.0f + length*pixelsPerMeter, minLength, float.MaxValue));
 		}
 		#endregion
 		

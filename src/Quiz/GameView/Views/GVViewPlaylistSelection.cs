@@ -124,12 +124,12 @@ namespace Quiz.GameView.Views
         /// </summary>
         void MeasureContentLength(int numberOfItems, int itemsPerRow)
         {
-            float divide = (float)numberOfItems / (float)itemsPerRow;
-            int count = (int)divide;
-            if ((divide % 1f) != 0f)
-                count += 1;
+            float rows = (float)numberOfItems / (float)itemsPerRow;
+            int rowCount = (int)rows;
+            if ((rows % 1f) != 0f)
+                rowCount += 1;
 
-            m_scrollableArea.ContentLength = -3 + (count*GVPlaylistGridItem.LINE_HEIGHT);
+            m_scrollableArea.ContentLength = -3 + (rowCount*GVPlaylistGridItem.LINE_HEIGHT);
         }
 
         #region CALLBACKS
