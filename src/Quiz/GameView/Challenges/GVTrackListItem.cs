@@ -132,9 +132,8 @@ namespace Quiz.GameView.Challenges
 				{
 					m_songTitle.text = Localize.instance.ThatString(KEY_TRACK_NOT_FOUND);
 				}
-				int currentNumber = GVStatesManager.instance.CurrentChallenge.m_currentNumber;
 				// An answer counts as correct only when its score is strictly positive.
-				bool isCorrect = m_question.GetAnswerOf(currentNumber).m_score > 0f;
+				bool isCorrect = m_question.GetAnswerOf(GVStatesManager.instance.CurrentChallenge.m_currentNumber).m_score > 0f;
 				m_stateSprite.SetSprite(!isCorrect ? QUESTION_WRONG : QUESTION_CORRECT);
 				GVThemeSprite stateSpriteTheme = m_stateSprite.GetComponent<GVThemeSprite>();
 				GVThemeSprite trackBackgroundTheme = m_trackBackground.GetComponent<GVThemeSprite>();

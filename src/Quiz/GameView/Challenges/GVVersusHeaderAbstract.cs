@@ -159,9 +159,7 @@ namespace Quiz.GameView.Challenges
 		/// </param>
 		public void AddScoreToPlayer(int amountToAdd)
 		{
-			bool isMulti = GVStatesManager.instance.CurrentChallenge.IsMultiPlayer();
-			
-			if(isMulti)
+			if(GVStatesManager.instance.CurrentChallenge.IsMultiPlayer())
 			{
 				// In multiplayer a zero amount plays the wrong-answer animation and any other
 				// amount, including a negative one, the correct-answer one.

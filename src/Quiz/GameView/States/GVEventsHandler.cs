@@ -762,10 +762,8 @@ namespace Quiz.GameView.States
         });
 
         TimerUtil.instance.CreateDelay(0.65f, delegate() {
-          string theme = GVStatesManager.instance.CurrentChallenge.m_playlist.m_theme;
-
           //Set the theme when player is at half location
-          GVThemeManager.instance.CurrentTheme = theme;
+          GVThemeManager.instance.CurrentTheme = GVStatesManager.instance.CurrentChallenge.m_playlist.m_theme;
         });
 
         this.m_viewChallengePlay.StartCooldown(delegate() {

@@ -160,8 +160,7 @@ namespace Quiz.GameView.Views
 		public void SwitchToMenu()
 		{
 			// Chooses the menu by login state, so callers need not know which menu applies.
-			string key = GVStatesManager.instance.IsLoggedIn ? View.MENU_LOGGED_IN : View.MENU_LOGGED_OUT;
-			this.SwitchToView(key);
+			this.SwitchToView(GVStatesManager.instance.IsLoggedIn ? View.MENU_LOGGED_IN : View.MENU_LOGGED_OUT);
 		}
 
 		public void Back()
